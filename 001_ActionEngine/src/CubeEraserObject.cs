@@ -1,0 +1,6 @@
+/// <summary>
+/// Marker type with no behaviour beyond FunctionalObject.
+/// </summary>
+public class CubeEraserObject : FunctionalObject
+{
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds nothing beyond ActionFlatObject yet.
+/// </summary>
+public class EnemyFlatObject : ActionFlatObject
+{
+    protected override void OnInit()
+    {
+        base.OnInit();
+    }
+}

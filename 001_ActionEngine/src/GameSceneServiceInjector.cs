@@ -1,0 +1,16 @@
+using UnityEngine;
+using Backpack;
+
+public sealed class GameSceneServiceInjector : ServiceInjectorBase
+{
+    [SerializeField]
+    private GameScene gameScene;
+
+    public override void InjectServices(ServiceRegistry registry)
+    {
+        // Only the serialized reference is registered; if it is left unassigned in the scene, the
+        // registry gets whatever Add does with null.
+        registry.Add(gameScene);
+        registry.Add(GameObject.FindObjectOfType<RuntimeMapSystem>());
+    }
+}

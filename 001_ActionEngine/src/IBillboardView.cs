@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Points the billboard at target.
+/// </summary>
+public interface IBillboardView
+{
+    void UpdateBillboard(Transform target);
+}

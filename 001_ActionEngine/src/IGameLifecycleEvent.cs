@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Game start and finish events.
+/// </summary>
+public interface IGameLifecycleEvent : IEventBase, IGameEvent
+{
+    void OnGameStart();
+
+    void OnGameFinish();
+}

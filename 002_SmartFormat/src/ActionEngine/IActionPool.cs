@@ -1,0 +1,8 @@
+namespace ActionEngine {
+	/// <summary>
+	/// Single entry point for returning an ActionBase to a pool.
+	/// </summary>
+	public interface IActionPool {
+		void Pool(ActionBase action);
+	}
+}

@@ -1,0 +1,5 @@
+/// <summary>
+/// Declares no members, so it carries neither state nor behavior.
+/// </summary>
+class UnusedMarker {
+}

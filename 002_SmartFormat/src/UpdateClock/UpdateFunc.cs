@@ -1,0 +1,3 @@
+namespace UpdateClock {
+	public delegate void UpdateFunc( float deltaTime );
+}

@@ -1,0 +1,3 @@
+namespace iOSNativeShare {
+	public delegate void ShareHandler( bool completed );
+}
