@@ -1,6 +1,6 @@
 using UnityEngine;
 using DG.Tweening;
-using Event;
+using ActionEngine;
 using System.Collections;
 using System.Collections.Generic;
 

@@ -1,4 +1,5 @@
 using UnityEngine;
+using ActionEngine;
 
 /// <summary>
 /// Maps the boss time and score counters onto the display, with both health values on a fixed scale

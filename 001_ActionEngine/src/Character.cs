@@ -387,7 +387,7 @@ public sealed class Character: MonoBehaviour, IEventBase,
         var starterObject = GameContext.ActiveMap.StarterObject;
         // Placed 0.01 below the starter's position.
         Position = starterObject.transform.position + new Vector3(0, -0.01f, 0);
-        FlipCharacterBy(starterObject.characterDirection == StarterObject.CharacterDirection.Left ? -1 : 1);
+        FlipCharacterBy(starterObject.characterDirection == CharacterDirection.SEE_LEFT ? -1 : 1);
         ApplyCharacter(mascotId);
 
         InitializeObstacleMaterial();

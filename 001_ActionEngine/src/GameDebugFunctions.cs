@@ -1,4 +1,5 @@
 using UnityEngine;
+using ActionEngine;
 
 public static class GameDebugFunctions
 {

@@ -5,7 +5,6 @@ using UnityEngine;
 using SocialGaming;
 using UnityPromise;
 using Backpack;
-using NORVAVIA.Common;
 
 /// <summary>
 /// Ends a finished level: freezes the player, plays the result animation and opens the result

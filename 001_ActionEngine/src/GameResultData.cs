@@ -1,4 +1,5 @@
 using Backpack;
+using ActionEngine;
 
 public struct GameResultData
 {

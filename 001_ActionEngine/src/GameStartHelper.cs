@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using DG.Tweening;
 using UnityPromise;
+using Backpack;
 
 /// <summary>
 /// Helpers that check hearts and then load the game scene, optionally after the heart animation.

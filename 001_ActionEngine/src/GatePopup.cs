@@ -14,7 +14,7 @@ public sealed class GatePopupProp : PopupProp<GatePopupProp>
     /// <summary>
     /// ゲートデータ
     /// </summary>
-    public WorldData.GateData Data { get; private set; }
+    public Puppy.WorldData.GateData Data { get; private set; }
 
     /// <summary>
     /// ゲートの状態
@@ -24,7 +24,7 @@ public sealed class GatePopupProp : PopupProp<GatePopupProp>
     /// <summary>
     /// ゲートデータを設定
     /// </summary>
-    public GatePopupProp SetData(WorldData.GateData data)
+    public GatePopupProp SetData(Puppy.WorldData.GateData data)
     {
         Data = data;
         return this;

@@ -10,7 +10,7 @@ public class GateUnlockPopupProp : PopupProp<GateUnlockPopupProp>
     /// <summary>
     /// ゲートデータ
     /// </summary>
-    public WorldData.GateData Data { get; private set; }
+    public Puppy.WorldData.GateData Data { get; private set; }
 
     /// <summary>
     /// ゲートの状態
@@ -20,7 +20,7 @@ public class GateUnlockPopupProp : PopupProp<GateUnlockPopupProp>
     /// <summary>
     /// ゲートデータを設定
     /// </summary>
-    public GateUnlockPopupProp SetData(WorldData.GateData data)
+    public GateUnlockPopupProp SetData(Puppy.WorldData.GateData data)
     {
         Data = data;
         return this;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using ActionEngine;
 
 /// <summary>
 /// Shows the remaining steps or rotations. The mode must be chosen with UseAsStepCounter or

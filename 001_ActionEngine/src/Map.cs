@@ -503,7 +503,7 @@ public sealed class Map : MonoBehaviour, IEventBase, IGameEvent, IMapSnappable, 
 		for (int i = 0; i < blocks.Count; ++i) {
 			MapObjectBlock block = blocks[i];
 			// Only active solid blocks are considered; others keep their collider state.
-			if (block.type != MapObjectBlock.BlockType.SOLID || !block.active)
+			if (block.type != MapObjectBlock.Type.TYPE_SOLID_COLLIDER || !block.active)
 				continue;
 
 			MapObjectBlock.CollisionType blockFrontObstacleType = block.GetFrontObstacleType();
@@ -601,7 +601,7 @@ public sealed class Map : MonoBehaviour, IEventBase, IGameEvent, IMapSnappable, 
 		// at least one collision flag with it.
 		for (int count = list.Count, i = 0; i < count; ++i) {
 			var block = list[i].block;
-			if (block.type != MapObjectBlock.BlockType.SOLID)
+			if (block.type != MapObjectBlock.Type.TYPE_SOLID_COLLIDER)
 				continue;
 			var converted = (int)block.GetCollisionType();
 			var given = (int)filter_excludeIfAllUnset;

@@ -1,4 +1,3 @@
-using Ghost.Deprecated;
 using UnityEngine;
 using System;
 

@@ -1,4 +1,3 @@
-using TapticBinding;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,4 +1,5 @@
 using UnityEngine;
+using ActionEngine;
 using UnityEngine.UI;
 
 /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using GoogleMobileAds.Api;
 using UnityEngine;
+using UnityPromise;
 
 public sealed class ShopHeartAdItem : MonoBehaviour {
 	[SerializeField]

@@ -39,7 +39,7 @@ public class WhiteBoard : MonoBehaviour
     /// </summary>
     public ActionConverter makeSplashAction(System.Action onFadeOut, System.Action onFadeOutBackward, float fadeout_dur = 0.1f, float fadein_dur = 0.05f)
     {
-        ActionAssetManager aam = ActionManager.Get("action_splash_whiteboard");
+        MultiOrderedDictionary aam = ActionManager.Get("action_splash_whiteboard");
         return ActionConverter.load(aam, new System.Collections.Generic.Dictionary<string, object>() {
             { "self", this.gameObject },
             { "onFadeOut", onFadeOut },
