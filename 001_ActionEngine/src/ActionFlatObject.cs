@@ -17,7 +17,7 @@ public class ActionFlatObject : FlatObject {
 
 		// Anything found behind in negative z keeps the collider off.
 		var negativeZCollisionType = Parent.CastNegativeZCollision(viewType, worldPosition).collisionType;
-		if (negativeZCollisionType != MapCollisionType.FOUND_NONE) {
+		if (negativeZCollisionType != MapCollisionType.NO_COLLISION) {
 			return;
 		}
 

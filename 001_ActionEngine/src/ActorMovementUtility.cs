@@ -52,9 +52,9 @@ public static class ActorMovementUtility
                 block = null;
         }
 
-        // Any result other than NOT_FOUND behind the actor overrides the front cast result with
+        // Any result other than NO_COLLISION behind the actor overrides the front cast result with
         // the front solid block at the actor's cell.
-        if (negCastResult.collisionType != MapCollisionType.NOT_FOUND)
+        if (negCastResult.collisionType != MapCollisionType.NO_COLLISION)
         {
             block = map.FindFrontSolidBlock(viewType, coord.x, coord.y);
         }

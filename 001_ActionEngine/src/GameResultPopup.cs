@@ -191,8 +191,8 @@ public sealed class GameResultPopup : Popup<GameResultPopup, GameResultPopupProp
         // The mascot plays a result animation on clear and a failure animation otherwise.
         var mascot = CreateMascot(Prop.MascotId);
         if (mascot != null) {
-            var animType = Prop.IsCleared ? PopupMascotUtility.MascotAnimationType.RESULT
-                                          : PopupMascotUtility.MascotAnimationType.FAILURE;
+            var animType = Prop.IsCleared ? PopupMascotUtility.MascotAnimationType.CLEAR
+                                          : PopupMascotUtility.MascotAnimationType.FAIL;
             PopupMascotUtility.SetupMascotAnimator(Prop.MascotId, mascot, animType);
         }
         UpdateTagLabel();

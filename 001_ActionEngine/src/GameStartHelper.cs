@@ -17,7 +17,7 @@ public static class GameStartHelper
     }
 
     /// <summary>
-    /// Returns false and opens a popup when the player cannot start a level. Only the Heart1 type
+    /// Returns false and opens a popup when the player cannot start a level. Only the NORMAL type
     /// is limited by the count; other heart types always pass.
     /// </summary>
     public static bool CheckHeart()
@@ -31,7 +31,7 @@ public static class GameStartHelper
         // Check if player has enough heart
         int heartCount = playerHeartService.GetHeartCount();
         var currentHeartType = playerHeartService.GetCurrentHeartType();
-        bool notEnoughHeart = currentHeartType == HeartType.Heart1 && heartCount <= 0;
+        bool notEnoughHeart = currentHeartType == HeartType.NORMAL && heartCount <= 0;
 
         int maxLevel = playerGameService.GetStayLevel();
         PlayRule playRule = dataManager.GetProvider<PlayRuleDataProvider>().PlayRule;

@@ -67,9 +67,9 @@ public sealed class LevelDisplay2 :
 	public void SetTextColor(int color)
 	{
 		var c = closeTextColor;
-		if (color == (int) LevelProgress.ACTIVE) {
+		if (color == (int) LevelProgress.COMPLETED) {
 			c = activeTextColor;
-		} else if (color == (int) LevelProgress.OPEN) {
+		} else if (color == (int) LevelProgress.OPENED) {
 			c = openTextColor;
 		}
 		numberText.Color = c;
@@ -79,9 +79,9 @@ public sealed class LevelDisplay2 :
 	public void SetMeshColor(int color)
 	{
 		var mesh = closeMesh;
-		if (color == (int)LevelProgress.ACTIVE) {
+		if (color == (int)LevelProgress.COMPLETED) {
 			mesh = activeMesh;
-		} else if (color == (int) LevelProgress.OPEN) {
+		} else if (color == (int) LevelProgress.OPENED) {
 			mesh = openMesh;
 		}
 

@@ -83,7 +83,7 @@ public class LimitStatusDisplay : MonoBehaviour
         if (useTween)
         {
             scaleEffect.Play(EvledorScaleEffect.EffectType.DEFAULT);
-            colorEffect.Play(EvledorColorEffect.EffectType.DEFAULT);
+            colorEffect.Play(EvledorColorEffect.EffectType.BLINK);
         }
     }
 

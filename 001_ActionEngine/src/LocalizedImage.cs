@@ -28,7 +28,7 @@ public class LocalizedImage : MonoBehaviour {
 		var lang = Locale.Instance.GetLang();
 
 		switch(lang) {
-		case LocaleLang.KR:
+		case LocaleLang.LANG_KOREAN:
 			image_.sprite = kr;
 			break;
 		default:

@@ -25,7 +25,7 @@ public class LocalizedSpriteSelector : MonoBehaviour {
 		var lang = Locale.Instance.GetLang();
 
 		switch(lang) {
-		case LocaleLang.KR:
+		case LocaleLang.LANG_KOREAN:
 			cRenderer_.sprite = kr;
 			break;
 		default:

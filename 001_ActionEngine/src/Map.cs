@@ -590,7 +590,7 @@ public sealed class Map : MonoBehaviour, IEventBase, IGameEvent, IMapSnappable, 
 	/// <param name="viewPos_x">View position x.</param>
 	/// <param name="viewPos_y">View position y.</param>
 	/// <param name="filter_excludeIfAllUnset">Filter exclude if all unset.</param>
-	public MapObject GetFrontPlatformObjectBy(ViewType viewType, int viewPos_x, int viewPos_y, MapObjectBlock.CollisionType filter_excludeIfAllUnset = MapObjectBlock.CollisionType.None)
+	public MapObject GetFrontPlatformObjectBy(ViewType viewType, int viewPos_x, int viewPos_y, MapObjectBlock.CollisionType filter_excludeIfAllUnset = MapObjectBlock.CollisionType.NO_COLLISION)
 	{
 		var list = viewPosMap_.FindBlocksBy(viewType, viewPos_x, viewPos_y);
 
@@ -607,7 +607,7 @@ public sealed class Map : MonoBehaviour, IEventBase, IGameEvent, IMapSnappable, 
 			var given = (int)filter_excludeIfAllUnset;
 			if (!block.active)
 				continue;
-			if (filter_excludeIfAllUnset != MapObjectBlock.CollisionType.None
+			if (filter_excludeIfAllUnset != MapObjectBlock.CollisionType.NO_COLLISION
 			    && (block.GetCollisionType() & filter_excludeIfAllUnset) == 0)
 				continue;
 			return block.MapObject;

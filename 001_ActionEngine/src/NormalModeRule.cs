@@ -48,7 +48,7 @@ public sealed class NormalModeRule : RotationBasedModeRule, IPhaseChangeEvent
 	}
 
 	/// <summary>
-	/// Red butterfly when another map follows, purple on the last map. With a girl object on the
+	/// Blue butterfly when another map follows, gold on the last map. With a girl object on the
 	/// map, activation is left to another path.
 	/// </summary>
 	public static void ActivateCheckpointByRules(Map map)
@@ -57,7 +57,7 @@ public sealed class NormalModeRule : RotationBasedModeRule, IPhaseChangeEvent
 
 		// Butterfly color
 		var hasNext = (checkpoint.Parent.Next != null);
-		var colorType = (hasNext == true) ? Butterfly.ResourceType.RED : Butterfly.ResourceType.PURPLE;
+		var colorType = (hasNext == true) ? Butterfly.ResourceType.BLUE : Butterfly.ResourceType.GOLD;
 		checkpoint.SetButterflyColor(colorType);
 
 		// Activation

@@ -9,6 +9,7 @@ public sealed class PhaseControl
 	public enum Direction {
 		NORMAL,
 		FALLING,
+		NONE,
 	}
 
 	private GameScene gameContext_;

@@ -368,7 +368,7 @@ public sealed class PlayerGameService : PlayerStateServiceBase
     {
         var stars = allStar ? 3 : 1;
         var score = allStar ? 999 : 100;
-        var challenges = allTrophy ? LevelChallengeState.SUCCESS_ALL : 0;
+        var challenges = allTrophy ? LevelChallengeState.ALL : 0;
         
         for (var i = 1; i <= lastLevel; i++)
         {

@@ -30,7 +30,7 @@ public sealed class PlayerLevelState : Record
     /// <summary>
     /// 레벨이 열렸거나 완료된 상태인지 반납합니다.
     /// </summary>
-    public bool IsOpenOrCompleted { get { return (int)progress >= (int)LevelProgress.OPEN; } }
+    public bool IsOpenOrCompleted { get { return (int)progress >= (int)LevelProgress.OPENED; } }
     public bool IsCompleted { get { return progress == LevelProgress.COMPLETED; } }
 
     /// <summary>

@@ -43,6 +43,6 @@ public sealed class PremiumPanel : MonoBehaviour {
 
     private void Show() {
         gameObject.SetActive(true);
-        panelAEX.Play(UpdateType.FIXED_UPDATE);
+        panelAEX.Play(UpdateType.FIXED);
     }
 }

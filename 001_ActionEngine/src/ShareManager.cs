@@ -57,7 +57,7 @@ public sealed class ShareManager : MonoBehaviour {
 		string locale = "share.game_result";
 		LevelId levelId = p.levelId;
 		string levelTitle = p.levelTitle;
-		if (Locale.Instance.GetLang() == LocaleLang.KO) {
+		if (Locale.Instance.GetLang() == LocaleLang.LANG_KOREAN) {
 			// In Korean, levels whose number ends in 2, 4, 5 or 9 use another text key, so the
 			// wording matches how that number ends. For example, level 14 ends in 4 and gets the
 			// alternate key.
