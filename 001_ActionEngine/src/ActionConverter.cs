@@ -176,7 +176,7 @@ public class ActionConverter
         return this;
     }
 
-    public ActionConverter SetUnscaled( bool isUnscaled )
+    public ActionConverter SetUnscaled( bool isUnscaled = true )
     {
         isUnscaled_ = isUnscaled;
         return this;

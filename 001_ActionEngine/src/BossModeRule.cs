@@ -604,7 +604,7 @@ public sealed class BossModeRule : PlayModeRuleBase, ICheckpointEvent, IRotation
         for (int i = 0; i < availableMaps_.Count; ++i) {
             var uri = MapPackageUri.CreateDefault(availableMaps_[i]);
             var map_package = MapPackageLoader.LoadFromResource(uri);
-            manipulation.AddMaps(map_package);
+            manipulation.AddMaps(new[] { map_package });
         }
 
         manipulation.GenerateSmallCookies();
@@ -674,11 +674,11 @@ public sealed class BossModeRule : PlayModeRuleBase, ICheckpointEvent, IRotation
         var continueCount = IncreaseAndGetContinueCount();
 
         GameOverPopupHelper.Show(
-            world: "boss",
-            continueCount: continueCount,
-            onRevive: RevivePlayer,
-            onGameOver: () => GameContext.FinishGameAsFailure(),
-            onRetry: () => GameContext.RetryFromStartpoint());
+            refillId: "boss",
+            retryCount: continueCount,
+            onBuyComplete: RevivePlayer,
+            onCancel: () => GameContext.FinishGameAsFailure(),
+            customRetry: () => GameContext.RetryFromStartpoint());
     }
     
     IEnumerator CancelDraggingAndFinishRotation() {

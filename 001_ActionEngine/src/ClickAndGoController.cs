@@ -84,7 +84,7 @@ public sealed class ClickAndGoController
             map, viewType, character.ViewPosition, viewPos,
             character.IsActorGrounded, step, isOutMove: !isInClickArea);
         PlayParticle(viewType, viewPos, true);
-        character.TravelTo(flagViewPos_, onTravelEnd: RemoveFlagAndGuides);
+        character.TravelTo(flagViewPos_, RemoveFlagAndGuides, RemoveFlagAndGuides);
     }
 
     void RemoveFlagAndGuides()

@@ -52,7 +52,7 @@ public abstract class DefaultModeRuleBase : PlayModeRuleBase, ICheckpointEvent
 
         Character.SetAnimState<CharacterChangePhaseAnimState>();
 
-        GameContext.FinishPhase();
+        GameContext.FinishPhase(true);
         GameContext.NextPhase(checkpoint.nativePosition);
     }
 

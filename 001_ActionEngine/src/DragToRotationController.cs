@@ -159,7 +159,7 @@ public class DragToRotationController : MonoBehaviour, IJustDragEvent
         // Tilts the camera 30 degrees on x when a fresh drag begins; ComputeNewAngle later clamps
         // x to 2..25.
         angle.x += 30f;
-        rotationController.BeginRotation(angle, initialSnapping: -1, duration: 0.5f);
+        rotationController.BeginRotation(angle, duration: 0.5f);
         oldAngle_ = angle;
 
         startScreenPos_ = position;

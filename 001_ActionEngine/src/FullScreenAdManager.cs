@@ -39,7 +39,7 @@ public sealed class FullScreenAdManager
     // -------------------------------------------------------------------------
     public int GetViewCount()
     {
-        return miscPref_.GetIntValue(VIEW_COUNT_PREF_KEY);
+        return miscPref_.GetIntValue(VIEW_COUNT_PREF_KEY, 0);
     }
 
 

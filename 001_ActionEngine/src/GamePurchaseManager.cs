@@ -107,7 +107,7 @@ public sealed class GamePurchaseManager
         }
 
         // Currency is taken only after the purchase resolves. A purchase that fails costs nothing.
-        return purchaseProcessor_.Purchase(productData.purchaseId, productData.purchaseValue)
+        return purchaseProcessor_.Purchase(productData.purchaseId, productData.purchaseValue, false)
             .Then(() =>
             {
                 ConsumeMoney(productData.priceType, productData.price);

@@ -128,7 +128,7 @@ public sealed class GameResultController
         AchievementManager.Check<SpecialLevelAAction>();
         // The save is synchronous so progress is on disk before the popup opens and the player can
         // leave the scene.
-        gameManager_.SavePersistentStates(synchronous: true);
+        gameManager_.SavePersistentStates();
 
         var _levelId = levelId.ToResourceIdentifier();
         List<ScoreInfo> friendScores = null;
@@ -151,7 +151,7 @@ public sealed class GameResultController
     {
         ViewCameraFocus.instance.focusAlpha = Vector3.zero;
         ViewCameraFocus.instance.Lock(character_.Position);
-        ViewCamera.instance.SwitchProjectionSize(2f, 1f, lerp: true, Ease.OutBack);
+        ViewCamera.instance.SwitchProjectionSize(2f, 1f, ease: Ease.OutBack);
 
         // Waits for the camera zoom and the clear animation to finish before the popup covers
         // them.
@@ -321,7 +321,7 @@ public sealed class GameResultController
 
         ViewCameraFocus.instance.focusAlpha = Vector3.zero;
         ViewCameraFocus.instance.Lock(character_.Position);
-        ViewCamera.instance.SwitchProjectionSize(2f, 1f, lerp: true, Ease.OutBack);
+        ViewCamera.instance.SwitchProjectionSize(2f, 1f, ease: Ease.OutBack);
 
         yield return new WaitForSeconds(3f);
 

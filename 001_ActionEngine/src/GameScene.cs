@@ -842,7 +842,7 @@ public sealed class GameScene : LazySceneBehaviour<GameSceneParam> {
               .PlayFlyingItem(
                   TopCanvas.instance.HeartIcon,
                   HeartBarController.instance.heartIcon,
-                  popup.RetryButton)
+                  popup.RetryButton, false)
               .Then(() => popup.UpdateRetryButtonText())
               .Run();
 

@@ -70,7 +70,7 @@ public sealed class HintModeRule : PlayModeRuleBase
 
         
         Character.MakeMoveAndRotateUncontrollable();
-        CharacterControlDisplay.Instance.Hide(immediately: false);
+        CharacterControlDisplay.Instance.Hide(useTween: true);
 
         // The limit display counts rotations here too, but no game-over check runs in this mode.
         var limitStatus = StatusGroup.Instance.Find<LimitStatus>();
@@ -267,7 +267,7 @@ public sealed class HintModeRule : PlayModeRuleBase
             return;
         }
 
-        DragTrailController.Instance.StartDragTrail();
+        DragTrailController.Instance.StartDragTrail(true);
 
         AE.Play(tr.AELocalMove(p, duration).SetEasing(Easings.QuadOut)
             .SetOnUpdateValue(() =>

@@ -87,7 +87,7 @@ public sealed class MessagePopupProp : PopupProp<MessagePopupProp> {
         return this;
     }
 
-    public MessagePopupProp SetActiveBarOptions(string[] options) {
+    public MessagePopupProp SetActiveBarOptions(params string[] options) {
         ActiveBarOptions = options;
         return this;
     }

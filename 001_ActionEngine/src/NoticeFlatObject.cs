@@ -51,9 +51,9 @@ public class NoticeFlatObject : MonoBehaviour
 		}
 
 		if (visible)
-			showAction.Play(waitForEnd: false);
+			showAction.Play();
 		else
-			hideAction.Play(waitForEnd: false);
+			hideAction.Play();
 	}
     
     /// <summary>
@@ -79,6 +79,6 @@ public class NoticeFlatObject : MonoBehaviour
 
         // The action reads its wait time from the "$wait_sec" variable.
         showInSecAction.Set("$wait_sec", seconds);
-        showInSecAction.Play(waitForEnd: false);
+        showInSecAction.Play();
     }
 }

@@ -735,8 +735,8 @@ public sealed class PlayerGameService : PlayerStateServiceBase
             state.MarkDirty();
         }
         
-        recordService_.RunRecordFunc("bestScore", value: score, key: levelId.ToResourceIdentifier());
-        recordService_.RunRecordFunc("fastestLevelClear", value: time, key: levelId.ToResourceIdentifier());
+        recordService_.RunRecordFunc("bestScore", value: score, tag: levelId.ToResourceIdentifier());
+        recordService_.RunRecordFunc("fastestLevelClear", value: time, tag: levelId.ToResourceIdentifier());
     }
     
     private void ApplyCubeLevelResult(LevelId levelId, int cube, ref CompleteLevelResult outResult)

@@ -98,7 +98,7 @@ public sealed class PlayerPin : MonoBehaviour
         // Index 0 puts this pin first in the level's pin stack, and the layout is applied at once
         // without animation.
         levObj.InsertToPinStack(transform, 0);
-        levObj.RelayoutPinStack(animated: false);
+        levObj.RelayoutPinStack(tween: false);
     }
 
     public void MoveToGateObject(GateObject2 gateObj)

@@ -62,7 +62,7 @@ public static class RewardingMoneyAEX {
 				moneyTr.AELocalMove(Vector3.zero, 0.5f).SetEasing(Easings.QuadIn)
 			));
 			moneyAction.AddAction(AE.Script(() => { moneyObj.SetActive(false); }));
-			moneyAction.AddAction(AE.Script(() => { moneyBar.FakeUpdateCount(fakeDelta, immediately: true); }));
+			moneyAction.AddAction(AE.Script(() => { moneyBar.FakeUpdateCount(fakeDelta, useTween: false); }));
 
 			action.AddAction(moneyAction);
 		}
@@ -71,7 +71,7 @@ public static class RewardingMoneyAEX {
 		// Hides the whole reward first, so each coin's fake delta counts it back up toward the
 		// real total.
 		finalAction.AddAction(AE.Script(() => {
-			moneyBar.FakeUpdateCount(-count, immediately: false);
+			moneyBar.FakeUpdateCount(-count, useTween: true);
 			// Puts the end parent at the icon's position (z 2) under the icon's parent, so coins
 			// move to zero there.
 			endParent.SetParent(null);
@@ -82,7 +82,7 @@ public static class RewardingMoneyAEX {
 		}));
 		finalAction.AddAction(action);
 		// Delta 0 returns the bar to the real total once every coin has landed.
-		finalAction.AddAction(AE.Script(() => { moneyBar.FakeUpdateCount(0, immediately: false); }));
+		finalAction.AddAction(AE.Script(() => { moneyBar.FakeUpdateCount(0, useTween: true); }));
 
 		// Coins go back to the pool only when the action is killed, not when it finishes.
 		return finalAction.SetOnKill(() => PoolObjects(moneyObjs));

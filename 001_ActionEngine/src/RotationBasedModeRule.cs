@@ -106,9 +106,9 @@ public abstract class RotationBasedModeRule : DefaultModeRuleBase,
 
         Character.Stop();
         // A continue releases the lock and grants 5 more rotations; cancel fails the game.
-        // Tutorials pass false for showPopupFor15min.
+        // Tutorials pass false for enableBuy.
         GameOverPopupHelper.Show("rotation", IncreaseAndGetContinueCount(),
-            onOk: () =>
+            onBuyComplete: () =>
             {
                 lockInst.Release();
                 presentingGameOver_ = false;
@@ -118,7 +118,7 @@ public abstract class RotationBasedModeRule : DefaultModeRuleBase,
             {
                 GameContext.FinishAsFailureNow();
             },
-            showPopupFor15min: okBtn
+            enableBuy: okBtn
         );
     }
 }

@@ -72,7 +72,7 @@ public sealed class RotationController : MonoBehaviour
 		StartRotation();
 
 		ViewCamera.instance.SwitchAngle(angle, duration);
-		ViewCamera.instance.SwitchProjectionSize(ComputeAllViewableCameraZoomSize(angle), projection_dur, forceUpdateInEditor: true);
+		ViewCamera.instance.SwitchProjectionSize(ComputeAllViewableCameraZoomSize(angle), projection_dur);
 
 		// Focus stays locked on the level centre while rotating and is unlocked when the finish
 		// starts.
@@ -100,7 +100,7 @@ public sealed class RotationController : MonoBehaviour
 		var nextViewType = ViewTypeUtil.GetViewTypeFrom(angle);
 
 		ViewCamera.instance.SwitchAngle(angle, duration, ease, easeFunc);
-		ViewCamera.instance.SwitchProjectionSize(ComputeAllViewableCameraZoomSize(angle), projectionDur, forceUpdateInEditor: true, ease: projectionEase, easeFunc: projectionEaseFunc);
+		ViewCamera.instance.SwitchProjectionSize(ComputeAllViewableCameraZoomSize(angle), projectionDur, ease: projectionEase, easeFunc: projectionEaseFunc);
 
 		crossDirection.UpdateCrossDirection(nextViewType);
 
@@ -306,7 +306,7 @@ public sealed class RotationController : MonoBehaviour
 
 		//현재 각도는 변하지 않아야 함.
 		ViewCamera.instance.SwitchAngle(angle, 0);
-		ViewCamera.instance.SwitchProjectionSize(ComputeAllViewableCameraZoomSize(angle), 0.5f, forceUpdateInEditor: true);
+		ViewCamera.instance.SwitchProjectionSize(ComputeAllViewableCameraZoomSize(angle), 0.5f);
 		ViewCameraFocus.instance.Lock(GetCameraPivotPosition());
 
 		OnRotationRestarted(angle);

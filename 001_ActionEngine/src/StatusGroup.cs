@@ -51,7 +51,7 @@ public class StatusGroup : MonoBehaviour
     /// Returns null while the group is inactive or when no controller of type T exists; an already
     /// activated controller is returned without being shown again.
     /// </summary>
-    public T Activate<T>(bool show = true) where T : class, IStatusBase
+    public T Activate<T>(bool immediately = true) where T : class, IStatusBase
     {
         if (!active_)
         {
@@ -67,7 +67,7 @@ public class StatusGroup : MonoBehaviour
             return rv;
         }
         rv.Activate(GameContext);
-        if (show)
+        if (immediately)
         {
             rv.Show(true, 0f);
         }
@@ -92,7 +92,7 @@ public class StatusGroup : MonoBehaviour
     /// Shows only activated controllers, each starting 0.5 seconds after the previous one; a third
     /// activated overlay waits 1.0 second.
     /// </summary>
-    public void Show(bool useTween)
+    public void Show(bool useTween = true)
     {
         if (!active_)
         {
@@ -111,7 +111,7 @@ public class StatusGroup : MonoBehaviour
         }
     }
 
-    public void Hide(bool useTween)
+    public void Hide(bool useTween = true)
     {
         if (!active_)
         {
