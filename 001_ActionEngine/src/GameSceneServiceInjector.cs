@@ -12,5 +12,9 @@ public sealed class GameSceneServiceInjector : ServiceInjectorBase
         // registry gets whatever Add does with null.
         registry.Add(gameScene);
         registry.Add(GameObject.FindObjectOfType<RuntimeMapSystem>());
+        registry.Add(GameObject.FindObjectOfType<Character>());
+        registry.Add(GameObject.FindObjectOfType<DragToRotationController>());
+        registry.Add(GameObject.FindObjectOfType<SkillControls>());
+        registry.Add(GameObject.FindObjectOfType<HintStatus>());
     }
 }
