@@ -1,0 +1,19 @@
+// Stand-in for the Appetizer device plugin (AppetizerPlugin.AppetizerPlugin): plain, start-up of the plugin; nothing native to start.
+using UnityEngine;
+
+namespace AppetizerPlugin
+{
+    public static class AppetizerPlugin
+    {
+        public static bool IsInitialized { get; private set; }
+
+        /// <summary>
+        /// (Spelled as the project calls it.)
+        /// </summary>
+        public static void Initiailize()
+        {
+            IsInitialized = true;
+            Debug.Log("[AppetizerPlugin] initialized");
+        }
+    }
+}
