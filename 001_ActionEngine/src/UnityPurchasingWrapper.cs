@@ -127,6 +127,7 @@ public sealed class UnityPurchasingWrapper : IStoreListener
 
 		// 비소모품의 경우 영수증이 존재한다면 구매를 하지 않고 성공 처리
 		if (prod.hasReceipt && prod.definition.type == ProductType.NonConsumable) {
+			purchasingProductId_ = null;
 			if (onSuccess != null) {
 				onSuccess(prod);
 			}
