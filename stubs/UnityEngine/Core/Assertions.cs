@@ -1,0 +1,14 @@
+// Stand-in for the Unity engine (UnityEngine.Assertions, UnityEngine.Profiling): the code imports these namespaces but calls none of their members.
+namespace UnityEngine.Assertions
+{
+    public static class Assert
+    {
+    }
+}
+
+namespace UnityEngine.Profiling
+{
+    public static class Profiler
+    {
+    }
+}

@@ -1,0 +1,111 @@
+// Stand-in for the Unity engine (UnityEngine.Bounds): plain axis-aligned box (center and extents).
+using System;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Bounds : IEquatable<Bounds>
+    {
+        Vector3 center_;
+        Vector3 extents_;
+
+        public Bounds(Vector3 center, Vector3 size)
+        {
+            center_ = center;
+            extents_ = size * 0.5f;
+        }
+
+        public Vector3 center { get { return center_; } set { center_ = value; } }
+        public Vector3 extents { get { return extents_; } set { extents_ = value; } }
+        public Vector3 size { get { return extents_ * 2f; } set { extents_ = value * 0.5f; } }
+        public Vector3 min { get { return center_ - extents_; } set { SetMinMax(value, max); } }
+        public Vector3 max { get { return center_ + extents_; } set { SetMinMax(min, value); } }
+
+        public void SetMinMax(Vector3 min, Vector3 max)
+        {
+            extents_ = (max - min) * 0.5f;
+            center_ = min + extents_;
+        }
+
+        public void Encapsulate(Vector3 point)
+        {
+            SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
+        }
+
+        public void Encapsulate(Bounds bounds)
+        {
+            Encapsulate(bounds.center - bounds.extents);
+            Encapsulate(bounds.center + bounds.extents);
+        }
+
+        public void Expand(float amount)
+        {
+            amount *= 0.5f;
+            extents_ += new Vector3(amount, amount, amount);
+        }
+
+        public void Expand(Vector3 amount)
+        {
+            extents_ += amount * 0.5f;
+        }
+
+        public bool Contains(Vector3 point)
+        {
+            Vector3 lo = min, hi = max;
+            return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
+        }
+
+        public bool Intersects(Bounds bounds)
+        {
+            Vector3 aMin = min, aMax = max, bMin = bounds.min, bMax = bounds.max;
+            return aMin.x <= bMax.x && aMax.x >= bMin.x && aMin.y <= bMax.y && aMax.y >= bMin.y && aMin.z <= bMax.z && aMax.z >= bMin.z;
+        }
+
+        public Vector3 ClosestPoint(Vector3 point)
+        {
+            return Vector3.Max(min, Vector3.Min(max, point));
+        }
+
+        public float SqrDistance(Vector3 point) { return (ClosestPoint(point) - point).sqrMagnitude; }
+
+        // Slab test; distance along the ray to the first hit (0 when the origin is inside).
+        public bool IntersectRay(Ray ray, out float distance)
+        {
+            distance = 0f;
+            Vector3 lo = min, hi = max, o = ray.origin, d = ray.direction;
+            float tMin = float.NegativeInfinity, tMax = float.PositiveInfinity;
+            for (int i = 0; i < 3; i++)
+            {
+                if (Math.Abs(d[i]) < 1e-12f)
+                {
+                    if (o[i] < lo[i] || o[i] > hi[i]) return false;
+                    continue;
+                }
+                float t1 = (lo[i] - o[i]) / d[i];
+                float t2 = (hi[i] - o[i]) / d[i];
+                if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
+                if (t1 > tMin) tMin = t1;
+                if (t2 < tMax) tMax = t2;
+                if (tMin > tMax) return false;
+            }
+            if (tMax < 0f) return false;
+            distance = tMin > 0f ? tMin : 0f;
+            return true;
+        }
+
+        public bool IntersectRay(Ray ray)
+        {
+            float d;
+            return IntersectRay(ray, out d);
+        }
+
+        public static bool operator ==(Bounds a, Bounds b) { return a.center_ == b.center_ && a.extents_ == b.extents_; }
+        public static bool operator !=(Bounds a, Bounds b) { return !(a == b); }
+
+        public bool Equals(Bounds other) { return center_.Equals(other.center_) && extents_.Equals(other.extents_); }
+        public override bool Equals(object other) { return other is Bounds && Equals((Bounds)other); }
+        public override int GetHashCode() { return center_.GetHashCode() ^ (extents_.GetHashCode() << 2); }
+
+        public override string ToString() { return "Center: " + center_ + ", Extents: " + extents_; }
+    }
+}

@@ -1,0 +1,250 @@
+// Stand-in for the Unity engine (UnityEngine.Material, Shader, ShaderVariantCollection): plain data holders, nothing is drawn.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Shader : Object
+    {
+        static readonly Dictionary<string, int> ids_ = new Dictionary<string, int>();
+        static readonly List<string> names_ = new List<string>();
+        static readonly Dictionary<string, Shader> found_ = new Dictionary<string, Shader>();
+        static readonly Dictionary<int, float> globalFloats_ = new Dictionary<int, float>();
+        static readonly Dictionary<int, Texture> globalTextures_ = new Dictionary<int, Texture>();
+
+        public Shader()
+        {
+        }
+
+        internal Shader(string name)
+        {
+            this.name = name;
+        }
+
+        public int renderQueue { get; set; } = 2000;
+
+        public bool isSupported { get { return true; } }
+
+        // Shaders are known by name only; the same name gives the same shader.
+        public static Shader Find(string name)
+        {
+            if (name == null) return null;
+            lock (found_)
+            {
+                Shader s;
+                if (!found_.TryGetValue(name, out s))
+                {
+                    s = new Shader(name);
+                    found_[name] = s;
+                }
+                return s;
+            }
+        }
+
+        // A unique id per property name, the same for the whole run.
+        public static int PropertyToID(string name)
+        {
+            if (name == null) name = "";
+            lock (ids_)
+            {
+                int id;
+                if (!ids_.TryGetValue(name, out id))
+                {
+                    id = names_.Count;
+                    names_.Add(name);
+                    ids_[name] = id;
+                }
+                return id;
+            }
+        }
+
+        internal static string IDToName(int id)
+        {
+            lock (ids_)
+            {
+                return id >= 0 && id < names_.Count ? names_[id] : "<" + id + ">";
+            }
+        }
+
+        public static void SetGlobalFloat(string name, float value) { SetGlobalFloat(PropertyToID(name), value); }
+        public static void SetGlobalFloat(int nameID, float value) { globalFloats_[nameID] = value; }
+        public static float GetGlobalFloat(string name) { return GetGlobalFloat(PropertyToID(name)); }
+        public static float GetGlobalFloat(int nameID)
+        {
+            float v;
+            return globalFloats_.TryGetValue(nameID, out v) ? v : 0f;
+        }
+
+        public static void SetGlobalTexture(string name, Texture value) { SetGlobalTexture(PropertyToID(name), value); }
+        public static void SetGlobalTexture(int nameID, Texture value) { globalTextures_[nameID] = value; }
+        public static Texture GetGlobalTexture(string name) { return GetGlobalTexture(PropertyToID(name)); }
+        public static Texture GetGlobalTexture(int nameID)
+        {
+            Texture t;
+            return globalTextures_.TryGetValue(nameID, out t) ? t : null;
+        }
+    }
+
+    public class ShaderVariantCollection : Object
+    {
+        public bool isWarmedUp { get; private set; }
+
+        // Nothing to compile here; it just remembers that it was warmed up.
+        public void WarmUp()
+        {
+            isWarmedUp = true;
+        }
+    }
+
+    // Keeps every property that is set, by name, and gives it back; nothing is drawn.
+    public class Material : Object
+    {
+        enum Kind
+        {
+            Float,
+            Color,
+            Vector,
+            Texture,
+        }
+
+        // One set property. A plain list of values, so that Instantiate's field copy copies it.
+        struct Property
+        {
+            public string name;
+            public Kind kind;
+            public Vector4 value;
+            public Texture texture;
+        }
+
+        Shader shader_;
+        int renderQueue_ = -1;
+        List<Property> properties_ = new List<Property>();
+        List<string> keywords_ = new List<string>();
+
+        // A blank material (the stand-in's placeholder for art that is not here).
+        Material()
+        {
+        }
+
+        public Material(Shader shader)
+        {
+            shader_ = shader;
+            name = "";
+        }
+
+        // A copy of the source's shader and properties.
+        public Material(Material source)
+        {
+            name = source.name;
+            shader_ = source.shader_;
+            renderQueue_ = source.renderQueue_;
+            CopyPropertiesFromMaterial(source);
+        }
+
+        public Shader shader { get { return shader_; } set { shader_ = value; } }
+
+        // -1 means "the shader's queue".
+        public int renderQueue
+        {
+            get
+            {
+                if (renderQueue_ >= 0) return renderQueue_;
+                return shader_ != null ? shader_.renderQueue : 2000;
+            }
+            set { renderQueue_ = value; }
+        }
+
+        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
+        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
+
+        int Find(string name, Kind kind)
+        {
+            for (int i = 0; i < properties_.Count; i++)
+            {
+                if (properties_[i].name == name && properties_[i].kind == kind) return i;
+            }
+            return -1;
+        }
+
+        void Set(string name, Kind kind, Vector4 value, Texture texture)
+        {
+            var p = new Property { name = name, kind = kind, value = value, texture = texture };
+            int i = Find(name, kind);
+            if (i >= 0) properties_[i] = p;
+            else properties_.Add(p);
+        }
+
+        bool TryGet(string name, Kind kind, out Property p)
+        {
+            int i = Find(name, kind);
+            p = i >= 0 ? properties_[i] : new Property();
+            return i >= 0;
+        }
+
+        public bool HasProperty(string name)
+        {
+            foreach (Property p in properties_)
+            {
+                if (p.name == name) return true;
+            }
+            return false;
+        }
+        public bool HasProperty(int nameID) { return HasProperty(Shader.IDToName(nameID)); }
+
+        public void SetFloat(string name, float value) { Set(name, Kind.Float, new Vector4(value, 0f, 0f, 0f), null); }
+        public void SetFloat(int nameID, float value) { SetFloat(Shader.IDToName(nameID), value); }
+        public float GetFloat(string name)
+        {
+            Property p;
+            return TryGet(name, Kind.Float, out p) ? p.value.x : 0f;
+        }
+        public float GetFloat(int nameID) { return GetFloat(Shader.IDToName(nameID)); }
+
+        // Ints are kept as floats, as Unity does.
+        public void SetInt(string name, int value) { SetFloat(name, value); }
+        public void SetInt(int nameID, int value) { SetFloat(nameID, value); }
+        public int GetInt(string name) { return (int)GetFloat(name); }
+        public int GetInt(int nameID) { return (int)GetFloat(nameID); }
+
+        // Colors and vectors are the same four numbers, as in Unity.
+        public void SetColor(string name, Color value) { Set(name, Kind.Vector, value, null); }
+        public void SetColor(int nameID, Color value) { SetColor(Shader.IDToName(nameID), value); }
+        public Color GetColor(string name)
+        {
+            Property p;
+            if (TryGet(name, Kind.Vector, out p)) return p.value;
+            return name == "_Color" ? Color.white : new Color(0f, 0f, 0f, 0f);
+        }
+        public Color GetColor(int nameID) { return GetColor(Shader.IDToName(nameID)); }
+
+        public void SetVector(string name, Vector4 value) { Set(name, Kind.Vector, value, null); }
+        public void SetVector(int nameID, Vector4 value) { SetVector(Shader.IDToName(nameID), value); }
+        public Vector4 GetVector(string name)
+        {
+            Property p;
+            return TryGet(name, Kind.Vector, out p) ? p.value : Vector4.zero;
+        }
+        public Vector4 GetVector(int nameID) { return GetVector(Shader.IDToName(nameID)); }
+
+        public void SetTexture(string name, Texture value) { Set(name, Kind.Texture, Vector4.zero, value); }
+        public void SetTexture(int nameID, Texture value) { SetTexture(Shader.IDToName(nameID), value); }
+        public Texture GetTexture(string name)
+        {
+            Property p;
+            return TryGet(name, Kind.Texture, out p) ? p.texture : null;
+        }
+        public Texture GetTexture(int nameID) { return GetTexture(Shader.IDToName(nameID)); }
+
+        public void EnableKeyword(string keyword)
+        {
+            if (!keywords_.Contains(keyword)) keywords_.Add(keyword);
+        }
+        public void DisableKeyword(string keyword) { keywords_.Remove(keyword); }
+        public bool IsKeywordEnabled(string keyword) { return keywords_.Contains(keyword); }
+
+        public void CopyPropertiesFromMaterial(Material mat)
+        {
+            foreach (Property p in mat.properties_) Set(p.name, p.kind, p.value, p.texture);
+            foreach (string k in mat.keywords_) EnableKeyword(k);
+        }
+    }
+}

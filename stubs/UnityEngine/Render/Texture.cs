@@ -1,0 +1,241 @@
+// Stand-in for the Unity engine (UnityEngine.Texture, Texture2D, RenderTexture, Sprite and their enums): plain data holders.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum TextureFormat
+    {
+        Alpha8 = 1,
+        ARGB4444 = 2,
+        RGB24 = 3,
+        RGBA32 = 4,
+        ARGB32 = 5,
+        RGB565 = 7,
+    }
+
+    public enum TextureWrapMode
+    {
+        Repeat = 0,
+        Clamp = 1,
+        Mirror = 2,
+        MirrorOnce = 3,
+    }
+
+    public enum FilterMode
+    {
+        Point = 0,
+        Bilinear = 1,
+        Trilinear = 2,
+    }
+
+    public enum RenderTextureFormat
+    {
+        ARGB32 = 0,
+        Depth = 1,
+        ARGBHalf = 2,
+        RGB565 = 4,
+        ARGB4444 = 5,
+        Default = 7,
+    }
+
+    public class Texture : Object
+    {
+        public virtual int width { get; set; }
+        public virtual int height { get; set; }
+        public TextureWrapMode wrapMode { get; set; }
+        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
+    }
+
+    // Keeps its pixels; starts blank (clear), as a new texture's contents are undefined.
+    public class Texture2D : Texture
+    {
+        Color[] pixels_ = new Color[0];
+
+        // A blank 0x0 texture (the stand-in's placeholder for art that is not here).
+        Texture2D()
+        {
+        }
+
+        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true, false)
+        {
+        }
+
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height, textureFormat, mipChain, false)
+        {
+        }
+
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear)
+        {
+            base.width = width;
+            base.height = height;
+            format = textureFormat;
+            pixels_ = new Color[width * height];
+        }
+
+        public TextureFormat format { get; private set; }
+
+        public void SetPixel(int x, int y, Color color)
+        {
+            if (x < 0 || y < 0 || x >= width || y >= height) return;
+            pixels_[y * width + x] = color;
+        }
+
+        public Color GetPixel(int x, int y)
+        {
+            if (width == 0 || height == 0) return new Color(0f, 0f, 0f, 0f);
+            if (wrapMode == TextureWrapMode.Clamp)
+            {
+                x = Mathf.Clamp(x, 0, width - 1);
+                y = Mathf.Clamp(y, 0, height - 1);
+            }
+            else
+            {
+                x = ((x % width) + width) % width;
+                y = ((y % height) + height) % height;
+            }
+            return pixels_[y * width + x];
+        }
+
+        // Uploading to the GPU: nothing to do.
+        public void Apply()
+        {
+        }
+
+        public void Apply(bool updateMipmaps)
+        {
+        }
+    }
+
+    public class RenderTexture : Texture
+    {
+        static readonly List<RenderTexture> temporaries_ = new List<RenderTexture>();
+
+        RenderTexture()
+        {
+        }
+
+        public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default)
+        {
+        }
+
+        public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
+        {
+            base.width = width;
+            base.height = height;
+            this.depth = depth;
+            this.format = format;
+        }
+
+        public int depth { get; set; }
+        public RenderTextureFormat format { get; set; }
+
+        // The render target that is "current"; only remembered.
+        public static RenderTexture active { get; set; }
+
+        public bool IsCreated() { return created_; }
+
+        bool created_;
+
+        public bool Create()
+        {
+            created_ = true;
+            return true;
+        }
+
+        public void Release()
+        {
+            created_ = false;
+        }
+
+        public void MarkRestoreExpected()
+        {
+        }
+
+        public static RenderTexture GetTemporary(int width, int height)
+        {
+            return GetTemporary(width, height, 0, RenderTextureFormat.Default);
+        }
+
+        public static RenderTexture GetTemporary(int width, int height, int depthBuffer)
+        {
+            return GetTemporary(width, height, depthBuffer, RenderTextureFormat.Default);
+        }
+
+        // Reuses a released temporary of the same size and format, else makes one.
+        public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format)
+        {
+            lock (temporaries_)
+            {
+                for (int i = 0; i < temporaries_.Count; i++)
+                {
+                    RenderTexture t = temporaries_[i];
+                    if (t.width == width && t.height == height && t.depth == depthBuffer && t.format == format)
+                    {
+                        temporaries_.RemoveAt(i);
+                        return t;
+                    }
+                }
+            }
+            RenderTexture rt = new RenderTexture(width, height, depthBuffer, format);
+            rt.name = "TempBuffer";
+            rt.Create();
+            return rt;
+        }
+
+        public static void ReleaseTemporary(RenderTexture temp)
+        {
+            if (temp == null) return;
+            lock (temporaries_)
+            {
+                if (!temporaries_.Contains(temp)) temporaries_.Add(temp);
+            }
+        }
+    }
+
+    // A region of a texture shown as a 2D image; sizes in pixels, bounds in world units.
+    public class Sprite : Object
+    {
+        // A blank sprite (the stand-in's placeholder for art that is not here): 100x100 pixels at 100 pixels
+        // per unit, pivot in the middle, so one world unit wide and high.
+        Sprite() : this(null, new Rect(0f, 0f, 100f, 100f), new Vector2(50f, 50f), 100f)
+        {
+        }
+
+        Sprite(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
+        {
+            this.texture = texture;
+            this.rect = rect;
+            this.pivot = pivot;
+            this.pixelsPerUnit = pixelsPerUnit;
+        }
+
+        public Texture2D texture { get; private set; }
+        public Rect rect { get; private set; }
+        // In pixels from the rect's bottom-left corner.
+        public Vector2 pivot { get; private set; }
+        public float pixelsPerUnit { get; private set; }
+
+        public Bounds bounds
+        {
+            get
+            {
+                Vector2 size = rect.size / pixelsPerUnit;
+                Vector2 center = (rect.size * 0.5f - pivot) / pixelsPerUnit;
+                return new Bounds(new Vector3(center.x, center.y, 0f), new Vector3(size.x, size.y, 0f));
+            }
+        }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
+        {
+            return Create(texture, rect, pivot, 100f);
+        }
+
+        // pivot is relative to the rect (0..1).
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
+        {
+            var s = new Sprite(texture, rect, new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit);
+            s.name = texture != null ? texture.name : "";
+            return s;
+        }
+    }
+}

@@ -1,0 +1,199 @@
+// Stand-in for the Unity engine (UnityEngine.WWW, WWWForm): real HTTP through HttpClient (file:// read from disk);
+// it can be yielded until done, and its results wait for the request to finish.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+    public class WWWForm
+    {
+        readonly List<KeyValuePair<string, string>> fields_ = new List<KeyValuePair<string, string>>();
+
+        public void AddField(string fieldName, string value)
+        {
+            fields_.Add(new KeyValuePair<string, string>(fieldName, value ?? ""));
+        }
+
+        public void AddField(string fieldName, int i)
+        {
+            AddField(fieldName, i.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        }
+
+        public Dictionary<string, string> headers
+        {
+            get
+            {
+                var h = new Dictionary<string, string>();
+                h["Content-Type"] = "application/x-www-form-urlencoded";
+                return h;
+            }
+        }
+
+        // The fields URL-encoded as name=value pairs joined by '&'.
+        public byte[] data
+        {
+            get
+            {
+                var sb = new StringBuilder();
+                foreach (var kv in fields_)
+                {
+                    if (sb.Length > 0) sb.Append('&');
+                    sb.Append(Escape(kv.Key)).Append('=').Append(Escape(kv.Value));
+                }
+                return Encoding.UTF8.GetBytes(sb.ToString());
+            }
+        }
+
+        static string Escape(string s)
+        {
+            // EscapeDataString has a length limit on old runtimes; go in pieces.
+            const int chunk = 30000;
+            if (s.Length <= chunk) return Uri.EscapeDataString(s);
+            var sb = new StringBuilder();
+            for (int i = 0; i < s.Length; i += chunk)
+            {
+                sb.Append(Uri.EscapeDataString(s.Substring(i, Math.Min(chunk, s.Length - i))));
+            }
+            return sb.ToString();
+        }
+    }
+
+    public class WWW : CustomYieldInstruction
+    {
+        static readonly HttpClient client_ = new HttpClient();
+
+        class Result
+        {
+            public byte[] bytes = new byte[0];
+            public string error;
+            public Dictionary<string, string> headers = new Dictionary<string, string>();
+        }
+
+        readonly Task<Result> task_;
+
+        // GET.
+        public WWW(string url)
+        {
+            this.url = url;
+            task_ = Start(url, null, null);
+        }
+
+        // POST of the form's fields.
+        public WWW(string url, WWWForm form)
+        {
+            this.url = url;
+            task_ = Start(url, form.data, form.headers);
+        }
+
+        // POST of the bytes, with the given request headers.
+        public WWW(string url, byte[] postData, Dictionary<string, string> headers)
+        {
+            this.url = url;
+            task_ = Start(url, postData ?? new byte[0], headers);
+        }
+
+        public string url { get; private set; }
+
+        public bool isDone { get { return task_.IsCompleted; } }
+
+        public override bool keepWaiting { get { return !isDone; } }
+
+        // 0 until the answer is in, then 1.
+        public float progress { get { return isDone ? 1f : 0f; } }
+
+        // null when the request succeeded; else a message (for HTTP, the status code and reason).
+        public string error { get { return Wait().error; } }
+
+        public byte[] bytes { get { return Wait().bytes; } }
+
+        public string text
+        {
+            get
+            {
+                byte[] b = Wait().bytes;
+                // A UTF-8 byte order mark is not part of the text.
+                if (b.Length >= 3 && b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF) return Encoding.UTF8.GetString(b, 3, b.Length - 3);
+                return Encoding.UTF8.GetString(b);
+            }
+        }
+
+        public Dictionary<string, string> responseHeaders { get { return Wait().headers; } }
+
+        Result Wait()
+        {
+            return task_.GetAwaiter().GetResult();
+        }
+
+        static Task<Result> Start(string url, byte[] postData, Dictionary<string, string> headers)
+        {
+            if (url != null && url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
+            {
+                return Task.Run(() => ReadFile(url));
+            }
+            return Task.Run(() => Send(url, postData, headers));
+        }
+
+        static Result ReadFile(string url)
+        {
+            var r = new Result();
+            string path = Uri.UnescapeDataString(url.Substring("file://".Length));
+            while (path.StartsWith("//")) path = path.Substring(1);
+            // "file:///C:/x" on Windows.
+            if (path.Length >= 3 && path[0] == '/' && path[2] == ':') path = path.Substring(1);
+            try
+            {
+                r.bytes = File.ReadAllBytes(path);
+            }
+            catch (Exception)
+            {
+                r.error = "Couldn't open file " + path;
+            }
+            return r;
+        }
+
+        static async Task<Result> Send(string url, byte[] postData, Dictionary<string, string> headers)
+        {
+            var r = new Result();
+            try
+            {
+                var request = new HttpRequestMessage(postData != null ? HttpMethod.Post : HttpMethod.Get, url);
+                if (postData != null)
+                {
+                    var content = new ByteArrayContent(postData);
+                    if (headers != null)
+                    {
+                        foreach (var kv in headers)
+                        {
+                            if (!content.Headers.TryAddWithoutValidation(kv.Key, kv.Value))
+                            {
+                                request.Headers.TryAddWithoutValidation(kv.Key, kv.Value);
+                            }
+                        }
+                    }
+                    request.Content = content;
+                }
+                using (HttpResponseMessage response = await client_.SendAsync(request).ConfigureAwait(false))
+                {
+                    r.bytes = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
+                    foreach (var h in response.Headers) r.headers[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
+                    foreach (var h in response.Content.Headers) r.headers[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
+                    if (!response.IsSuccessStatusCode)
+                    {
+                        r.error = (int)response.StatusCode + " " + response.ReasonPhrase;
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                Exception inner = e;
+                while (inner.InnerException != null) inner = inner.InnerException;
+                r.error = inner.Message;
+            }
+            return r;
+        }
+    }
+}
