@@ -1,0 +1,318 @@
+// Stand-in for the game's server: a plain HTTP program on 127.0.0.1 answering the REST paths that
+// SocialGaming.GamingService calls (POSTed JSON in, a JSON object out, {"error": REASON} on
+// failure), from data kept in memory. It cannot check Facebook tokens: every fbToken belongs to
+// the one local Facebook player that the Facebook stand-in signs in.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+    public static class Program
+    {
+        public static void Main(string[] args)
+        {
+            var port = 8301;
+            var localFbId = "100000000000001";
+            for (int i = 0; i + 1 < args.Length; i += 2)
+            {
+                if (args[i] == "--port") port = int.Parse(args[i + 1]);
+                if (args[i] == "--fb-id") localFbId = args[i + 1];
+            }
+            var server = new Server("fb@" + localFbId);
+            var listener = new HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Start();
+            Console.WriteLine("game server stand-in on http://127.0.0.1:" + port + "/");
+            while (true)
+            {
+                var context = listener.GetContext();
+                string body;
+                using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
+                {
+                    body = reader.ReadToEnd();
+                }
+                var reply = server.Handle(context.Request.Url.AbsolutePath, body);
+                var bytes = Encoding.UTF8.GetBytes(reply.ToJsonString());
+                context.Response.ContentType = "application/json";
+                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                context.Response.Close();
+            }
+        }
+    }
+
+    public sealed class Server
+    {
+        public const string API_VERSION = "1.0.0";
+        static readonly TimeSpan PostLifetime = TimeSpan.FromDays(7);
+        static readonly TimeSpan CoolingTime = TimeSpan.FromHours(24);
+
+        sealed class Post
+        {
+            public int idx;
+            public string senderId;
+            public string title;
+            public string payload;
+            public DateTime expiryUtc;
+            public bool read;
+        }
+
+        sealed class Player
+        {
+            public readonly Dictionary<string, int> scores = new Dictionary<string, int>();
+            public int worldLevel;
+            public readonly List<Post> inbox = new List<Post>();
+        }
+
+        sealed class Sent
+        {
+            public string senderId;
+            public string receiverId;
+            public string title;
+            public DateTime timeUtc;
+        }
+
+        readonly string localGameId_;
+        readonly Dictionary<string, Player> players_ = new Dictionary<string, Player>();
+        readonly Dictionary<string, string> userTokens_ = new Dictionary<string, string>();
+        readonly List<Sent> sent_ = new List<Sent>();
+        int nextPostIdx_ = 1;
+
+        public Server(string localGameId)
+        {
+            localGameId_ = localGameId;
+        }
+
+        public JsonObject Handle(string path, string body)
+        {
+            JsonObject request;
+            try
+            {
+                request = JsonNode.Parse(string.IsNullOrEmpty(body) ? "{}" : body) as JsonObject ?? new JsonObject();
+            }
+            catch (JsonException)
+            {
+                return Error("BAD_REQUEST");
+            }
+            if ((string)request["apiVersion"] != API_VERSION)
+            {
+                return Error("NOT_COMPATIBLE_VERSION");
+            }
+            if (path == "/health_from_app")
+            {
+                return new JsonObject();
+            }
+
+            var reply = new JsonObject();
+            string gameId = null;
+            var userToken = (string)request["userToken"];
+            if (userToken != null)
+            {
+                userTokens_.TryGetValue(userToken, out gameId);
+            }
+            if (gameId == null && request["fbToken"] != null)
+            {
+                gameId = localGameId_;
+                var token = Guid.NewGuid().ToString("N");
+                userTokens_[token] = gameId;
+                reply["userToken"] = token;
+            }
+            if (gameId == null)
+            {
+                return Error("AUTH_ERROR");
+            }
+            var player = GetPlayer(gameId);
+
+            switch (path)
+            {
+                case "/leaderboard/reset_progress_scores":
+                    player.scores.Clear();
+                    player.worldLevel = 0;
+                    var levelIdAndScores = request["levelIdAndScores"] as JsonObject;
+                    if (levelIdAndScores != null)
+                    {
+                        foreach (var pair in levelIdAndScores)
+                        {
+                            RecordScore(player, pair.Key, (int)pair.Value);
+                        }
+                    }
+                    break;
+                case "/leaderboard/update_progress_score":
+                    RecordScore(player, (string)request["levelId"], (int)request["score"]);
+                    break;
+                case "/leaderboard/friend_scores":
+                    {
+                        var levelId = (string)request["levelId"];
+                        var scores = new JsonArray();
+                        foreach (var id in Ids(request["friendGameIds"]).Concat(new[] { gameId }).Distinct())
+                        {
+                            Player other;
+                            int score;
+                            if (players_.TryGetValue(id, out other) && other.scores.TryGetValue(levelId, out score))
+                            {
+                                scores.Add(new JsonObject { ["gameId"] = id, ["score"] = score });
+                            }
+                        }
+                        reply["scores"] = scores;
+                    }
+                    break;
+                case "/inbox/status":
+                    {
+                        var posts = LivePosts(player).ToList();
+                        reply["unreadCount"] = posts.Count(p => !p.read);
+                        reply["lastPostIdx"] = posts.Count == 0 ? -1 : posts.Max(p => p.idx);
+                    }
+                    break;
+                case "/inbox/list":
+                    {
+                        var posts = new JsonArray();
+                        foreach (var post in LivePosts(player))
+                        {
+                            posts.Add(new JsonObject
+                            {
+                                ["idx"] = post.idx,
+                                ["senderId"] = post.senderId,
+                                ["title"] = post.title,
+                                ["payload"] = post.payload,
+                                ["expiry_utc"] = post.expiryUtc.ToString("o"),
+                            });
+                        }
+                        reply["posts"] = posts;
+                    }
+                    break;
+                case "/inbox/read":
+                    {
+                        var post = player.inbox.FirstOrDefault(p => p.idx == (int)request["postIdx"]);
+                        if (post == null) return Error("POST_NOT_FOUND");
+                        post.read = true;
+                    }
+                    break;
+                case "/inbox/delete":
+                    player.inbox.RemoveAll(p => p.idx == (int)request["postIdx"]);
+                    break;
+                case "/progress/get_progresses":
+                    {
+                        var progresses = new JsonArray();
+                        foreach (var id in Ids(request["gameIds"]))
+                        {
+                            Player other;
+                            if (players_.TryGetValue(id, out other))
+                            {
+                                progresses.Add(new JsonObject { ["gameId"] = id, ["worldLevel"] = other.worldLevel });
+                            }
+                        }
+                        reply["progresses"] = progresses;
+                    }
+                    break;
+                case "/social/send_heart":
+                    Send(gameId, request, "heart", null);
+                    break;
+                case "/social/send_heart_req":
+                    Send(gameId, request, "heart_req", null);
+                    break;
+                case "/social/send_key":
+                    Send(gameId, request, "key", (string)request["levelId"]);
+                    break;
+                case "/social/send_key_req":
+                    Send(gameId, request, "key_req", (string)request["levelId"]);
+                    break;
+                case "/social/get_cooling_time_ids":
+                    {
+                        var title = (string)request["postTitle"];
+                        var since = DateTime.UtcNow - CoolingTime;
+                        var ids = new JsonArray();
+                        foreach (var id in sent_.Where(s => s.senderId == gameId && s.title == title && s.timeUtc > since)
+                            .Select(s => s.receiverId).Distinct())
+                        {
+                            ids.Add(id);
+                        }
+                        reply["ids"] = ids;
+                    }
+                    break;
+                default:
+                    return Error("NOT_FOUND");
+            }
+            return reply;
+        }
+
+        static JsonObject Error(string reason)
+        {
+            return new JsonObject { ["error"] = reason };
+        }
+
+        Player GetPlayer(string gameId)
+        {
+            Player player;
+            if (!players_.TryGetValue(gameId, out player))
+            {
+                player = new Player();
+                players_.Add(gameId, player);
+            }
+            return player;
+        }
+
+        static IEnumerable<string> Ids(JsonNode node)
+        {
+            var array = node as JsonArray;
+            return array == null ? Enumerable.Empty<string>() : array.Select(x => (string)x);
+        }
+
+        static IEnumerable<Post> LivePosts(Player player)
+        {
+            var now = DateTime.UtcNow;
+            return player.inbox.Where(p => p.expiryUtc > now);
+        }
+
+        /// <summary>
+        /// A world level id ("12") also moves the player's progress on; hidden levels ("set@2") do not.
+        /// </summary>
+        static void RecordScore(Player player, string levelId, int score)
+        {
+            int old;
+            if (!player.scores.TryGetValue(levelId, out old) || score > old)
+            {
+                player.scores[levelId] = score;
+            }
+            int level;
+            if (int.TryParse(levelId, out level))
+            {
+                player.worldLevel = Math.Max(player.worldLevel, level);
+            }
+        }
+
+        /// <summary>
+        /// Posts the title to every receiver; readPostIdx, when given, is the sender's own post
+        /// (a request) that this answers, which is marked read.
+        /// </summary>
+        void Send(string senderId, JsonObject request, string title, string payload)
+        {
+            var now = DateTime.UtcNow;
+            foreach (var receiverId in Ids(request["receiverIds"]))
+            {
+                GetPlayer(receiverId).inbox.Add(new Post
+                {
+                    idx = nextPostIdx_++,
+                    senderId = senderId,
+                    title = title,
+                    payload = payload,
+                    expiryUtc = now + PostLifetime,
+                });
+                sent_.Add(new Sent { senderId = senderId, receiverId = receiverId, title = title, timeUtc = now });
+            }
+            var readPostIdx = request["readPostIdx"];
+            if (readPostIdx != null && (int)readPostIdx >= 0)
+            {
+                var answered = GetPlayer(senderId).inbox.FirstOrDefault(p => p.idx == (int)readPostIdx);
+                if (answered != null)
+                {
+                    answered.read = true;
+                }
+            }
+        }
+    }
+}
