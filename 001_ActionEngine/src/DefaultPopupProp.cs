@@ -1,0 +1,6 @@
+/// <summary>
+/// Prop for popups that need no settings of their own.
+/// </summary>
+public sealed class DefaultPopupProp : PopupProp<DefaultPopupProp>
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks the touch event interfaces (click, drag, pinch) that touch recognizers call.
+/// </summary>
+public interface ITouchEventBase
+{
+}
