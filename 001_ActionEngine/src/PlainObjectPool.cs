@@ -6,7 +6,7 @@ using System.Collections.Generic;
 /// Up to capacity released objects are kept; the release hook (e.g. clearing) runs on each
 /// released object.
 /// </summary>
-public sealed class PlainObjectPool<T> where T : class
+public sealed class PlainObjectPool<T>
 {
     private readonly Func<T> factory_;
     private readonly int capacity_;

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using UnityPromise;
 
 public sealed class ShopMascotGroupController : MonoBehaviour, IShopPopupComponent {
 	[Header("Head")]

@@ -108,7 +108,7 @@ public static class UnityExtensions
     /// <summary>
     /// An attention shake over duration seconds, from scale 1 and no rotation: a tenth each at
     /// minScale turned by -rotation twice, then maxScale turning by +rotation and -rotation in
-    /// turn, and back to the start. The tween is made paused-free like any DOTween tween.
+    /// turn, and back to the start.
     /// </summary>
     public static Tweener Tada(this Transform transform, float duration, Vector3 rotation, float minScale, float maxScale)
     {

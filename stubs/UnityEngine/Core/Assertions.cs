@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.Assertions, UnityEngine.Profiling): the code imports these namespaces but calls none of their members.
+// Stand-in for the Unity engine (UnityEngine.Assertions, UnityEngine.Profiling, UnityEngine.Serialization): the code imports these namespaces but calls none of their members.
 namespace UnityEngine.Assertions
 {
     public static class Assert
@@ -10,5 +10,19 @@ namespace UnityEngine.Profiling
 {
     public static class Profiler
     {
+    }
+}
+
+namespace UnityEngine.Serialization
+{
+    [System.AttributeUsage(System.AttributeTargets.Field, AllowMultiple = true)]
+    public sealed class FormerlySerializedAsAttribute : System.Attribute
+    {
+        public FormerlySerializedAsAttribute(string oldName)
+        {
+            this.oldName = oldName;
+        }
+
+        public string oldName { get; private set; }
     }
 }
