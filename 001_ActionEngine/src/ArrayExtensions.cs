@@ -70,11 +70,6 @@ public static class ArrayExtensions
         return true;
     }
 
-    public static T GetValue<T>(this T[] array, int index, T defaultValue)
-    {
-        return array.IsValidIndex(index) ? array[index] : defaultValue;
-    }
-
     public static bool IsValidIndex<T>(this T[] array, int index)
     {
         return array != null && index >= 0 && index < array.Length;

@@ -465,6 +465,7 @@ public sealed class Character: MonoBehaviour, IEventBase,
                 tailFire.Stop(true);
             }
         )
+        .SetTarget(tailFire)
         .Play();
     }
 

@@ -3,11 +3,12 @@ using System.Collections.Generic;
 public static class ListExtensions
 {
     /// <summary>
-    /// The item at index, or defaultValue when the list is null or the index is outside it.
+    /// The item at index, or defaultValue when the list (or array) is null or the index is outside
+    /// it.
     /// </summary>
-    public static T GetValue<T>(this List<T> list, int index, T defaultValue)
+    public static T GetValue<T>(this IList<T> list, int index, T defaultValue)
     {
-        return list.IsValidIndex(index) ? list[index] : defaultValue;
+        return list != null && index >= 0 && index < list.Count ? list[index] : defaultValue;
     }
 
     public static bool IsValidIndex<T>(this List<T> list, int index)

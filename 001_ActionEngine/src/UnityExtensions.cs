@@ -53,6 +53,31 @@ public static class UnityExtensions
         transform.localPosition = position;
     }
 
+    public static void SetLocalY(this Transform transform, float y)
+    {
+        var position = transform.localPosition;
+        position.y = y;
+        transform.localPosition = position;
+    }
+
+    public static void SetLocalZ(this Transform transform, float z)
+    {
+        var position = transform.localPosition;
+        position.z = z;
+        transform.localPosition = position;
+    }
+
+    /// <summary>
+    /// Puts the transform under parent with the given local position, scale and rotation.
+    /// </summary>
+    public static void SetParent(this Transform transform, Transform parent, Vector3 localPosition, Vector3 localScale, Quaternion localRotation)
+    {
+        transform.SetParent(parent, false);
+        transform.localPosition = localPosition;
+        transform.localScale = localScale;
+        transform.localRotation = localRotation;
+    }
+
     public static void SetScaleX(this Transform transform, float x)
     {
         var scale = transform.localScale;
@@ -68,6 +93,14 @@ public static class UnityExtensions
         var position = transform.anchoredPosition;
         position.x = x;
         transform.anchoredPosition = position;
+    }
+
+    /// <summary>
+    /// Sets sizeDelta to the width and height.
+    /// </summary>
+    public static void SetSize(this RectTransform transform, float width, float height)
+    {
+        transform.sizeDelta = new Vector2(width, height);
     }
 
     /// <summary>

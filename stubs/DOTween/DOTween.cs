@@ -1,4 +1,4 @@
-// Stand-in for DOTween (DG.Tweening.DOTween): creates tweens and sequences, kills them by id or target, and runs them each frame from the Unity stand-in's player loop.
+// Stand-in for DOTween (DG.Tweening): the DOTween class (To, Sequence, Kill, KillAll) and the manager that runs root tweens each frame from PlayerLoop.Updating.
 using System;
 using System.Collections.Generic;
 using DG.Tweening.Core;

@@ -1,4 +1,4 @@
-// Stand-in for DOTween (DG.Tweening.Core.Easing.EaseManager): the easing formulas, written from their math definitions.
+// Stand-in for DOTween (DG.Tweening): Core.Easing.EaseManager, the easing formulas written from their math definitions.
 using System;
 
 namespace DG.Tweening.Core.Easing

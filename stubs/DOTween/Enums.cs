@@ -1,4 +1,4 @@
-// Stand-in for DOTween (DG.Tweening): the enums and delegates the game uses (Ease, LoopType, RotateMode, TweenCallback, EaseFunction, DOGetter/DOSetter).
+// Stand-in for DOTween (DG.Tweening): the enums and delegates the game uses (Ease, LoopType, RotateMode, TweenCallback, EaseFunction; Core.DOGetter/DOSetter).
 namespace DG.Tweening
 {
     /// <summary>Easing curves. Unset means the default ease (OutQuad); the rest are the standard Penner curves.</summary>

@@ -1,4 +1,4 @@
-// Stand-in for DOTween (DG.Tweening.ShortcutExtensions): the DO* shortcuts on Unity objects (Transform, RectTransform, Graphic, Image, SpriteRenderer, CanvasGroup) and DOKill.
+// Stand-in for DOTween (DG.Tweening): ShortcutExtensions, the DO* shortcuts on Transform, RectTransform, Graphic, Image, SpriteRenderer, CanvasGroup, and DOKill.
 using System;
 using UnityEngine;
 using UnityEngine.UI;

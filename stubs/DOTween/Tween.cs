@@ -1,4 +1,4 @@
-// Stand-in for DOTween (DG.Tweening.Tween, Tweener, Sequence): tweens that really run on the Unity stand-in's frame time.
+// Stand-in for DOTween (DG.Tweening): Tween, Tweener and Sequence, which really run on the Unity stand-in's frame time.
 using System;
 using System.Collections.Generic;
 using DG.Tweening.Core;
@@ -179,10 +179,6 @@ namespace DG.Tweening
                 {
                     RenderLoop(c1, to - c1 * duration, nestedCallbacks);
                 }
-                else if (c0 == c1 && !rendered)
-                {
-                    RenderLoop(Math.Max(c1 - 1, 0), duration, nestedCallbacks);
-                }
             }
             else
             {
@@ -348,8 +344,9 @@ namespace DG.Tweening
             }
             if (complete && !Endless)
             {
+                // As Complete(): the tween's own OnComplete fires, callbacks nested in a Sequence don't.
                 delayDone = true;
-                GotoFull(FullDuration, true, true);
+                GotoFull(FullDuration, true, false);
             }
             KillNow();
         }

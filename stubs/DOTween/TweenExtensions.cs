@@ -1,4 +1,4 @@
-// Stand-in for DOTween (DG.Tweening.TweenExtensions): controlling a tween (play, pause, goto, complete, kill) and asking its state.
+// Stand-in for DOTween (DG.Tweening): TweenExtensions, controlling a tween (play, pause, goto, complete, kill), its state and WaitForCompletion.
 using System.Collections;
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-// Stand-in for DOTween (DG.Tweening.TweenSettingsExtensions): the chained settings, callbacks and Sequence building calls.
+// Stand-in for DOTween (DG.Tweening): TweenSettingsExtensions, the chained settings, callbacks and Sequence building calls.
 namespace DG.Tweening
 {
     public static class TweenSettingsExtensions

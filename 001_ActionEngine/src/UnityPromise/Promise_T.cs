@@ -199,13 +199,13 @@ namespace UnityPromise
         }
 
         /// <summary>
-        /// Starts the chain like Run; the coroutine ends once it has resolved or rejected. With
-        /// rethrowIfRejected, a rejection is thrown out of the coroutine (the reason itself when it
-        /// is an exception), which ends the coroutine that waits on it.
+        /// Starts the chain; the coroutine ends once it has resolved or rejected. A rejection is
+        /// swallowed, or with rethrowIfRejected thrown out of the coroutine (the reason itself when
+        /// it is an exception), which ends the coroutine that waits on it.
         /// </summary>
         public IEnumerator RunAsCoroutine(bool rethrowIfRejected = false)
         {
-            Run();
+            Subscribe(() => { });
             while (state_ == State.Pending)
             {
                 yield return null;
