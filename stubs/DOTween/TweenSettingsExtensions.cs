@@ -31,6 +31,16 @@ namespace DG.Tweening
             return t;
         }
 
+        /// <summary>Kill and Complete by target find the tween under this object.</summary>
+        public static T SetTarget<T>(this T t, object target) where T : Tween
+        {
+            if (t != null)
+            {
+                t.target = target;
+            }
+            return t;
+        }
+
         /// <summary>Waits this long before starting; for a tween put into a Sequence, it shifts its place there.</summary>
         public static T SetDelay<T>(this T t, float delay) where T : Tween
         {

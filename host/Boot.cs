@@ -1,0 +1,343 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Host
+{
+    /// <summary>
+    /// Unity's part of the start: the objects that the first scene holds (the app's services, kept
+    /// across scenes), a builder for each scene that the game loads, then the first scene. Only the
+    /// objects and shared references that the started scripts look up are made; every other
+    /// serialized field gets the stand-in's blank placeholder. A test calls Start, then runs
+    /// frames (PlayerLoop.RunFrame or Boot.RunFrames).
+    /// </summary>
+    public static class Boot
+    {
+        public const string DefaultServerUrl = "http://127.0.0.1:8301";
+
+        /// <summary>The Resources folder of the action-script JSON files (ActionManager.jsonList).</summary>
+        public const string ActionScriptFolder = "Actions";
+
+        /// <summary>Toasts shown so far ("title: description"), in order; each is also printed.</summary>
+        public static readonly List<string> Toasts = new List<string>();
+
+        static string serverUrl_ = DefaultServerUrl;
+        static Component pendingToast_;
+
+        /// <summary>
+        /// Sets persistentDataPath (made if missing), builds the app's objects, registers the
+        /// scenes and loads "LoginScene", which comes up in the coming frame.
+        /// </summary>
+        public static void Start(string dataDir, string serverUrl)
+        {
+            Directory.CreateDirectory(dataDir);
+            Application.SetPersistentDataPath(dataDir);
+            serverUrl_ = string.IsNullOrEmpty(serverUrl) ? DefaultServerUrl : serverUrl.TrimEnd('/');
+            Toasts.Clear();
+
+            SceneManager.RegisterBuilder("LoginScene", BuildLoginScene);
+            SceneManager.RegisterBuilder("WorldMapScene", BuildWorldMapScene);
+            SceneManager.RegisterBuilder("GameScene", BuildGameScene);
+            PlayerLoop.LateUpdating -= PrintToast;
+            PlayerLoop.LateUpdating += PrintToast;
+
+            PlayerLoop.Build(BuildAppObjects);
+            // The first scene starts as Unity starts it: loaded directly, not through SceneLoader,
+            // so SceneLoader.LastScene is null there (LoginScene's "app start").
+            SceneManager.LoadScene("LoginScene");
+        }
+
+        /// <summary>Runs n frames.</summary>
+        public static void RunFrames(int n)
+        {
+            PlayerLoop.RunFrames(n);
+        }
+
+        // ---- the app's objects (the first scene's, kept across scenes) ----
+
+        static void BuildAppObjects()
+        {
+            // Injectors wake first, so the services are in the Locator before any other Awake.
+            var injectorGo = Keep(Scripts.Object("ApplicationServiceInjector"));
+            var injector = Scripts.Add(injectorGo, "ApplicationServiceInjector");
+
+            var configGo = Keep(Scripts.Object("GameConfig"));
+            var config = Scripts.Add(configGo, "GameConfig");
+            // A development build: cheat console on; the free (social) build: isPremium off.
+            Scripts.Set(config, "showCheatButton", true);
+            Scripts.Set(config, "features.isPremium", false);
+            Scripts.Set(config, "serverUrl", serverUrl_);
+            Scripts.Set(config, "rewardedVideoAdUnitId", "host-test-rewarded-video");
+            Scripts.Set(config, "interstitialAdUnitId", "host-test-interstitial");
+            Scripts.Set(config, "bannerAdUnitId", "host-test-banner");
+            Scripts.Set(Scripts.Add(configGo, "GameConfigServiceInjector"), "gameConfig", config);
+
+            // The crash screen starts hidden (it shows the first exception).
+            var exceptionScreen = Scripts.New("ExceptionScreen");
+            Keep(exceptionScreen);
+            if (exceptionScreen != null)
+            {
+                Scripts.Set(exceptionScreen, "screenObject", Scripts.Object("screenObject", exceptionScreen.transform, false));
+            }
+
+            // The services that ApplicationServiceInjector hands out, on its children.
+            var gameManager = Scripts.New("GameManager", injectorGo.transform);
+            Scripts.Set(gameManager, "exceptionScreen", exceptionScreen);
+            var wwwClient = Scripts.New("WWWClient", injectorGo.transform);
+            var gamingService = Scripts.New("SocialGaming.GamingService", injectorGo.transform);
+            if (gamingService != null)
+            {
+                var rest = Scripts.Add(gamingService.gameObject, "SocialGaming.PuppyRest");
+                Scripts.Set(rest, "client", wwwClient);
+                Scripts.Set(gamingService, "rest", rest);
+            }
+            var shareManager = Scripts.New("ShareManager", injectorGo.transform);
+            var profileSpriteManager = Scripts.New("ProfileSpriteManager", injectorGo.transform);
+            Scripts.Set(injector, "gameManager", gameManager);
+            Scripts.Set(injector, "shareManager", shareManager);
+            Scripts.Set(injector, "wwwClient", wwwClient);
+            Scripts.Set(injector, "socialGamingService", gamingService);
+            Scripts.Set(injector, "profileSpriteManager", profileSpriteManager);
+
+            // The action scripts (ActionConverter, set up in GameManager.Awake, reads them).
+            var actionManager = Keep(Scripts.New("ActionManager"));
+            Scripts.Set(actionManager, "jsonList", Resources.LoadAll<TextAsset>(ActionScriptFolder));
+
+            Keep(Scripts.New("EvledorInputManager"));
+            Keep(Scripts.New("InputSystem"));
+            Keep(Scripts.New("Watermark"));
+            BuildSceneLoader();
+        }
+
+        static void BuildSceneLoader()
+        {
+            var loader = Keep(Scripts.New("SceneLoader"));
+            if (loader == null)
+            {
+                return;
+            }
+            // The loading screen: its pivot fades in and out (CanvasGroup), with a tip.
+            var pivot = Scripts.Object("pivot", loader.transform);
+            pivot.AddComponent<CanvasGroup>();
+            Scripts.Set(loader, "pivot", pivot);
+            var display = Scripts.Add(Scripts.Object("SceneLoaderDisplay", pivot.transform), "SceneLoaderDisplay");
+            Scripts.Set(display, "showAEX", Runner(display, "showAEX", "SceneLoader_ShowAEX", "$pivot", pivot.transform));
+            Scripts.Set(display, "hideAEX", Runner(display, "hideAEX", "SceneLoader_HideAEX", "$pivot", pivot.transform));
+            Scripts.Set(loader, "display", display);
+            var tips = Scripts.Add(Scripts.Object("TipProvider", loader.transform), "TipProvider");
+            Scripts.Set(tips, "tipIcons", new[] { BlankSprite("tip") });
+            Scripts.Set(loader, "tipProvider", tips);
+        }
+
+        // ---- scenes ----
+
+        /// <summary>The UI that each scene holds: the debug console (with the scene's debug
+        /// functions), the common buttons, toasts and the top canvas.</summary>
+        static void BuildSceneUi(string debugFuncClass)
+        {
+            Scripts.Set(Scripts.New("DebugWindow"), "debugFuncClass", debugFuncClass);
+            Scripts.New("CommonLayout");
+            Scripts.New("TopCanvas");
+            var toast = Scripts.New("Toast");
+            if (toast != null)
+            {
+                // ToastBody fades with the CanvasGroup of its own object.
+                var body = Scripts.Object("toastObj", toast.transform);
+                body.AddComponent<CanvasGroup>();
+                Scripts.Set(toast, "toastObj", Scripts.Add(body, "ToastBody"));
+                Scripts.Set(toast, "onToastShow", (Action)(() => pendingToast_ = toast));
+            }
+        }
+
+        static void BuildLoginScene()
+        {
+            var scene = Scripts.New("LoginScene");
+            if (scene != null)
+            {
+                var status = Scripts.Object("loadStatusText", scene.transform);
+                var text = status.AddComponent<Text>();
+                Scripts.Set(scene, "loadStatusText", text);
+                // "Tap to play" blinks the status text.
+                Scripts.Set(scene, "tapToPlayAEX", Runner(scene, "tapToPlayAEX", "Splash_TapToPlayAEX", "$play_text", status));
+                Scripts.Set(scene, "shaderVariants", new ShaderVariantCollection());
+            }
+            BuildSceneUi("WorldMapDebugFunctions");
+        }
+
+        static void BuildWorldMapScene()
+        {
+            // The scene's injector wakes first; it hands out World3DScene and the curved camera.
+            var injector = Scripts.New("WorldMapSceneServiceInjector");
+
+            var cameraGo = Scripts.Object("MainCamera");
+            cameraGo.tag = "MainCamera";
+            cameraGo.AddComponent<Camera>();
+            var curved = Scripts.Add(cameraGo, "CurvedCamera");
+            var cameraScroller = Scripts.Add(cameraGo, "CameraScroller");
+
+            var scene = Scripts.New("World3DScene");
+            if (scene != null)
+            {
+                var worldMap = Scripts.Add(Scripts.Object("WorldMap", scene.transform), "WorldMap");
+                // Worlds are the WorldMap's WorldObject2 children, one per world of the world data.
+                for (int world = 1; world <= WorldCount(); world++)
+                {
+                    Scripts.Add(Scripts.Object("World" + world, worldMap.transform), "WorldObject2");
+                }
+                var scroller = Scripts.Add(Scripts.Object("WorldScroller", scene.transform), "WorldScroller");
+                Scripts.Set(scroller, "camScroller", cameraScroller);
+                Scripts.Set(scene, "worldMap", worldMap);
+                Scripts.Set(scene, "mainCamera", cameraGo.GetComponent<Camera>());
+                Scripts.Set(scene, "scroller", scroller);
+                Scripts.Set(scene, "shaderVariants", new ShaderVariantCollection());
+                Scripts.Set(scene, "worldIntroAEX", Runner(scene, "worldIntroAEX", "WorldIntroAEX"));
+                Scripts.Set(scene, "hardModeUnlockedAEX", Runner(scene, "hardModeUnlockedAEX", "HardModeUnlockedAEX"));
+                Scripts.Set(scene, "cubeLevelUnlockedAEX", Runner(scene, "cubeLevelUnlockedAEX", "CubeLevelUnlockedAEX"));
+                Scripts.Set(scene, "worldTransitionAEX", Runner(scene, "worldTransitionAEX", "WorldTransitionAEX"));
+            }
+            Scripts.Set(injector, "world3DScene", scene);
+            Scripts.Set(injector, "curvedCamera", curved);
+            BuildSceneUi("WorldMapDebugFunctions");
+        }
+
+        static void BuildGameScene()
+        {
+            // The scene's injector wakes first; it finds the map system, character, drag control,
+            // skills and hint status below (FindObjectOfType) and hands them out.
+            var injector = Scripts.New("GameSceneServiceInjector");
+            var scene = Scripts.New("GameScene");
+            Scripts.Set(injector, "gameScene", scene);
+
+            var rotation = Scripts.New("RotationController");
+            var gameCameraGo = Scripts.Object("GameCamera");
+            gameCameraGo.tag = "MainCamera";
+            var gameCamera = gameCameraGo.AddComponent<Camera>();
+            Scripts.Add(gameCameraGo, "ViewCamera");
+            var focus = Scripts.Add(gameCameraGo, "ViewCameraFocus");
+            var uiCameraGo = Scripts.Object("StaticUiCamera");
+            var uiCamera = uiCameraGo.AddComponent<Camera>();
+
+            Scripts.New("RuntimeMapSystem");
+            var character = Scripts.New("Character");
+            if (character != null)
+            {
+                Scripts.Set(focus, "mainTarget", character.transform);
+            }
+            // One touch area: dragging rotates the view, a tap moves the character.
+            var touchGo = Scripts.Object("TouchControl");
+            Scripts.Set(Scripts.Add(touchGo, "DragToRotationController"), "rotationController", rotation);
+            Scripts.Add(touchGo, "ClickAndGoController");
+            Scripts.New("SkillControls");
+            Scripts.New("HintStatus");
+            Scripts.New("StatusGroup");
+
+            if (scene != null)
+            {
+                Scripts.Set(scene, "rotationController", rotation);
+                Scripts.Set(scene, "gameCamera", gameCamera);
+                Scripts.Set(scene, "staticUiCamera", uiCamera);
+                Scripts.Set(scene, "shaderVariants", new ShaderVariantCollection());
+                // One theme per world (art is not here, so they are blank).
+                var themes = new List<object>();
+                for (int world = 1; world <= Math.Max(1, WorldCount()); world++)
+                {
+                    var theme = ScriptableObject.CreateInstance("ThemePackage");
+                    if (theme != null)
+                    {
+                        theme.name = "world" + world;
+                        themes.Add(theme);
+                    }
+                }
+                Scripts.Set(scene, "themes", themes.ToArray());
+                // GameScene picks its rule among its children (GetComponentsInChildren): one
+                // child per rule class.
+                var weights = Resources.Load<TextAsset>("PlayMode/weight");
+                var ruleBase = Scripts.Find("PlayModeRuleBase");
+                if (ruleBase != null)
+                {
+                    foreach (var type in ruleBase.Assembly.GetTypes())
+                    {
+                        if (ruleBase.IsAssignableFrom(type) && !type.IsAbstract)
+                        {
+                            var rule = Scripts.Object(type.Name, scene.transform).AddComponent(type);
+                            Scripts.Set(rule, "weightFile", weights);
+                        }
+                    }
+                }
+            }
+            BuildSceneUi("GameDebugFunctions");
+        }
+
+        // ---- helpers ----
+
+        static T Keep<T>(T obj) where T : UnityEngine.Object
+        {
+            var go = obj as GameObject;
+            var c = obj as Component;
+            if (c != null)
+            {
+                go = c.gameObject;
+            }
+            if (go != null)
+            {
+                UnityEngine.Object.DontDestroyOnLoad(go);
+            }
+            return obj;
+        }
+
+        /// <summary>An AEScriptRunner on a child of owner that plays the named action script,
+        /// with values given as key, value pairs (Transform or GameObject).</summary>
+        static Component Runner(Component owner, string name, string script, params object[] keyValues)
+        {
+            if (owner == null)
+            {
+                return null;
+            }
+            var runner = Scripts.Add(Scripts.Object(name, owner.transform), "ActionEngine.AEScriptRunner");
+            Scripts.Set(runner, "script", script);
+            for (int i = 0; i + 1 < keyValues.Length; i += 2)
+            {
+                var data = Scripts.Make("ActionEngine.AEScriptData");
+                Scripts.Set(data, "key", keyValues[i]);
+                Scripts.Set(data, "type", keyValues[i + 1] is Transform ? "Transform" : "GameObject");
+                Scripts.Set(data, "objectValue", keyValues[i + 1]);
+                Scripts.AddToList(runner, "data", data);
+            }
+            return runner;
+        }
+
+        static Sprite BlankSprite(string name)
+        {
+            var sprite = Sprite.Create(null, new Rect(0f, 0f, 100f, 100f), new Vector2(0.5f, 0.5f));
+            sprite.name = name;
+            return sprite;
+        }
+
+        // The number of worlds in the world data (WorldDataManager, set up by GameManager).
+        static int WorldCount()
+        {
+            var manager = Scripts.Resolve("WorldDataManager");
+            var last = manager == null ? null : manager.GetType().GetMethod("GetLastPlayableWorld");
+            return last == null ? 0 : (int)last.Invoke(manager, null);
+        }
+
+        // Prints a toast once its body shows it (Toast.onToastShow fires just before).
+        static void PrintToast()
+        {
+            if (pendingToast_ == null)
+            {
+                return;
+            }
+            var body = Scripts.Get(pendingToast_, "toastObj");
+            pendingToast_ = null;
+            var title = Scripts.Get(body, "titleText") as Text;
+            var desc = Scripts.Get(body, "descText") as Text;
+            var line = (title == null ? "" : title.text) + ": " + (desc == null ? "" : desc.text);
+            Toasts.Add(line);
+            Console.WriteLine("[toast] " + line);
+        }
+    }
+}

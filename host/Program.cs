@@ -1,0 +1,165 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Host
+{
+    /// <summary>
+    /// dotnet run --project host -- [--data DIR] [--server URL] [--fast]
+    /// Boots the game, then reads standard input line by line (see README, "Start"). Frames run
+    /// at 60 per second of wall-clock time, as on a device, so the server stand-in's answers come
+    /// in the game time they would; --fast runs them as fast as it can.
+    /// </summary>
+    public static class Program
+    {
+        /// <summary>Frames run after each line (1 s of game time).</summary>
+        public const int FramesPerLine = 60;
+        /// <summary>Frames run at start, before the first line is read (5 s: the login is done).</summary>
+        public const int BootFrames = 300;
+        /// <summary>Frames run when standard input ends, before quitting (10 s).</summary>
+        public const int FramesAtEnd = 600;
+
+        static bool fast_;
+
+        public static int Main(string[] args)
+        {
+            string dataDir = null;
+            string serverUrl = Boot.DefaultServerUrl;
+            for (int i = 0; i < args.Length; i++)
+            {
+                if (args[i] == "--data" && i + 1 < args.Length)
+                {
+                    dataDir = args[++i];
+                }
+                else if (args[i] == "--server" && i + 1 < args.Length)
+                {
+                    serverUrl = args[++i];
+                }
+                else if (args[i] == "--fast")
+                {
+                    fast_ = true;
+                }
+                else
+                {
+                    Console.Error.WriteLine("usage: Host [--data DIR] [--server URL] [--fast]");
+                    return 2;
+                }
+            }
+            if (dataDir == null)
+            {
+                dataDir = Path.Combine(Path.GetTempPath(), "host-" + Guid.NewGuid().ToString("N"));
+            }
+            Console.WriteLine("[host] data " + Path.GetFullPath(dataDir) + ", server " + serverUrl);
+
+            Boot.Start(Path.GetFullPath(dataDir), serverUrl);
+            if (!Run(BootFrames))
+            {
+                return Quit();
+            }
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                line = line.Trim();
+                if (line.Length == 0)
+                {
+                    continue;
+                }
+                if (!Execute(line))
+                {
+                    return Quit();
+                }
+            }
+            Run(FramesAtEnd);
+            return Quit();
+        }
+
+        /// <summary>One line of input; false when the host is to quit.</summary>
+        static bool Execute(string line)
+        {
+            Console.WriteLine("> " + line);
+            var parts = line.Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+            var arg = parts.Length > 1 ? parts[1].Trim() : "";
+            switch (parts[0])
+            {
+                case ":quit":
+                    return false;
+                case ":frames":
+                    int n;
+                    if (!int.TryParse(arg, out n) || n < 0)
+                    {
+                        Console.WriteLine("[host] :frames N (N >= 0)");
+                        return true;
+                    }
+                    return Run(n);
+                case ":key":
+                    KeyCode key;
+                    if (!Enum.TryParse(arg, true, out key))
+                    {
+                        Console.WriteLine("[host] no key " + arg);
+                        return true;
+                    }
+                    Input.PressKey(key);
+                    return Run(FramesPerLine);
+                case ":touch":
+                    if (!EventSystem.Click(arg))
+                    {
+                        Console.WriteLine("[host] nothing to touch named " + arg);
+                    }
+                    return Run(FramesPerLine);
+                default:
+                    TypeIntoDebugWindow(line);
+                    return Run(FramesPerLine);
+            }
+        }
+
+        /// <summary>Types the line into the game's debug console (DebugWindow) and submits it.</summary>
+        static void TypeIntoDebugWindow(string line)
+        {
+            var type = Scripts.Find("DebugWindow");
+            var window = type == null ? null : type.GetProperty("Instance").GetValue(null) as Component;
+            if (window == null)
+            {
+                Console.WriteLine("[host] no debug console in this scene");
+                return;
+            }
+            type.GetMethod("OpenInput").Invoke(window, null);
+            var field = Scripts.Get(window, "inputField") as InputField;
+            if (field == null || !field.TypeText(line) || !field.PressEnter())
+            {
+                Console.WriteLine("[host] the debug console takes no input now");
+            }
+        }
+
+        /// <summary>Runs n frames (paced at 60 per second unless --fast); false once the game has
+        /// asked to quit (Application.Quit).</summary>
+        static bool Run(int n)
+        {
+            var clock = Stopwatch.StartNew();
+            for (int i = 0; i < n && !PlayerLoop.QuitRequested; i++)
+            {
+                PlayerLoop.RunFrame();
+                if (!fast_)
+                {
+                    var ahead = (i + 1) * 1000 / 60 - clock.ElapsedMilliseconds;
+                    if (ahead > 0)
+                    {
+                        Thread.Sleep((int)ahead);
+                    }
+                }
+            }
+            return !PlayerLoop.QuitRequested;
+        }
+
+        static int Quit()
+        {
+            PlayerLoop.SendApplicationQuit();
+            Console.WriteLine("[host] quit");
+            return 0;
+        }
+    }
+}

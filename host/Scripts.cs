@@ -1,0 +1,155 @@
+using System;
+using System.Collections;
+using System.Reflection;
+using UnityEngine;
+
+namespace Host
+{
+    /// <summary>
+    /// Puts the game's scripts on objects by class name, as Unity's scene files name them, and sets
+    /// their serialized fields. A class that is not in the build (yet) is reported once and left
+    /// out, so the host builds and runs against whatever part of the game compiles.
+    /// </summary>
+    public static class Scripts
+    {
+        static readonly Assembly game_ = typeof(MonoBehaviour).Assembly;
+        const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+        /// <summary>The game's class of that full name, or null (reported) when it is not in the build.</summary>
+        public static Type Find(string className)
+        {
+            var type = game_.GetType(className);
+            if (type == null)
+            {
+                Console.WriteLine("[host] " + className + " is not in the build: left out");
+            }
+            return type;
+        }
+
+        /// <summary>A new object, under parent when one is given.</summary>
+        public static GameObject Object(string name, Transform parent = null, bool active = true)
+        {
+            var go = new GameObject(name);
+            if (parent != null)
+            {
+                go.transform.SetParent(parent, false);
+            }
+            if (!active)
+            {
+                go.SetActive(false);
+            }
+            return go;
+        }
+
+        /// <summary>Adds the script of that class to go; null when the class is not in the build.</summary>
+        public static Component Add(GameObject go, string className)
+        {
+            var type = Find(className);
+            return type == null ? null : go.AddComponent(type);
+        }
+
+        /// <summary>A new object named after the class, with that script; null when the class is not in the build.</summary>
+        public static Component New(string className, Transform parent = null)
+        {
+            var type = Find(className);
+            if (type == null)
+            {
+                return null;
+            }
+            return Object(type.Name, parent).AddComponent(type);
+        }
+
+        /// <summary>
+        /// Sets a field (any visibility, base classes too) of target; a dotted path reaches into a
+        /// serializable class, e.g. "features.isPremium". Nothing happens when target is null.
+        /// </summary>
+        public static void Set(object target, string path, object value)
+        {
+            if (target == null)
+            {
+                return;
+            }
+            var names = path.Split('.');
+            object owner = target;
+            for (int i = 0; i < names.Length; i++)
+            {
+                var field = FindField(owner.GetType(), names[i]);
+                if (field == null)
+                {
+                    Console.WriteLine("[host] " + target.GetType().Name + " has no field " + path);
+                    return;
+                }
+                if (i < names.Length - 1)
+                {
+                    owner = field.GetValue(owner);
+                    continue;
+                }
+                if (value != null && field.FieldType.IsEnum && value is string)
+                {
+                    value = Enum.Parse(field.FieldType, (string)value);
+                }
+                if (value != null && field.FieldType.IsArray && value is Array && !field.FieldType.IsInstanceOfType(value))
+                {
+                    var src = (Array)value;
+                    var array = Array.CreateInstance(field.FieldType.GetElementType(), src.Length);
+                    Array.Copy(src, array, src.Length);
+                    value = array;
+                }
+                field.SetValue(owner, value);
+            }
+        }
+
+        /// <summary>The value of a field of target (any visibility), or null.</summary>
+        public static object Get(object target, string name)
+        {
+            if (target == null)
+            {
+                return null;
+            }
+            var field = FindField(target.GetType(), name);
+            return field == null ? null : field.GetValue(target);
+        }
+
+        /// <summary>Adds one entry to a serialized list field (e.g. AEScriptRunner's data).</summary>
+        public static void AddToList(object target, string name, object item)
+        {
+            var list = Get(target, name) as IList;
+            if (list != null)
+            {
+                list.Add(item);
+            }
+        }
+
+        /// <summary>A new instance of a serializable class of the game, by name.</summary>
+        public static object Make(string className)
+        {
+            var type = Find(className);
+            return type == null ? null : Activator.CreateInstance(type, true);
+        }
+
+        /// <summary>The service registered for that class in the game's Locator, or null.</summary>
+        public static object Resolve(string className)
+        {
+            var locator = game_.GetType("Backpack.Locator");
+            var type = game_.GetType(className);
+            if (locator == null || type == null)
+            {
+                return null;
+            }
+            return locator.GetMethod("Resolve").MakeGenericMethod(type).Invoke(null, null);
+        }
+
+        static FieldInfo FindField(Type type, string name)
+        {
+            for (var t = type; t != null; t = t.BaseType)
+            {
+                var f = t.GetField(name, Fields | BindingFlags.DeclaredOnly);
+                if (f != null)
+                {
+                    return f;
+                }
+            }
+            return null;
+        }
+    }
+}
