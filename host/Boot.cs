@@ -1,6 +1,8 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -24,8 +26,12 @@ namespace Host
         /// <summary>Toasts shown so far ("title: description"), in order; each is also printed.</summary>
         public static readonly List<string> Toasts = new List<string>();
 
+        /// <summary>Popups opened so far ("PopupClass: its texts"), in order; each is also printed.</summary>
+        public static readonly List<string> Popups = new List<string>();
+
         static string serverUrl_ = DefaultServerUrl;
         static Component pendingToast_;
+        static readonly HashSet<Component> shownPopups_ = new HashSet<Component>();
 
         /// <summary>
         /// Sets persistentDataPath (made if missing), builds the app's objects, registers the
@@ -37,12 +43,15 @@ namespace Host
             Application.SetPersistentDataPath(dataDir);
             serverUrl_ = string.IsNullOrEmpty(serverUrl) ? DefaultServerUrl : serverUrl.TrimEnd('/');
             Toasts.Clear();
+            Popups.Clear();
 
             SceneManager.RegisterBuilder("LoginScene", BuildLoginScene);
             SceneManager.RegisterBuilder("WorldMapScene", BuildWorldMapScene);
             SceneManager.RegisterBuilder("GameScene", BuildGameScene);
             PlayerLoop.LateUpdating -= PrintToast;
             PlayerLoop.LateUpdating += PrintToast;
+            PlayerLoop.LateUpdating -= PrintPopups;
+            PlayerLoop.LateUpdating += PrintPopups;
 
             PlayerLoop.Build(BuildAppObjects);
             // The first scene starts as Unity starts it: loaded directly, not through SceneLoader,
@@ -338,6 +347,38 @@ namespace Host
             var line = (title == null ? "" : title.text) + ": " + (desc == null ? "" : desc.text);
             Toasts.Add(line);
             Console.WriteLine("[toast] " + line);
+        }
+
+        // Prints the popup on top of each popup system once it has opened, with its texts.
+        static void PrintPopups()
+        {
+            var systemType = Scripts.Find("PopupSystem");
+            if (systemType == null)
+            {
+                return;
+            }
+            shownPopups_.RemoveWhere(p => p == null || !(bool)p.GetType().GetProperty("IsOpen", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(p));
+            var systems = (IList)systemType.GetProperty("Instances").GetValue(null);
+            foreach (var system in systems)
+            {
+                var top = systemType.GetProperty("TopPopup").GetValue(system) as Component;
+                if (top == null || shownPopups_.Contains(top))
+                {
+                    continue;
+                }
+                shownPopups_.Add(top);
+                var texts = new List<string>();
+                foreach (var text in top.GetComponentsInChildren<Text>())
+                {
+                    if (!string.IsNullOrEmpty(text.text))
+                    {
+                        texts.Add(text.text);
+                    }
+                }
+                var line = top.GetType().Name + ": " + string.Join(" | ", texts);
+                Popups.Add(line);
+                Console.WriteLine("[popup] " + line);
+            }
         }
     }
 }

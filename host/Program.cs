@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -88,6 +87,9 @@ namespace Host
             {
                 case ":quit":
                     return false;
+                case ":scene":
+                    Console.WriteLine("[host] scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + ", frame " + Time.frameCount + ", time " + Time.unscaledTime.ToString("0.00") + " s");
+                    return true;
                 case ":frames":
                     int n;
                     if (!int.TryParse(arg, out n) || n < 0)

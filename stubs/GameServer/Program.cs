@@ -57,7 +57,7 @@ namespace GameServer
             public int idx;
             public string senderId;
             public string title;
-            public string payload;
+            public JsonObject payload;
             public DateTime expiryUtc;
             public bool read;
         }
@@ -178,7 +178,7 @@ namespace GameServer
                                 ["idx"] = post.idx,
                                 ["senderId"] = post.senderId,
                                 ["title"] = post.title,
-                                ["payload"] = post.payload,
+                                ["payload"] = post.payload == null ? null : post.payload.DeepClone(),
                                 ["expiry_utc"] = post.expiryUtc.ToString("o"),
                             });
                         }
@@ -210,16 +210,16 @@ namespace GameServer
                     }
                     break;
                 case "/social/send_heart":
-                    Send(gameId, request, "heart", null);
+                    Send(gameId, request, "heart", () => new JsonObject { ["count"] = 1 });
                     break;
                 case "/social/send_heart_req":
-                    Send(gameId, request, "heart_req", null);
+                    Send(gameId, request, "heart_req", () => null);
                     break;
                 case "/social/send_key":
-                    Send(gameId, request, "key", (string)request["levelId"]);
+                    Send(gameId, request, "key", () => new JsonObject { ["tag"] = (string)request["levelId"], ["count"] = 1 });
                     break;
                 case "/social/send_key_req":
-                    Send(gameId, request, "key_req", (string)request["levelId"]);
+                    Send(gameId, request, "key_req", () => new JsonObject { ["tag"] = (string)request["levelId"] });
                     break;
                 case "/social/get_cooling_time_ids":
                     {
@@ -286,10 +286,11 @@ namespace GameServer
         }
 
         /// <summary>
-        /// Posts the title to every receiver; readPostIdx, when given, is the sender's own post
+        /// Posts the title with its payload (what the inbox reads: a count, the level as tag) to every
+        /// receiver; readPostIdx, when given, is the sender's own post
         /// (a request) that this answers, which is marked read.
         /// </summary>
-        void Send(string senderId, JsonObject request, string title, string payload)
+        void Send(string senderId, JsonObject request, string title, Func<JsonObject> payload)
         {
             var now = DateTime.UtcNow;
             foreach (var receiverId in Ids(request["receiverIds"]))
@@ -299,7 +300,7 @@ namespace GameServer
                     idx = nextPostIdx_++,
                     senderId = senderId,
                     title = title,
-                    payload = payload,
+                    payload = payload(),
                     expiryUtc = now + PostLifetime,
                 });
                 sent_.Add(new Sent { senderId = senderId, receiverId = receiverId, title = title, timeUtc = now });
