@@ -13,7 +13,7 @@ namespace Game.Tests
             value.Serialize(writer);
             writer.Flush();
             var copy = new T();
-            copy.Deserialize(stream.ToArray());
+            copy.Deserialize(new BinaryReader(new MemoryStream(stream.ToArray())));
             return copy;
         }
 
