@@ -145,10 +145,11 @@ namespace Host
 
         /// <summary>The UI that each scene holds: the debug console (with the scene's debug
         /// functions), the common buttons, toasts and the top canvas.</summary>
-        static void BuildSceneUi(string debugFuncClass)
+        static void BuildSceneUi(string debugFuncClass, Component pool)
         {
             Scripts.Set(Scripts.New("DebugWindow"), "debugFuncClass", debugFuncClass);
-            Scripts.New("CommonLayout");
+            // The scene's object pool (ObjectPool.Default) is the one CommonLayout holds.
+            Scripts.Set(Scripts.New("CommonLayout"), "objectPool", pool ?? Scripts.New("ObjectPool"));
             Scripts.New("TopCanvas");
             var toast = Scripts.New("Toast");
             if (toast != null)
@@ -173,13 +174,25 @@ namespace Host
                 Scripts.Set(scene, "tapToPlayAEX", Runner(scene, "tapToPlayAEX", "Splash_TapToPlayAEX", "$play_text", status));
                 Scripts.Set(scene, "shaderVariants", new ShaderVariantCollection());
             }
-            BuildSceneUi("WorldMapDebugFunctions");
+            BuildSceneUi("WorldMapDebugFunctions", null);
         }
 
         static void BuildWorldMapScene()
         {
             // The scene's injector wakes first; it hands out World3DScene and the curved camera.
             var injector = Scripts.New("WorldMapSceneServiceInjector");
+            // The world map's pool hands out the level, gate and friend markers; it is awake
+            // before the map asks for them.
+            var pool = Scripts.New("ObjectPool");
+            if (pool != null)
+            {
+                Scripts.Set(pool, "objectPrefabs", new[]
+                {
+                    Template(pool, "LevelObject", "LevelObject2"),
+                    Template(pool, "GateObject", "GateObject2"),
+                    Template(pool, "FriendPin", "FriendPin"),
+                });
+            }
 
             var cameraGo = Scripts.Object("MainCamera");
             cameraGo.tag = "MainCamera";
@@ -194,7 +207,7 @@ namespace Host
                 // Worlds are the WorldMap's WorldObject2 children, one per world of the world data.
                 for (int world = 1; world <= WorldCount(); world++)
                 {
-                    Scripts.Add(Scripts.Object("World" + world, worldMap.transform), "WorldObject2");
+                    BuildWorldObject(worldMap.transform, world);
                 }
                 var scroller = Scripts.Add(Scripts.Object("WorldScroller", scene.transform), "WorldScroller");
                 Scripts.Set(scroller, "camScroller", cameraScroller);
@@ -202,23 +215,81 @@ namespace Host
                 Scripts.Set(scene, "mainCamera", cameraGo.GetComponent<Camera>());
                 Scripts.Set(scene, "scroller", scroller);
                 Scripts.Set(scene, "shaderVariants", new ShaderVariantCollection());
-                Scripts.Set(scene, "worldIntroAEX", Runner(scene, "worldIntroAEX", "WorldIntroAEX"));
+                // The world's title, which the intro and the world transition show.
+                var title = Scripts.Object("WorldTitle", scene.transform);
+                Scripts.Set(Scripts.Add(title, "WorldTitleController"), "scroller", scroller);
+                Scripts.Set(scene, "worldIntroAEX", Runner(scene, "worldIntroAEX", "WorldIntroAEX", "$world_title", title));
                 Scripts.Set(scene, "hardModeUnlockedAEX", Runner(scene, "hardModeUnlockedAEX", "HardModeUnlockedAEX"));
                 Scripts.Set(scene, "cubeLevelUnlockedAEX", Runner(scene, "cubeLevelUnlockedAEX", "CubeLevelUnlockedAEX"));
-                Scripts.Set(scene, "worldTransitionAEX", Runner(scene, "worldTransitionAEX", "WorldTransitionAEX"));
+                Scripts.Set(scene, "worldTransitionAEX", Runner(scene, "worldTransitionAEX", "WorldTransitionAEX", "$world_title", title));
             }
             Scripts.Set(injector, "world3DScene", scene);
             Scripts.Set(injector, "curvedCamera", curved);
-            BuildSceneUi("WorldMapDebugFunctions");
+            BuildSceneUi("WorldMapDebugFunctions", pool);
+        }
+
+        /// <summary>
+        /// A world of the map: its markers "#level" (one per level) and "#gate" (one per gate of
+        /// its levels), which WorldObject2 swaps for pooled markers; with gates for the free
+        /// version (levelsWithGateTr), without for the premium one (levelsTr).
+        /// </summary>
+        static void BuildWorldObject(Transform worldMap, int world)
+        {
+            var go = Scripts.Object("World" + world, worldMap);
+            var worldObj = Scripts.Add(go, "WorldObject2");
+            var size = (float)Scripts.Get(worldObj, "size");
+            go.transform.localPosition = new Vector3(0f, 0f, (world - 1) * size);
+
+            var data = Scripts.Call(Scripts.Resolve("WorldDataManager"), "GetWorldData", world);
+            var levels = (int)Scripts.Call(Scripts.Member(data, "levels"), "get_Count");
+            var first = (int)Scripts.Member(data, "FirstLevel");
+            var gates = new List<int>();
+            foreach (var gate in (IEnumerable)Scripts.Call(Scripts.Resolve("WorldDataManager"), "GetAllGateDatas"))
+            {
+                var level = (int)Scripts.Member(gate, "level");
+                if (level >= first && level < first + levels)
+                {
+                    gates.Add(level);
+                }
+            }
+            var plain = Scripts.Object("levelsTr", go.transform);
+            var gated = Scripts.Object("levelsWithGateTr", go.transform);
+            for (int i = 0; i < levels; i++)
+            {
+                var z = (i + 1) * size / (levels + 1);
+                if (gates.Contains(first + i))
+                {
+                    Scripts.Object("#gate", gated.transform).transform.localPosition = new Vector3(0f, 0f, z - size / (2 * (levels + 1)));
+                }
+                Scripts.Object("#level", plain.transform).transform.localPosition = new Vector3(0f, 0f, z);
+                Scripts.Object("#level", gated.transform).transform.localPosition = new Vector3(0f, 0f, z);
+            }
+            Scripts.Set(worldObj, "levelsTr", plain.transform);
+            Scripts.Set(worldObj, "levelsWithGateTr", gated.transform);
+        }
+
+        /// <summary>An inactive object under the pool, with the script, that the pool copies
+        /// (a prefab of the scene's pool).</summary>
+        static GameObject Template(Component pool, string name, string className)
+        {
+            var go = Scripts.Object(name, pool.transform, false);
+            Scripts.Add(go, className);
+            return go;
         }
 
         static void BuildGameScene()
         {
             // The scene's injector wakes first; it finds the map system, character, drag control,
-            // skills and hint status below (FindObjectOfType) and hands them out.
+            // skills and hint status below (FindObjectOfType) and hands them out, with GameScene.
             var injector = Scripts.New("GameSceneServiceInjector");
-            var scene = Scripts.New("GameScene");
-            Scripts.Set(injector, "gameScene", scene);
+            // The game scene's pool (effects, the boss) ships as a prefab in the data folder.
+            Component pool = null;
+            var poolPrefab = Resources.Load<GameObject>("Pool/GameScenePool");
+            var poolType = Scripts.Find("ObjectPool");
+            if (poolPrefab != null && poolType != null)
+            {
+                pool = UnityEngine.Object.Instantiate(poolPrefab).GetComponent(poolType);
+            }
 
             var rotation = Scripts.New("RotationController");
             var gameCameraGo = Scripts.Object("GameCamera");
@@ -231,6 +302,9 @@ namespace Host
 
             Scripts.New("RuntimeMapSystem");
             var character = Scripts.New("Character");
+            // Its parts (movement, travel, animation states, ...) are awake when GameScene's Awake
+            // initializes the character.
+            Scripts.AddParts(character);
             if (character != null)
             {
                 Scripts.Set(focus, "mainTarget", character.transform);
@@ -243,6 +317,10 @@ namespace Host
             Scripts.New("HintStatus");
             Scripts.New("StatusGroup");
 
+            // GameScene wakes after the objects that its Awake uses (the map system, the view
+            // camera, the status group, ...).
+            var scene = Scripts.New("GameScene");
+            Scripts.Set(injector, "gameScene", scene);
             if (scene != null)
             {
                 Scripts.Set(scene, "rotationController", rotation);
@@ -277,7 +355,7 @@ namespace Host
                     }
                 }
             }
-            BuildSceneUi("GameDebugFunctions");
+            BuildSceneUi("GameDebugFunctions", pool);
         }
 
         // ---- helpers ----

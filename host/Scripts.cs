@@ -110,6 +110,23 @@ namespace Host
             return field == null ? null : field.GetValue(target);
         }
 
+        /// <summary>A field or property of target by name, or null.</summary>
+        public static object Member(object target, string name)
+        {
+            if (target == null)
+            {
+                return null;
+            }
+            var property = target.GetType().GetProperty(name);
+            return property != null ? property.GetValue(target) : Get(target, name);
+        }
+
+        /// <summary>Calls a public method of target by name; null when target is null.</summary>
+        public static object Call(object target, string method, params object[] args)
+        {
+            return target == null ? null : target.GetType().GetMethod(method).Invoke(target, args);
+        }
+
         /// <summary>Adds one entry to a serialized list field (e.g. AEScriptRunner's data).</summary>
         public static void AddToList(object target, string name, object item)
         {
@@ -125,6 +142,33 @@ namespace Host
         {
             var type = Find(className);
             return type == null ? null : Activator.CreateInstance(type, true);
+        }
+
+        /// <summary>
+        /// Makes now the parts that the stand-in would otherwise give owner as placeholders once
+        /// the scene is built: for each unset serialized field of a component type, a child
+        /// named after the field with that component. Made now, they wake before the objects
+        /// added after owner, as the parts in a scene file do.
+        /// </summary>
+        public static void AddParts(Component owner)
+        {
+            if (owner == null)
+            {
+                return;
+            }
+            for (var t = owner.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+            {
+                foreach (var f in t.GetFields(Fields | BindingFlags.DeclaredOnly))
+                {
+                    var serialized = f.IsPublic || f.IsDefined(typeof(SerializeField), true);
+                    if (!serialized || f.IsInitOnly || !typeof(Component).IsAssignableFrom(f.FieldType) || f.FieldType.IsAbstract
+                        || f.FieldType == typeof(Transform) || (UnityEngine.Object)f.GetValue(owner) != null)
+                    {
+                        continue;
+                    }
+                    f.SetValue(owner, Object(f.Name, owner.transform).AddComponent(f.FieldType));
+                }
+            }
         }
 
         /// <summary>The service registered for that class in the game's Locator, or null.</summary>

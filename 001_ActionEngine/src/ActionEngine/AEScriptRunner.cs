@@ -75,11 +75,15 @@ namespace ActionEngine
         }
 
         /// <summary>
-        /// values may be null. Throws when script names no class with a static
-        /// Create(IAEScriptContext).
+        /// values may be null. A runner with no script builds no action (null, which AE.Play
+        /// completes at once); a script naming no class with a static Create(IAEScriptContext)
+        /// throws.
         /// </summary>
         public ActionBase Create(Dictionary<string, object> values)
         {
+            if (string.IsNullOrEmpty(script)) {
+                return null;
+            }
             return FindBuilder(script)(new Context(this, values));
         }
 
@@ -125,12 +129,12 @@ namespace ActionEngine
         static Func<IAEScriptContext, ActionBase> FindBuilder(string name)
         {
             Func<IAEScriptContext, ActionBase> builder;
-            if (builders_.TryGetValue(name ?? string.Empty, out builder)) {
+            if (builders_.TryGetValue(name, out builder)) {
                 return builder;
             }
             MethodInfo method = null;
             foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies()) {
-                var type = assembly.GetType(name ?? string.Empty, false);
+                var type = assembly.GetType(name, false);
                 if (type == null) {
                     continue;
                 }

@@ -84,6 +84,13 @@ namespace ActionEngine
 
         void OnDestroy()
         {
+            // Forgotten first, so actions played from the kill callbacks go to a new runner.
+            if (ReferenceEquals(forever_, this)) {
+                forever_ = null;
+            }
+            if (ReferenceEquals(scene_, this)) {
+                scene_ = null;
+            }
             for (int i = 0; i < entries_.Count; ++i) {
                 var entry = entries_[i];
                 if (entry.instance.IsPlaying(entry.action)) {
@@ -91,12 +98,6 @@ namespace ActionEngine
                 }
             }
             ReleaseEnded();
-            if (ReferenceEquals(forever_, this)) {
-                forever_ = null;
-            }
-            if (ReferenceEquals(scene_, this)) {
-                scene_ = null;
-            }
         }
     }
 }
