@@ -315,7 +315,27 @@ namespace Host
             Scripts.Add(touchGo, "ClickAndGoController");
             Scripts.New("SkillControls");
             Scripts.New("HintStatus");
-            Scripts.New("StatusGroup");
+            // The status displays are the StatusGroup's children (it collects them with
+            // GetComponentsInChildren): one child per status class.
+            // They are UI (RectTransforms).
+            var statusGroup = Scripts.Add(Scripts.UiObject("StatusGroup"), "StatusGroup");
+            if (statusGroup != null)
+            {
+                foreach (var status in OnePerClass(statusGroup.transform, "IStatusBase", true))
+                {
+                    // The score bar's three stars, each with its on/off animation.
+                    if (status.GetType().Name == "ScoreStatus")
+                    {
+                        foreach (Component star in Scripts.AddArray(status, "stars", 3, true))
+                        {
+                            var active = Scripts.UiObject("activeObj", star.transform);
+                            Scripts.Set(star, "activeObj", active.transform);
+                            Scripts.Set(star, "activateAEX", Runner(star, "activateAEX", "ScoreStatus_StarActivateAEX", "$star_tr", active.transform));
+                            Scripts.Set(star, "deactivateAEX", Runner(star, "deactivateAEX", "ScoreStatus_StarDeactivateAEX", "$star_tr", active.transform));
+                        }
+                    }
+                }
+            }
 
             // GameScene wakes after the objects that its Awake uses (the map system, the view
             // camera, the status group, ...).
@@ -342,17 +362,9 @@ namespace Host
                 // GameScene picks its rule among its children (GetComponentsInChildren): one
                 // child per rule class.
                 var weights = Resources.Load<TextAsset>("PlayMode/weight");
-                var ruleBase = Scripts.Find("PlayModeRuleBase");
-                if (ruleBase != null)
+                foreach (var rule in OnePerClass(scene.transform, "PlayModeRuleBase"))
                 {
-                    foreach (var type in ruleBase.Assembly.GetTypes())
-                    {
-                        if (ruleBase.IsAssignableFrom(type) && !type.IsAbstract)
-                        {
-                            var rule = Scripts.Object(type.Name, scene.transform).AddComponent(type);
-                            Scripts.Set(rule, "weightFile", weights);
-                        }
-                    }
+                    Scripts.Set(rule, "weightFile", weights);
                 }
             }
             BuildSceneUi("GameDebugFunctions", pool);
@@ -394,6 +406,27 @@ namespace Host
                 Scripts.AddToList(runner, "data", data);
             }
             return runner;
+        }
+
+        /// <summary>A child of parent for each script class (not abstract) that is or derives
+        /// from the named class or interface, with that script.</summary>
+        static List<Component> OnePerClass(Transform parent, string baseClass, bool ui = false)
+        {
+            var list = new List<Component>();
+            var baseType = Scripts.Find(baseClass);
+            if (baseType == null)
+            {
+                return list;
+            }
+            foreach (var type in baseType.Assembly.GetTypes())
+            {
+                if (baseType.IsAssignableFrom(type) && typeof(MonoBehaviour).IsAssignableFrom(type) && !type.IsAbstract && !type.IsGenericTypeDefinition)
+                {
+                    var go = ui ? Scripts.UiObject(type.Name, parent) : Scripts.Object(type.Name, parent);
+                    list.Add(go.AddComponent(type));
+                }
+            }
+            return list;
         }
 
         static Sprite BlankSprite(string name)

@@ -41,6 +41,14 @@ namespace Host
             return go;
         }
 
+        /// <summary>A new UI object (with a RectTransform), under parent when one is given.</summary>
+        public static GameObject UiObject(string name, Transform parent = null)
+        {
+            var go = Object(name, parent);
+            go.AddComponent<RectTransform>();
+            return go;
+        }
+
         /// <summary>Adds the script of that class to go; null when the class is not in the build.</summary>
         public static Component Add(GameObject go, string className)
         {
@@ -169,6 +177,26 @@ namespace Host
                     f.SetValue(owner, Object(f.Name, owner.transform).AddComponent(f.FieldType));
                 }
             }
+        }
+
+        /// <summary>Fills an array field of owner with count new children (named field0, field1,
+        /// ...), each with a component of the array's element type.</summary>
+        public static Array AddArray(Component owner, string field, int count, bool ui = false)
+        {
+            var f = owner == null ? null : FindField(owner.GetType(), field);
+            if (f == null || !f.FieldType.IsArray)
+            {
+                return null;
+            }
+            var elementType = f.FieldType.GetElementType();
+            var array = Array.CreateInstance(elementType, count);
+            for (int i = 0; i < count; i++)
+            {
+                var go = ui ? UiObject(field + i, owner.transform) : Object(field + i, owner.transform);
+                array.SetValue(elementType == typeof(GameObject) ? (object)go : go.AddComponent(elementType), i);
+            }
+            f.SetValue(owner, array);
+            return array;
         }
 
         /// <summary>The service registered for that class in the game's Locator, or null.</summary>
