@@ -143,23 +143,47 @@ namespace Host
 
         // ---- scenes ----
 
-        /// <summary>The UI that each scene holds: the debug console (with the scene's debug
-        /// functions), the common buttons, toasts and the top canvas.</summary>
-        static void BuildSceneUi(string debugFuncClass, Component pool)
+        /// <summary>
+        /// The UI that each scene holds, on the scene's canvas: the debug console (with the
+        /// scene's debug functions), the common buttons with the scene's object pool
+        /// (ObjectPool.Default), the top canvas (black and white boards, heart, jewel and cube
+        /// bars) and the toasts. Returns the canvas, for the scene's own UI.
+        /// </summary>
+        static Transform BuildSceneUi(string debugFuncClass, Component pool)
         {
-            Scripts.Set(Scripts.New("DebugWindow"), "debugFuncClass", debugFuncClass);
-            // The scene's object pool (ObjectPool.Default) is the one CommonLayout holds.
-            Scripts.Set(Scripts.New("CommonLayout"), "objectPool", pool ?? Scripts.New("ObjectPool"));
-            Scripts.New("TopCanvas");
-            var toast = Scripts.New("Toast");
+            var canvas = Scripts.UiObject("Canvas");
+            canvas.AddComponent<Canvas>();
+            var ui = canvas.transform;
+            Scripts.Set(Scripts.NewUi("DebugWindow", ui), "debugFuncClass", debugFuncClass);
+            Scripts.Set(Scripts.NewUi("CommonLayout", ui), "objectPool", pool ?? Scripts.New("ObjectPool"));
+            var top = Scripts.NewUi("TopCanvas", ui);
+            if (top != null)
+            {
+                Scripts.Set(top, "blackBoard", Board(top, "blackBoard", "BlackBoard"));
+                Scripts.Set(top, "whiteBoard", Board(top, "whiteBoard", "WhiteBoard"));
+                Scripts.NewUi("HeartBarController", top.transform);
+                Scripts.NewUi("JewelBarController", top.transform);
+                Scripts.NewUi("CubeBarController", top.transform);
+            }
+            var toast = Scripts.NewUi("Toast", ui);
             if (toast != null)
             {
                 // ToastBody fades with the CanvasGroup of its own object.
-                var body = Scripts.Object("toastObj", toast.transform);
+                var body = Scripts.UiObject("toastObj", toast.transform);
                 body.AddComponent<CanvasGroup>();
                 Scripts.Set(toast, "toastObj", Scripts.Add(body, "ToastBody"));
                 Scripts.Set(toast, "onToastShow", (Action)(() => pendingToast_ = toast));
             }
+            return ui;
+        }
+
+        // A full-screen board (an Image) of the top canvas, with its script.
+        static GameObject Board(Component top, string name, string className)
+        {
+            var go = Scripts.UiObject(name, top.transform);
+            go.AddComponent<Image>();
+            Scripts.Add(go, className);
+            return go;
         }
 
         static void BuildLoginScene()
@@ -194,6 +218,11 @@ namespace Host
                 });
             }
 
+            BuildSceneUi("WorldMapDebugFunctions", pool);
+            Scripts.New("HiddenLevelController");
+            Scripts.New("CubeLevelController");
+            Scripts.New("GraySpreadController");
+
             var cameraGo = Scripts.Object("MainCamera");
             cameraGo.tag = "MainCamera";
             cameraGo.AddComponent<Camera>();
@@ -225,7 +254,6 @@ namespace Host
             }
             Scripts.Set(injector, "world3DScene", scene);
             Scripts.Set(injector, "curvedCamera", curved);
-            BuildSceneUi("WorldMapDebugFunctions", pool);
         }
 
         /// <summary>
@@ -291,6 +319,28 @@ namespace Host
                 pool = UnityEngine.Object.Instantiate(poolPrefab).GetComponent(poolType);
             }
 
+            var ui = BuildSceneUi("GameDebugFunctions", pool);
+            // The game's own UI and effects, which its scripts find by their static instance.
+            foreach (var name in new[] { "CharacterControlDisplay", "ClickFlag", "InGameDescText", "TutorialBlackBoard", "FeedbackNoticeController" })
+            {
+                Scripts.NewUi(name, ui);
+            }
+            // Fields of the abstract Graphic type: a text and two images.
+            Scripts.SetPart(Scripts.NewUi("Letterbox", ui), "skipText", typeof(Text));
+            Scripts.SetPart(Scripts.NewUi("BossWarning", ui), "skipText", typeof(Text));
+            var resultBackground = Scripts.NewUi("ResultBackgroundDisplay", ui);
+            Scripts.SetPart(resultBackground, "rayColor", typeof(Image));
+            Scripts.SetPart(resultBackground, "glowColor", typeof(Image));
+            var controlDisplay = ui.Find("CharacterControlDisplay");
+            if (controlDisplay != null)
+            {
+                // It slides in and out.
+                Scripts.Add(controlDisplay.gameObject, "EvledorAnchoredPositionFlip");
+            }
+            Scripts.New("TouchGrid");
+            Scripts.New("ContrastController");
+            Scripts.New("SkySystem");
+
             var rotation = Scripts.New("RotationController");
             var gameCameraGo = Scripts.Object("GameCamera");
             gameCameraGo.tag = "MainCamera";
@@ -313,6 +363,7 @@ namespace Host
             var touchGo = Scripts.Object("TouchControl");
             Scripts.Set(Scripts.Add(touchGo, "DragToRotationController"), "rotationController", rotation);
             Scripts.Add(touchGo, "ClickAndGoController");
+            Scripts.Add(touchGo, "DragTrailController");
             Scripts.New("SkillControls");
             Scripts.New("HintStatus");
             // The status displays are the StatusGroup's children (it collects them with
@@ -367,7 +418,6 @@ namespace Host
                     Scripts.Set(rule, "weightFile", weights);
                 }
             }
-            BuildSceneUi("GameDebugFunctions", pool);
         }
 
         // ---- helpers ----

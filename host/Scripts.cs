@@ -67,6 +67,18 @@ namespace Host
             return Object(type.Name, parent).AddComponent(type);
         }
 
+        /// <summary>A new UI object (RectTransform) named after the class, with that script; null
+        /// when the class is not in the build.</summary>
+        public static Component NewUi(string className, Transform parent)
+        {
+            var type = Find(className);
+            if (type == null)
+            {
+                return null;
+            }
+            return UiObject(type.Name, parent).AddComponent(type);
+        }
+
         /// <summary>
         /// Sets a field (any visibility, base classes too) of target; a dotted path reaches into a
         /// serializable class, e.g. "features.isPremium". Nothing happens when target is null.
@@ -177,6 +189,20 @@ namespace Host
                     f.SetValue(owner, Object(f.Name, owner.transform).AddComponent(f.FieldType));
                 }
             }
+        }
+
+        /// <summary>Sets a field of owner to a new child named after the field, with a component
+        /// of the given type (for a field of an abstract type, such as Graphic, that the
+        /// stand-in leaves unset).</summary>
+        public static Component SetPart(Component owner, string field, Type type)
+        {
+            if (owner == null)
+            {
+                return null;
+            }
+            var part = UiObject(field, owner.transform).AddComponent(type);
+            Set(owner, field, part);
+            return part;
         }
 
         /// <summary>Fills an array field of owner with count new children (named field0, field1,

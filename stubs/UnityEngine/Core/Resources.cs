@@ -361,7 +361,8 @@ namespace UnityEngine
             {
                 foreach (var ch in v.EnumerateArray())
                 {
-                    BuildObject(ch, "GameObject", t, fields);
+                    // The object's transform now, which a RectTransform component may have replaced.
+                    BuildObject(ch, "GameObject", go.transform_, fields);
                 }
             }
             return go;

@@ -7,7 +7,6 @@ namespace UnityEngine
 {
     public class RuntimeAnimatorController : Object
     {
-        public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
     }
 
     public enum WrapMode
@@ -23,9 +22,7 @@ namespace UnityEngine
     public class AnimationClip : Object
     {
         public float length { get; set; }
-        public float frameRate { get; set; } = 60f;
         public WrapMode wrapMode { get; set; }
-        public bool legacy { get; set; }
     }
 
     public class Animator : Behaviour
@@ -100,12 +97,6 @@ namespace UnityEngine
             }
         }
 
-        public float normalizedTime
-        {
-            get { return length > 0f ? time / length : 0f; }
-            set { time = value * length; }
-        }
-
         // A clip that does not loop ends once its time passes its length.
         internal bool Finished
         {
@@ -123,7 +114,6 @@ namespace UnityEngine
         List<AnimationState> states_ = new List<AnimationState>();
 
         public AnimationClip clip { get; set; }
-        public bool playAutomatically { get; set; } = true;
         public WrapMode wrapMode { get; set; }
 
         public AnimationState this[string name]
@@ -156,12 +146,6 @@ namespace UnityEngine
         {
             AnimationState s = this[name];
             return s != null ? s.clip : null;
-        }
-
-        public int GetClipCount()
-        {
-            SyncStates();
-            return states_.Count;
         }
 
         // The default clip is always one of the states, under its own name.

@@ -6,8 +6,6 @@ namespace UnityEngine
     {
         // The sound files are not here: a blank clip is silent and 0 seconds long unless given a length.
         public float length { get; set; }
-        public int frequency { get; set; } = 44100;
-        public int channels { get; set; } = 2;
     }
 
     public class AudioSource : Behaviour

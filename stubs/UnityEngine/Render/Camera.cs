@@ -38,7 +38,6 @@ namespace UnityEngine
         public Color backgroundColor { get; set; } = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
         public RenderTexture targetTexture { get; set; }
         public TransparencySortMode transparencySortMode { get; set; }
-        public Vector3 transparencySortAxis { get; set; } = new Vector3(0f, 0f, 1f);
         // Normalized viewport rectangle on the screen.
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 
@@ -69,7 +68,6 @@ namespace UnityEngine
             }
         }
 
-        public static int allCamerasCount { get { return allCameras.Length; } }
 
         public int pixelWidth
         {
@@ -102,11 +100,6 @@ namespace UnityEngine
             set { aspect_ = value; }
         }
 
-        public void ResetAspect()
-        {
-            aspect_ = -1f;
-        }
-
         // World to view space (the camera looks along -Z in view space), from the transform unless set.
         public Matrix4x4 worldToCameraMatrix
         {
@@ -129,19 +122,6 @@ namespace UnityEngine
         public void ResetWorldToCameraMatrix()
         {
             customView_ = false;
-        }
-
-        public Matrix4x4 projectionMatrix
-        {
-            get
-            {
-                if (orthographic)
-                {
-                    float h = orthographicSize, w = h * aspect;
-                    return Matrix4x4.Ortho(-w, w, -h, h, nearClipPlane, farClipPlane);
-                }
-                return Matrix4x4.Perspective(fieldOfView, aspect, nearClipPlane, farClipPlane);
-            }
         }
 
         // Half the view's height and width at the given distance in front of the camera.
@@ -220,7 +200,6 @@ namespace UnityEngine
             backgroundColor = other.backgroundColor;
             targetTexture = other.targetTexture;
             transparencySortMode = other.transparencySortMode;
-            transparencySortAxis = other.transparencySortAxis;
             rect = other.rect;
             aspect_ = other.aspect_;
             customView_ = other.customView_;

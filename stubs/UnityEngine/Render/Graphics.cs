@@ -25,17 +25,8 @@ namespace UnityEngine
         public static Color fogColor { get; set; } = new Color(0.5f, 0.5f, 0.5f, 1f);
     }
 
-    public enum LightType
-    {
-        Spot = 0,
-        Directional = 1,
-        Point = 2,
-        Area = 3,
-    }
-
     public class Light : Behaviour
     {
-        public LightType type { get; set; } = LightType.Point;
         public Color color { get; set; } = Color.white;
         public float intensity { get; set; } = 1f;
         public float shadowStrength { get; set; } = 1f;

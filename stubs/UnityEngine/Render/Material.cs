@@ -22,7 +22,6 @@ namespace UnityEngine
 
         public int renderQueue { get; set; } = 2000;
 
-        public bool isSupported { get { return true; } }
 
         // Shaders are known by name only; the same name gives the same shader.
         public static Shader Find(string name)
@@ -118,7 +117,6 @@ namespace UnityEngine
         Shader shader_;
         int renderQueue_ = -1;
         List<Property> properties_ = new List<Property>();
-        List<string> keywords_ = new List<string>();
 
         // A blank material (the stand-in's placeholder for art that is not here).
         Material()
@@ -180,15 +178,6 @@ namespace UnityEngine
             return i >= 0;
         }
 
-        public bool HasProperty(string name)
-        {
-            foreach (Property p in properties_)
-            {
-                if (p.name == name) return true;
-            }
-            return false;
-        }
-        public bool HasProperty(int nameID) { return HasProperty(Shader.IDToName(nameID)); }
 
         public void SetFloat(string name, float value) { Set(name, Kind.Float, new Vector4(value, 0f, 0f, 0f), null); }
         public void SetFloat(int nameID, float value) { SetFloat(Shader.IDToName(nameID), value); }
@@ -234,17 +223,10 @@ namespace UnityEngine
         }
         public Texture GetTexture(int nameID) { return GetTexture(Shader.IDToName(nameID)); }
 
-        public void EnableKeyword(string keyword)
-        {
-            if (!keywords_.Contains(keyword)) keywords_.Add(keyword);
-        }
-        public void DisableKeyword(string keyword) { keywords_.Remove(keyword); }
-        public bool IsKeywordEnabled(string keyword) { return keywords_.Contains(keyword); }
 
         public void CopyPropertiesFromMaterial(Material mat)
         {
             foreach (Property p in mat.properties_) Set(p.name, p.kind, p.value, p.texture);
-            foreach (string k in mat.keywords_) EnableKeyword(k);
         }
     }
 }

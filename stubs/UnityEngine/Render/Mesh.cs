@@ -59,23 +59,6 @@ namespace UnityEngine
         public Vector2[] uv4 { get { return Copy(uv4_); } set { uv4_ = Copy(value); } }
         public Color[] colors { get { return Copy(colors_); } set { colors_ = Copy(value); } }
 
-        public Color32[] colors32
-        {
-            get
-            {
-                Color32[] r = new Color32[colors_.Length];
-                for (int i = 0; i < r.Length; i++) r[i] = colors_[i];
-                return r;
-            }
-            set
-            {
-                Color[] c = new Color[value == null ? 0 : value.Length];
-                for (int i = 0; i < c.Length; i++) c[i] = value[i];
-                colors_ = c;
-            }
-        }
-
-        public int vertexCount { get { return vertices_.Length; } }
 
         public int subMeshCount
         {
@@ -112,7 +95,6 @@ namespace UnityEngine
             return Copy(subMeshes_[submesh]);
         }
 
-        public int[] GetIndices(int submesh) { return GetTriangles(submesh); }
 
         public void SetTriangles(int[] triangles, int submesh) { SetTriangles(triangles, submesh, true); }
 
@@ -137,8 +119,6 @@ namespace UnityEngine
 
         public void SetVertices(List<Vector3> inVertices) { vertices_ = inVertices.ToArray(); }
         public void SetNormals(List<Vector3> inNormals) { normals_ = inNormals.ToArray(); }
-        public void SetTangents(List<Vector4> inTangents) { tangents_ = inTangents.ToArray(); }
-        public void SetColors(List<Color> inColors) { colors_ = inColors.ToArray(); }
 
         public void SetUVs(int channel, List<Vector2> uvs)
         {
@@ -151,12 +131,6 @@ namespace UnityEngine
                 case 3: uv4_ = a; break;
                 default: throw new ArgumentException("The uv channel must be 0..3");
             }
-        }
-
-        public void GetVertices(List<Vector3> vertices)
-        {
-            vertices.Clear();
-            vertices.AddRange(vertices_);
         }
 
         public void Clear() { Clear(true); }
@@ -204,24 +178,6 @@ namespace UnityEngine
         }
 
         // Area-weighted face normals summed per vertex.
-        public void RecalculateNormals()
-        {
-            Vector3[] n = new Vector3[vertices_.Length];
-            foreach (int[] tris in subMeshes_)
-            {
-                for (int i = 0; i + 2 < tris.Length; i += 3)
-                {
-                    Vector3 a = vertices_[tris[i]], b = vertices_[tris[i + 1]], c = vertices_[tris[i + 2]];
-                    Vector3 f = Vector3.Cross(b - a, c - a);
-                    n[tris[i]] += f;
-                    n[tris[i + 1]] += f;
-                    n[tris[i + 2]] += f;
-                }
-            }
-            for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
-            normals_ = n;
-        }
-
         public void CombineMeshes(CombineInstance[] combine) { CombineMeshes(combine, true, true); }
 
         public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes) { CombineMeshes(combine, mergeSubMeshes, true); }

@@ -13,13 +13,12 @@ namespace UnityEngine
         public bool loop { get; set; } = true;
         public float duration { get; set; } = 5f;
         public bool playOnAwake { get; set; } = true;
-        public bool useUnscaledTime { get; set; }
 
         public float startLifetime { get; set; } = 5f;
 
         public bool enableEmission { get; set; } = true;
 
-        float Now { get { return useUnscaledTime ? Time.unscaledTime : Time.time; } }
+        float Now { get { return Time.time; } }
 
         float Lifetime { get { return startLifetime; } }
 
@@ -41,8 +40,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isStopped { get { return !isPlaying && !paused_; } }
-        public bool isPaused { get { return paused_; } }
 
         public bool IsAlive() { return IsAlive(true); }
 

@@ -136,8 +136,6 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public const int DefaultRaycastLayers = ~(1 << 2);
-        public const int AllLayers = ~0;
 
         // Unity's default: raycasts also hit trigger colliders.
         public static bool queriesHitTriggers { get; set; } = true;

@@ -10,7 +10,6 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
 
         public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
 
         // Nothing is culled: visible while enabled on an active object.
         public bool isVisible
@@ -100,8 +99,6 @@ namespace UnityEngine
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
     }
 
     public class ParticleSystemRenderer : Renderer

@@ -21,13 +21,6 @@ namespace UnityEngine
         MirrorOnce = 3,
     }
 
-    public enum FilterMode
-    {
-        Point = 0,
-        Bilinear = 1,
-        Trilinear = 2,
-    }
-
     public enum RenderTextureFormat
     {
         ARGB32 = 0,
@@ -43,7 +36,6 @@ namespace UnityEngine
         public virtual int width { get; set; }
         public virtual int height { get; set; }
         public TextureWrapMode wrapMode { get; set; }
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
     }
 
     // Keeps its pixels; starts blank (clear), as a new texture's contents are undefined.
@@ -132,19 +124,14 @@ namespace UnityEngine
         // The render target that is "current"; only remembered.
         public static RenderTexture active { get; set; }
 
-        public bool IsCreated() { return created_; }
-
-        bool created_;
-
+        // No GPU memory here: creating and releasing have nothing to do.
         public bool Create()
         {
-            created_ = true;
             return true;
         }
 
         public void Release()
         {
-            created_ = false;
         }
 
         public void MarkRestoreExpected()

@@ -70,7 +70,6 @@ namespace UnityEngine
         {
             public byte[] bytes = new byte[0];
             public string error;
-            public Dictionary<string, string> headers = new Dictionary<string, string>();
         }
 
         readonly Task<Result> task_;
@@ -121,7 +120,6 @@ namespace UnityEngine
             }
         }
 
-        public Dictionary<string, string> responseHeaders { get { return Wait().headers; } }
 
         Result Wait()
         {
@@ -179,8 +177,6 @@ namespace UnityEngine
                 using (HttpResponseMessage response = await client_.SendAsync(request).ConfigureAwait(false))
                 {
                     r.bytes = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
-                    foreach (var h in response.Headers) r.headers[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-                    foreach (var h in response.Content.Headers) r.headers[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
                     if (!response.IsSuccessStatusCode)
                     {
                         r.error = (int)response.StatusCode + " " + response.ReasonPhrase;
