@@ -35,7 +35,8 @@ namespace Host
 
         /// <summary>
         /// Sets persistentDataPath (made if missing), builds the app's objects, registers the
-        /// scenes and loads "LoginScene", which comes up in the coming frame.
+        /// scenes and loads "LoginScene", which comes up in the coming frame. Once per process,
+        /// or after PlayerLoop.Reset.
         /// </summary>
         public static void Start(string dataDir, string serverUrl)
         {
@@ -44,6 +45,8 @@ namespace Host
             serverUrl_ = string.IsNullOrEmpty(serverUrl) ? DefaultServerUrl : serverUrl.TrimEnd('/');
             Toasts.Clear();
             Popups.Clear();
+            pendingToast_ = null;
+            shownPopups_.Clear();
 
             SceneManager.RegisterBuilder("LoginScene", BuildLoginScene);
             SceneManager.RegisterBuilder("WorldMapScene", BuildWorldMapScene);
@@ -398,7 +401,7 @@ namespace Host
                 Scripts.Set(scene, "gameCamera", gameCamera);
                 Scripts.Set(scene, "staticUiCamera", uiCamera);
                 Scripts.Set(scene, "shaderVariants", new ShaderVariantCollection());
-                // One theme per world (art is not here, so they are blank).
+                // One theme per world (art is not here: a blank sky).
                 var themes = new List<object>();
                 for (int world = 1; world <= Math.Max(1, WorldCount()); world++)
                 {
@@ -406,6 +409,7 @@ namespace Host
                     if (theme != null)
                     {
                         theme.name = "world" + world;
+                        Scripts.Set(theme, "sky", BlankSprite("sky"));
                         themes.Add(theme);
                     }
                 }

@@ -20,8 +20,8 @@ namespace Host
         public const int FramesPerLine = 60;
         /// <summary>Frames run at start, before the first line is read (5 s: the login is done).</summary>
         public const int BootFrames = 300;
-        /// <summary>Frames run when standard input ends, before quitting (10 s).</summary>
-        public const int FramesAtEnd = 600;
+        /// <summary>Frames run when standard input ends, before quitting (5 s).</summary>
+        public const int FramesAtEnd = 300;
 
         static bool fast_;
 

@@ -64,33 +64,23 @@ namespace UnityEngine
             {
                 Quaternion q = Normalize(this);
                 double qx = q.x, qy = q.y, qz = q.z, qw = q.w;
-                double m12 = 2.0 * (qy * qz - qw * qx);
-                double m02 = 2.0 * (qx * qz + qw * qy);
-                double m22 = 1.0 - 2.0 * (qx * qx + qy * qy);
-                double m10 = 2.0 * (qx * qy + qw * qz);
-                double m11 = 1.0 - 2.0 * (qx * qx + qz * qz);
+                // The rotation matrix R = Ry * Rx * Rz.
                 double m00 = 1.0 - 2.0 * (qy * qy + qz * qz);
                 double m01 = 2.0 * (qx * qy - qw * qz);
-                double ex, ey, ez;
-                double sinX = -m12;
-                if (sinX >= 0.999999)
-                {
-                    ex = Math.PI / 2.0;
-                    ey = Math.Atan2(m01, m00);
-                    ez = 0.0;
-                }
-                else if (sinX <= -0.999999)
-                {
-                    ex = -Math.PI / 2.0;
-                    ey = Math.Atan2(-m01, m00);
-                    ez = 0.0;
-                }
-                else
-                {
-                    ex = Math.Asin(sinX);
-                    ey = Math.Atan2(m02, m22);
-                    ez = Math.Atan2(m10, m11);
-                }
+                double m02 = 2.0 * (qx * qz + qw * qy);
+                double m10 = 2.0 * (qx * qy + qw * qz);
+                double m11 = 1.0 - 2.0 * (qx * qx + qz * qz);
+                double m12 = 2.0 * (qy * qz - qw * qx);
+                double m20 = 2.0 * (qx * qz - qw * qy);
+                double m21 = 2.0 * (qy * qz + qw * qx);
+                double m22 = 1.0 - 2.0 * (qx * qx + qy * qy);
+                // z from row 1 (cos x * (sin z, cos z)); at gimbal lock (x = +-90) z is taken as 0.
+                double cosX = Math.Sqrt(m02 * m02 + m22 * m22);
+                double ez = cosX < 1e-6 ? 0.0 : Math.Atan2(m10, m11);
+                // Then x and y from R * Rz^-1 = Ry * Rx, whose entries are well conditioned.
+                double cz = Math.Cos(ez), sz = Math.Sin(ez);
+                double ex = Math.Atan2(-m12, m10 * sz + m11 * cz);
+                double ey = Math.Atan2(-(m20 * cz - m21 * sz), m00 * cz - m01 * sz);
                 return new Vector3(Wrap360(ex * 180.0 / Math.PI), Wrap360(ey * 180.0 / Math.PI), Wrap360(ez * 180.0 / Math.PI));
             }
             set { this = Euler(value); }

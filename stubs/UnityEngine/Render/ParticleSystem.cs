@@ -4,53 +4,50 @@ namespace UnityEngine
 {
     public class ParticleSystem : Component
     {
+        // Plain fields (Unity has properties of these names), so that a prefab file can set them by name.
+        // Defaults as in a new Unity particle system.
+        public bool loop = true;
+        public float duration = 5f;
+        public float startLifetime = 5f;
+        public bool enableEmission = true;
+
         bool playing_;
         bool paused_;
+        // Frame time when the current play started (moved on resume so that time continues).
         float playedAt_;
-        // Time simulated by Simulate while not playing.
-        float simulated_;
+        // Where time stands while paused (also after Simulate).
+        float pausedTime_;
 
-        public bool loop { get; set; } = true;
-        public float duration { get; set; } = 5f;
-        public bool playOnAwake { get; set; } = true;
-
-        public float startLifetime { get; set; } = 5f;
-
-        public bool enableEmission { get; set; } = true;
-
-        float Now { get { return Time.time; } }
-
-        float Lifetime { get { return startLifetime; } }
-
+        // Seconds since Play.
         public float time
         {
             get
             {
                 if (paused_) return pausedTime_;
-                return playing_ ? Now - playedAt_ : simulated_;
+                return playing_ ? Time.time - playedAt_ : 0f;
             }
         }
 
         public bool isPlaying
         {
-            get
-            {
-                if (!playing_ || paused_) return false;
-                return loop || time < duration + Lifetime;
-            }
+            get { return !paused_ && HasParticles; }
         }
 
+        // Started (playing or paused) and not yet past its duration and the last particles' lifetime.
+        bool HasParticles
+        {
+            get { return playing_ && (loop || time < duration + startLifetime); }
+        }
 
-        public bool IsAlive() { return IsAlive(true); }
-
+        // Itself or, withChildren, one of the systems below it still has particles.
         public bool IsAlive(bool withChildren)
         {
-            if (isPlaying || paused_) return true;
+            if (HasParticles) return true;
             if (withChildren)
             {
                 foreach (ParticleSystem ps in Children())
                 {
-                    if (ps.isPlaying || ps.paused_) return true;
+                    if (ps.HasParticles) return true;
                 }
             }
             return false;
@@ -58,6 +55,7 @@ namespace UnityEngine
 
         public void Play() { Play(true); }
 
+        // Starts from the beginning, or resumes a paused system; one already playing goes on.
         public void Play(bool withChildren)
         {
             foreach (ParticleSystem ps in Affected(withChildren))
@@ -66,28 +64,12 @@ namespace UnityEngine
                 {
                     ps.paused_ = false;
                     ps.playing_ = true;
-                    ps.playedAt_ = ps.Now - ps.pausedTime_;
-                    ps.simulated_ = 0f;
+                    ps.playedAt_ = Time.time - ps.pausedTime_;
                     continue;
                 }
                 if (ps.isPlaying) continue;
                 ps.playing_ = true;
-                ps.playedAt_ = ps.Now;
-                ps.simulated_ = 0f;
-            }
-        }
-
-        float pausedTime_;
-
-        public void Pause() { Pause(true); }
-
-        public void Pause(bool withChildren)
-        {
-            foreach (ParticleSystem ps in Affected(withChildren))
-            {
-                if (!ps.isPlaying) continue;
-                ps.pausedTime_ = ps.time;
-                ps.paused_ = true;
+                ps.playedAt_ = Time.time;
             }
         }
 
@@ -99,20 +81,8 @@ namespace UnityEngine
             {
                 ps.playing_ = false;
                 ps.paused_ = false;
-                ps.simulated_ = 0f;
             }
         }
-
-        public void Clear() { Clear(true); }
-
-        // No particles exist here, so there is nothing to clear.
-        public void Clear(bool withChildren)
-        {
-        }
-
-        public void Simulate(float t) { Simulate(t, true, true); }
-
-        public void Simulate(float t, bool withChildren) { Simulate(t, withChildren, true); }
 
         // Moves the system's time on by t (from zero when restart) and leaves it paused, as Unity does.
         public void Simulate(float t, bool withChildren, bool restart)
@@ -120,9 +90,8 @@ namespace UnityEngine
             foreach (ParticleSystem ps in Affected(withChildren))
             {
                 float from = restart ? 0f : ps.time;
-                ps.playing_ = false;
-                ps.simulated_ = from + t;
-                ps.pausedTime_ = ps.simulated_;
+                ps.playing_ = true;
+                ps.pausedTime_ = from + t;
                 ps.paused_ = true;
             }
         }
