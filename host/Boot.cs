@@ -216,7 +216,7 @@ namespace Host
                 Scripts.Set(pool, "objectPrefabs", new[]
                 {
                     Template(pool, "LevelObject", "LevelObject2"),
-                    Template(pool, "GateObject", "GateObject2"),
+                    GateTemplate(pool),
                     Template(pool, "FriendPin", "FriendPin"),
                 });
             }
@@ -268,6 +268,10 @@ namespace Host
         {
             var go = Scripts.Object("World" + world, worldMap);
             var worldObj = Scripts.Add(go, "WorldObject2");
+            if (worldObj == null)
+            {
+                return;
+            }
             var size = (float)Scripts.Get(worldObj, "size");
             go.transform.localPosition = new Vector3(0f, 0f, (world - 1) * size);
 
@@ -308,6 +312,28 @@ namespace Host
             return go;
         }
 
+        /// <summary>The gate marker's template, with its opening (GateUnlockAEX): the gate shakes,
+        /// its closed part slides away and the keys move from the closed to the open position
+        /// (GateObject2 fills those two in).</summary>
+        static GameObject GateTemplate(Component pool)
+        {
+            var go = Template(pool, "GateObject", "GateObject2");
+            var gate = go.GetComponent(Scripts.Find("GateObject2"));
+            var keys = Scripts.Object("keys", go.transform);
+            Scripts.Set(gate, "keysTransformCorrector", Scripts.Add(keys, "StaticTransformCorrector"));
+            var runner = Runner(gate, "unlockAEX", "GateUnlockAEX", "$gate_tr", go.transform, "$keys_go", keys,
+                "$closed_tr", Scripts.Object("closed", go.transform).transform, "$open_tr", Scripts.Object("open", go.transform).transform);
+            foreach (var key in new[] { "$keys_closed_pos", "$keys_open_pos" })
+            {
+                var data = Scripts.Make("ActionEngine.AEScriptData");
+                Scripts.Set(data, "key", key);
+                Scripts.Set(data, "type", "Vector3");
+                Scripts.AddToList(runner, "data", data);
+            }
+            Scripts.Set(gate, "unlockAEX", runner);
+            return go;
+        }
+
         static void BuildGameScene()
         {
             // The scene's injector wakes first; it finds the map system, character, drag control,
@@ -324,7 +350,7 @@ namespace Host
 
             var ui = BuildSceneUi("GameDebugFunctions", pool);
             // The game's own UI and effects, which its scripts find by their static instance.
-            foreach (var name in new[] { "CharacterControlDisplay", "ClickFlag", "InGameDescText", "TutorialBlackBoard", "FeedbackNoticeController" })
+            foreach (var name in new[] { "CharacterControlDisplay", "ClickFlag", "InGameDescText", "TutorialBlackBoard", "FeedbackNoticeController", "MenuDisplay" })
             {
                 Scripts.NewUi(name, ui);
             }
@@ -369,9 +395,8 @@ namespace Host
             Scripts.Add(touchGo, "DragTrailController");
             Scripts.New("SkillControls");
             Scripts.New("HintStatus");
-            // The status displays are the StatusGroup's children (it collects them with
-            // GetComponentsInChildren): one child per status class.
-            // They are UI (RectTransforms).
+            // The status displays (UI) are the StatusGroup's children, which it collects with
+            // GetComponentsInChildren: one child per status class.
             var statusGroup = Scripts.Add(Scripts.UiObject("StatusGroup"), "StatusGroup");
             if (statusGroup != null)
             {
@@ -401,19 +426,11 @@ namespace Host
                 Scripts.Set(scene, "gameCamera", gameCamera);
                 Scripts.Set(scene, "staticUiCamera", uiCamera);
                 Scripts.Set(scene, "shaderVariants", new ShaderVariantCollection());
-                // One theme per world (art is not here: a blank sky).
-                var themes = new List<object>();
-                for (int world = 1; world <= Math.Max(1, WorldCount()); world++)
-                {
-                    var theme = ScriptableObject.CreateInstance("ThemePackage");
-                    if (theme != null)
-                    {
-                        theme.name = "world" + world;
-                        Scripts.Set(theme, "sky", BlankSprite("sky"));
-                        themes.Add(theme);
-                    }
-                }
-                Scripts.Set(scene, "themes", themes.ToArray());
+                // The worlds' themes, in world order (data folder "Themes": World1, World2, ...).
+                var themeType = Scripts.Find("ThemePackage");
+                var themes = themeType == null ? new UnityEngine.Object[0] : Resources.LoadAll("Themes", themeType);
+                Array.Sort(themes, (a, b) => string.CompareOrdinal(a.name, b.name));
+                Scripts.Set(scene, "themes", themes);
                 // GameScene picks its rule among its children (GetComponentsInChildren): one
                 // child per rule class.
                 var weights = Resources.Load<TextAsset>("PlayMode/weight");

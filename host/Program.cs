@@ -23,7 +23,9 @@ namespace Host
         /// <summary>Frames run when standard input ends, before quitting (5 s).</summary>
         public const int FramesAtEnd = 300;
 
-        static bool fast_;
+        /// <summary>Frames at 60 per second of wall-clock time (on) or as fast as they go (off,
+        /// --fast; a test that calls Execute may turn it off).</summary>
+        public static bool RealTime = true;
 
         public static int Main(string[] args)
         {
@@ -41,7 +43,7 @@ namespace Host
                 }
                 else if (args[i] == "--fast")
                 {
-                    fast_ = true;
+                    RealTime = false;
                 }
                 else
                 {
@@ -77,8 +79,9 @@ namespace Host
             return Quit();
         }
 
-        /// <summary>One line of input; false when the host is to quit.</summary>
-        static bool Execute(string line)
+        /// <summary>One line of input (a host line or a debug-console command), then its frames;
+        /// false when the host is to quit.</summary>
+        public static bool Execute(string line)
         {
             Console.WriteLine("> " + line);
             var parts = line.Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
@@ -145,7 +148,7 @@ namespace Host
             for (int i = 0; i < n && !PlayerLoop.QuitRequested; i++)
             {
                 PlayerLoop.RunFrame();
-                if (!fast_)
+                if (RealTime)
                 {
                     var ahead = (i + 1) * 1000 / 60 - clock.ElapsedMilliseconds;
                     if (ahead > 0)

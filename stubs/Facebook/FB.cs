@@ -17,7 +17,16 @@ namespace Facebook.Unity
         public const string LocalUserId = "100000000000001";
         public const string LocalUserName = "Local Player";
 
-        public static bool IsInitialized { get; private set; }
+        /// <summary>
+        /// True while the SDK's object made by Init lives: a restarted app (PlayerLoop.Reset destroys
+        /// every object) starts uninitialized.
+        /// </summary>
+        public static bool IsInitialized
+        {
+            get { return sdkObject_ != null; }
+        }
+
+        static GameObject sdkObject_;
 
         public static bool IsLoggedIn
         {
@@ -26,7 +35,8 @@ namespace Facebook.Unity
 
         public static void Init(InitDelegate onInitComplete = null)
         {
-            IsInitialized = true;
+            sdkObject_ = new GameObject("UnityFacebookSDKPlugin");
+            UnityEngine.Object.DontDestroyOnLoad(sdkObject_);
             Debug.Log("[Facebook] initialized");
             if (onInitComplete != null)
             {

@@ -483,7 +483,12 @@ namespace UnityEngine
             }
             foreach (var prop in e.EnumerateObject())
             {
-                var f = type.GetField(prop.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                // A private field of a base class (UnityEventBase's calls) is found on that class.
+                FieldInfo f = null;
+                for (var t = type; f == null && t != null; t = t.BaseType)
+                {
+                    f = t.GetField(prop.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                }
                 if (f == null)
                 {
                     throw new InvalidOperationException(type.Name + " has no field " + prop.Name);

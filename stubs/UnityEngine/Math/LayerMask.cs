@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine.LayerMask): a bit mask of layers, and the layer name table.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {

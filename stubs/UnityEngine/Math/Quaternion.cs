@@ -17,9 +17,7 @@ namespace UnityEngine
 
         public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
 
-        public void Set(float newX, float newY, float newZ, float newW) { x = newX; y = newY; z = newZ; w = newW; }
 
-        public Quaternion normalized { get { return Normalize(this); } }
         public void Normalize() { this = Normalize(this); }
 
         public static Quaternion Normalize(Quaternion q)

@@ -54,7 +54,6 @@ namespace UnityEngine
 
         public void Set(float newX, float newY, float newZ) { x = newX; y = newY; z = newZ; }
         public void Normalize() { this = Normalize(this); }
-        public void Scale(Vector3 scale) { x *= scale.x; y *= scale.y; z *= scale.z; }
 
         public static Vector3 Normalize(Vector3 value)
         {
@@ -136,10 +135,6 @@ namespace UnityEngine
         public override string ToString()
         {
             return "(" + F(x, "F1") + ", " + F(y, "F1") + ", " + F(z, "F1") + ")";
-        }
-        public string ToString(string format)
-        {
-            return "(" + F(x, format) + ", " + F(y, format) + ", " + F(z, format) + ")";
         }
         internal static string F(float v, string format)
         {

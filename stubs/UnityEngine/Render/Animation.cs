@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine.Animator, Animation, AnimationClip, AnimationState, RuntimeAnimatorController):
 // plain, nothing moves; they remember what is played and for how long, on the stand-in's frame time.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -29,24 +28,12 @@ namespace UnityEngine
     {
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
-        // The state last asked for by Play, and the frame time when it was.
+        // The state last asked for by Play (nothing animates here).
         internal string playingState_;
-        internal float playingSince_;
 
         public void Play(string stateName)
         {
-            Play(stateName, -1, float.NegativeInfinity);
-        }
-
-        public void Play(string stateName, int layer)
-        {
-            Play(stateName, layer, float.NegativeInfinity);
-        }
-
-        public void Play(string stateName, int layer, float normalizedTime)
-        {
             playingState_ = stateName;
-            playingSince_ = Time.time;
         }
     }
 
@@ -55,6 +42,7 @@ namespace UnityEngine
     {
         float time_;
         float startedAt_;
+        float speed_ = 1f;
         bool running_;
 
         internal AnimationState(AnimationClip clip, string name)
@@ -64,15 +52,18 @@ namespace UnityEngine
         }
 
         public AnimationClip clip { get; private set; }
-        public string name { get; set; }
-        public float speed { get; set; } = 1f;
-        public float weight { get; set; }
-        public WrapMode wrapMode { get; set; }
+        public string name { get; private set; }
         public float length { get { return clip != null ? clip.length : 0f; } }
 
-        internal WrapMode EffectiveWrapMode
+        public float speed
         {
-            get { return wrapMode != WrapMode.Default ? wrapMode : (clip != null ? clip.wrapMode : WrapMode.Default); }
+            get { return speed_; }
+            set
+            {
+                time_ = time;
+                startedAt_ = Time.time;
+                speed_ = value;
+            }
         }
 
         public bool enabled
@@ -89,7 +80,7 @@ namespace UnityEngine
 
         public float time
         {
-            get { return running_ ? time_ + (Time.time - startedAt_) * speed : time_; }
+            get { return running_ ? time_ + (Time.time - startedAt_) * speed_ : time_; }
             set
             {
                 time_ = value;
@@ -97,24 +88,33 @@ namespace UnityEngine
             }
         }
 
-        // A clip that does not loop ends once its time passes its length.
-        internal bool Finished
+        // Enabled, and (unless its clip loops) not yet past the clip's end.
+        internal bool Playing
         {
             get
             {
-                WrapMode w = EffectiveWrapMode;
-                if (w == WrapMode.Loop || w == WrapMode.PingPong || w == WrapMode.ClampForever) return false;
-                return speed >= 0f ? time >= length : time <= 0f;
+                if (!running_) return false;
+                WrapMode w = clip != null ? clip.wrapMode : WrapMode.Default;
+                if (w == WrapMode.Loop || w == WrapMode.PingPong || w == WrapMode.ClampForever) return true;
+                return speed_ >= 0f ? time < length : time > 0f;
             }
         }
     }
 
-    public class Animation : Behaviour, IEnumerable
+    public class Animation : Behaviour
     {
+        // The clips as Unity's serialized data names them (a prefab file may set them: "m_Animations": [...]);
+        // each clip is a state under its own name.
+        AnimationClip m_Animation;
+        AnimationClip[] m_Animations = new AnimationClip[0];
         List<AnimationState> states_ = new List<AnimationState>();
 
-        public AnimationClip clip { get; set; }
-        public WrapMode wrapMode { get; set; }
+        // The default clip.
+        public AnimationClip clip
+        {
+            get { return m_Animation; }
+            set { m_Animation = value; }
+        }
 
         public AnimationState this[string name]
         {
@@ -131,15 +131,8 @@ namespace UnityEngine
 
         public void AddClip(AnimationClip clip, string newName)
         {
-            RemoveClip(newName);
-            var s = new AnimationState(clip, newName);
-            s.wrapMode = wrapMode;
-            states_.Add(s);
-        }
-
-        public void RemoveClip(string clipName)
-        {
-            states_.RemoveAll(s => s.name == clipName);
+            states_.RemoveAll(s => s.name == newName);
+            states_.Add(new AnimationState(clip, newName));
         }
 
         public AnimationClip GetClip(string name)
@@ -148,15 +141,20 @@ namespace UnityEngine
             return s != null ? s.clip : null;
         }
 
-        // The default clip is always one of the states, under its own name.
         void SyncStates()
         {
-            if (clip == null) return;
+            AddState(m_Animation);
+            foreach (AnimationClip c in m_Animations) AddState(c);
+        }
+
+        void AddState(AnimationClip c)
+        {
+            if (c == null) return;
             foreach (AnimationState s in states_)
             {
-                if (s.name == clip.name) return;
+                if (s.name == c.name) return;
             }
-            states_.Add(new AnimationState(clip, clip.name));
+            states_.Add(new AnimationState(c, c.name));
         }
 
         public bool isPlaying
@@ -166,7 +164,7 @@ namespace UnityEngine
                 SyncStates();
                 foreach (AnimationState s in states_)
                 {
-                    if (s.enabled && !s.Finished) return true;
+                    if (s.Playing) return true;
                 }
                 return false;
             }
@@ -175,36 +173,34 @@ namespace UnityEngine
         public bool IsPlaying(string name)
         {
             AnimationState s = this[name];
-            return s != null && s.enabled && !s.Finished;
+            return s != null && s.Playing;
         }
 
         public bool Play()
         {
-            if (clip == null) return false;
-            return Play(clip.name);
+            if (m_Animation == null) return false;
+            return Play(m_Animation.name);
         }
 
-        // Stops the other clips and plays this one from the start; false when there is no such clip.
+        // Stops the other clips and plays this one: from its start, unless it is playing already (then it goes
+        // on, as in Unity). False when there is no such clip.
         public bool Play(string animation)
         {
             AnimationState target = this[animation];
             if (target == null) return false;
             foreach (AnimationState s in states_)
             {
-                if (s != target) s.enabled = false;
+                if (s != target) Stop(s);
             }
-            target.enabled = true;
-            target.time = 0f;
-            target.weight = 1f;
+            if (!target.Playing)
+            {
+                target.time = 0f;
+                target.enabled = true;
+            }
             return true;
         }
 
         // Nothing is blended here: a cross-fade switches at once.
-        public void CrossFade(string animation)
-        {
-            Play(animation);
-        }
-
         public void CrossFade(string animation, float fadeLength)
         {
             Play(animation);
@@ -212,25 +208,20 @@ namespace UnityEngine
 
         public void Stop()
         {
-            foreach (AnimationState s in states_)
-            {
-                s.enabled = false;
-                s.time = 0f;
-            }
+            foreach (AnimationState s in states_) Stop(s);
         }
 
+        // Stopping rewinds the clip.
         public void Stop(string name)
         {
             AnimationState s = this[name];
-            if (s == null) return;
-            s.enabled = false;
-            s.time = 0f;
+            if (s != null) Stop(s);
         }
 
-        public IEnumerator GetEnumerator()
+        static void Stop(AnimationState s)
         {
-            SyncStates();
-            return new List<AnimationState>(states_).GetEnumerator();
+            s.enabled = false;
+            s.time = 0f;
         }
     }
 }

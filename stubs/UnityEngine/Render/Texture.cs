@@ -48,14 +48,6 @@ namespace UnityEngine
         {
         }
 
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true, false)
-        {
-        }
-
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height, textureFormat, mipChain, false)
-        {
-        }
-
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear)
         {
             base.width = width;
@@ -93,9 +85,6 @@ namespace UnityEngine
         {
         }
 
-        public void Apply(bool updateMipmaps)
-        {
-        }
     }
 
     public class RenderTexture : Texture
@@ -103,10 +92,6 @@ namespace UnityEngine
         static readonly List<RenderTexture> temporaries_ = new List<RenderTexture>();
 
         RenderTexture()
-        {
-        }
-
-        public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default)
         {
         }
 
@@ -136,16 +121,6 @@ namespace UnityEngine
 
         public void MarkRestoreExpected()
         {
-        }
-
-        public static RenderTexture GetTemporary(int width, int height)
-        {
-            return GetTemporary(width, height, 0, RenderTextureFormat.Default);
-        }
-
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer)
-        {
-            return GetTemporary(width, height, depthBuffer, RenderTextureFormat.Default);
         }
 
         // Reuses a released temporary of the same size and format, else makes one.
@@ -182,45 +157,41 @@ namespace UnityEngine
     // A region of a texture shown as a 2D image; sizes in pixels, bounds in world units.
     public class Sprite : Object
     {
+        Rect rect_;
+        // In pixels from the rect's bottom-left corner.
+        Vector2 pivot_;
+        float pixelsPerUnit_;
+
         // A blank sprite (the stand-in's placeholder for art that is not here): 100x100 pixels at 100 pixels
         // per unit, pivot in the middle, so one world unit wide and high.
-        Sprite() : this(null, new Rect(0f, 0f, 100f, 100f), new Vector2(50f, 50f), 100f)
+        Sprite() : this(new Rect(0f, 0f, 100f, 100f), new Vector2(50f, 50f), 100f)
         {
         }
 
-        Sprite(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
+        Sprite(Rect rect, Vector2 pivot, float pixelsPerUnit)
         {
-            this.texture = texture;
-            this.rect = rect;
-            this.pivot = pivot;
-            this.pixelsPerUnit = pixelsPerUnit;
+            rect_ = rect;
+            pivot_ = pivot;
+            pixelsPerUnit_ = pixelsPerUnit;
         }
 
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        // In pixels from the rect's bottom-left corner.
-        public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; }
+        public Rect rect { get { return rect_; } }
+        public float pixelsPerUnit { get { return pixelsPerUnit_; } }
 
         public Bounds bounds
         {
             get
             {
-                Vector2 size = rect.size / pixelsPerUnit;
-                Vector2 center = (rect.size * 0.5f - pivot) / pixelsPerUnit;
+                Vector2 size = rect_.size / pixelsPerUnit_;
+                Vector2 center = (rect_.size * 0.5f - pivot_) / pixelsPerUnit_;
                 return new Bounds(new Vector3(center.x, center.y, 0f), new Vector3(size.x, size.y, 0f));
             }
         }
 
+        // pivot is relative to the rect (0..1); 100 pixels per unit, Unity's default.
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return Create(texture, rect, pivot, 100f);
-        }
-
-        // pivot is relative to the rect (0..1).
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
-        {
-            var s = new Sprite(texture, rect, new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit);
+            var s = new Sprite(rect, new Vector2(pivot.x * rect.width, pivot.y * rect.height), 100f);
             s.name = texture != null ? texture.name : "";
             return s;
         }
