@@ -14,7 +14,7 @@ namespace Host
     /// across scenes), a builder for each scene that the game loads, then the first scene. Only the
     /// objects and shared references that the started scripts look up are made; every other
     /// serialized field gets the stand-in's blank placeholder. A test calls Start, then runs
-    /// frames (PlayerLoop.RunFrame or Boot.RunFrames).
+    /// frames (PlayerLoop.RunFrame).
     /// </summary>
     public static class Boot
     {
@@ -62,12 +62,6 @@ namespace Host
             SceneManager.LoadScene("LoginScene");
         }
 
-        /// <summary>Runs n frames.</summary>
-        public static void RunFrames(int n)
-        {
-            PlayerLoop.RunFrames(n);
-        }
-
         // ---- the app's objects (the first scene's, kept across scenes) ----
 
         static void BuildAppObjects()
@@ -107,6 +101,11 @@ namespace Host
                 Scripts.Set(gamingService, "rest", rest);
             }
             var shareManager = Scripts.New("ShareManager", injectorGo.transform);
+            // The off-screen share views it copies for a capture (prefabs in the data folder).
+            foreach (var view in new[] { "mascotShare", "resultShare", "friendBeatenShare" })
+            {
+                Scripts.Set(shareManager, view, Resources.Load<GameObject>("Share/" + char.ToUpperInvariant(view[0]) + view.Substring(1)));
+            }
             var profileSpriteManager = Scripts.New("ProfileSpriteManager", injectorGo.transform);
             Scripts.Set(injector, "gameManager", gameManager);
             Scripts.Set(injector, "shareManager", shareManager);
@@ -221,7 +220,7 @@ namespace Host
                 });
             }
 
-            BuildSceneUi("WorldMapDebugFunctions", pool);
+            var ui = BuildSceneUi("WorldMapDebugFunctions", pool);
             Scripts.New("HiddenLevelController");
             Scripts.New("CubeLevelController");
             Scripts.New("GraySpreadController");
@@ -231,6 +230,8 @@ namespace Host
             cameraGo.AddComponent<Camera>();
             var curved = Scripts.Add(cameraGo, "CurvedCamera");
             var cameraScroller = Scripts.Add(cameraGo, "CameraScroller");
+            // Dragging the map's panel scrolls the camera.
+            Scripts.Set(Scripts.NewUi("CameraScrollPanel", ui), "scroller", cameraScroller);
 
             var scene = Scripts.New("World3DScene");
             if (scene != null)
@@ -381,18 +382,24 @@ namespace Host
 
             Scripts.New("RuntimeMapSystem");
             var character = Scripts.New("Character");
-            // Its parts (movement, travel, animation states, ...) are awake when GameScene's Awake
-            // initializes the character.
-            Scripts.AddParts(character);
             if (character != null)
             {
+                // Its parts (movement, animation states, ...) are awake when GameScene's Awake
+                // initializes the character; the travel controller moves the actor on its own
+                // object (RequireComponent ActorMovement).
+                var actor = Scripts.Object("actor", character.transform);
+                Scripts.Set(character, "actorMovement", Scripts.Add(actor, "ActorMovement"));
+                // The character stands on the map blocks' colliders, which the block prefab puts on layer 8.
+                Scripts.Set(actor.GetComponent<PlatformerCharacterController>(), "layerMask", (LayerMask)(1 << 8));
+                Scripts.Set(character, "travelController", Scripts.Add(actor, "ActorTravelController"));
+                Scripts.AddParts(character);
                 Scripts.Set(focus, "mainTarget", character.transform);
             }
             // One touch area: dragging rotates the view, a tap moves the character.
             var touchGo = Scripts.Object("TouchControl");
             Scripts.Set(Scripts.Add(touchGo, "DragToRotationController"), "rotationController", rotation);
             Scripts.Add(touchGo, "ClickAndGoController");
-            Scripts.Add(touchGo, "DragTrailController");
+            Scripts.Set(Scripts.Add(touchGo, "DragTrailController"), "targetCamera", gameCamera);
             Scripts.New("SkillControls");
             Scripts.New("HintStatus");
             // The status displays (UI) are the StatusGroup's children, which it collects with
@@ -402,6 +409,19 @@ namespace Host
             {
                 foreach (var status in OnePerClass(statusGroup.transform, "IStatusBase", true))
                 {
+                    // The rotation/step counter blinks its image (EvledorColorEffect needs a
+                    // Graphic on its object).
+                    if (status.GetType().Name == "LimitStatus")
+                    {
+                        var display = Scripts.Add(Scripts.UiObject("display", status.transform), "LimitStatusDisplay");
+                        Scripts.Set(status, "display", display);
+                        if (display != null)
+                        {
+                            var blink = Scripts.UiObject("colorEffect", display.transform);
+                            blink.AddComponent<Image>();
+                            Scripts.Set(display, "colorEffect", Scripts.Add(blink, "EvledorColorEffect"));
+                        }
+                    }
                     // The score bar's three stars, each with its on/off animation.
                     if (status.GetType().Name == "ScoreStatus")
                     {

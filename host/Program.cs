@@ -110,6 +110,19 @@ namespace Host
                     }
                     Input.PressKey(key);
                     return Run(FramesPerLine);
+                case ":drag":
+                    var drag = arg.Split(' ');
+                    float dx, dy;
+                    if (drag.Length != 3 || !float.TryParse(drag[1], out dx) || !float.TryParse(drag[2], out dy))
+                    {
+                        Console.WriteLine("[host] :drag NAME DX DY");
+                        return true;
+                    }
+                    if (!EventSystem.Drag(drag[0], new Vector2(dx, dy)))
+                    {
+                        Console.WriteLine("[host] nothing to drag named " + drag[0]);
+                    }
+                    return Run(FramesPerLine);
                 case ":touch":
                     if (!EventSystem.Click(arg))
                     {

@@ -7,7 +7,7 @@ namespace Host
 {
     /// <summary>
     /// Puts the game's scripts on objects by class name, as Unity's scene files name them, and sets
-    /// their serialized fields. A class that is not in the build (yet) is reported once and left
+    /// their serialized fields. A class that is not in the build (yet) is reported and left
     /// out, so the host builds and runs against whatever part of the game compiles.
     /// </summary>
     public static class Scripts

@@ -14,7 +14,9 @@ public static class RecordDisplayFormat
         switch (display)
         {
             case "time":
-                text = TimeSpan.FromSeconds(value).ToString(@"h\:mm\:ss", CultureInfo.InvariantCulture);
+                // Total hours, so a play time of a day or more doesn't wrap (25 h is "25:00:00").
+                var time = TimeSpan.FromSeconds(value);
+                text = ((long)time.TotalHours).ToString(CultureInfo.InvariantCulture) + time.ToString(@"\:mm\:ss", CultureInfo.InvariantCulture);
                 break;
             case "date":
                 text = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddMilliseconds(value).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);

@@ -14,7 +14,9 @@ public sealed class TouchControlRecognizer : MonoBehaviour, IPointerDownHandler,
 {
     public float dragThreshold = 10f;
 
-    readonly List<ITouchEventBase> listeners_ = new List<ITouchEventBase>();
+    // Each listener with the event kind it registered for, so a listener registered for two kinds
+    // gets each event once.
+    readonly List<KeyValuePair<Type, ITouchEventBase>> listeners_ = new List<KeyValuePair<Type, ITouchEventBase>>();
     readonly Dictionary<int, Vector2> pointers_ = new Dictionary<int, Vector2>();
     int firstPointerId_ = -1;
     Vector2 pressPosition_;
@@ -24,17 +26,16 @@ public sealed class TouchControlRecognizer : MonoBehaviour, IPointerDownHandler,
 
     public void Register<T>(T listener) where T : ITouchEventBase
     {
-        listeners_.Add(listener);
+        listeners_.Add(new KeyValuePair<Type, ITouchEventBase>(typeof(T), listener));
     }
 
     void Emit<T>(Action<T> handler) where T : class, ITouchEventBase
     {
         foreach (var listener in listeners_.ToArray())
         {
-            var target = listener as T;
-            if (target != null)
+            if (listener.Key == typeof(T))
             {
-                handler(target);
+                handler((T)listener.Value);
             }
         }
     }

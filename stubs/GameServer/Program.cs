@@ -149,7 +149,8 @@ namespace GameServer
                     {
                         var levelId = (string)request["levelId"];
                         var scores = new JsonArray();
-                        foreach (var id in Ids(request["friendGameIds"]).Concat(new[] { gameId }).Distinct())
+                        // Friends only: the client adds the player's own best itself.
+                        foreach (var id in Ids(request["friendGameIds"]).Distinct())
                         {
                             Player other;
                             int score;

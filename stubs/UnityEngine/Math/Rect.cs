@@ -12,19 +12,12 @@ namespace UnityEngine
         float height_;
 
         public Rect(float x, float y, float width, float height) { x_ = x; y_ = y; width_ = width; height_ = height; }
-        public Rect(Vector2 position, Vector2 size) { x_ = position.x; y_ = position.y; width_ = size.x; height_ = size.y; }
-        public Rect(Rect source) { x_ = source.x_; y_ = source.y_; width_ = source.width_; height_ = source.height_; }
-
-        public static Rect zero { get { return new Rect(0f, 0f, 0f, 0f); } }
-
-        public void Set(float x, float y, float width, float height) { x_ = x; y_ = y; width_ = width; height_ = height; }
 
         public float x { get { return x_; } set { x_ = value; } }
         public float y { get { return y_; } set { y_ = value; } }
         public float width { get { return width_; } set { width_ = value; } }
         public float height { get { return height_; } set { height_ = value; } }
 
-        public Vector2 position { get { return new Vector2(x_, y_); } set { x_ = value.x; y_ = value.y; } }
         public Vector2 size { get { return new Vector2(width_, height_); } set { width_ = value.x; height_ = value.y; } }
         public Vector2 center
         {
@@ -40,13 +33,6 @@ namespace UnityEngine
         public float yMin { get { return y_; } set { float old = yMax; y_ = value; height_ = old - y_; } }
         public float xMax { get { return x_ + width_; } set { width_ = value - x_; } }
         public float yMax { get { return y_ + height_; } set { height_ = value - y_; } }
-
-        public bool Contains(Vector2 point)
-        {
-            return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-        }
-
-        public bool Contains(Vector3 point) { return Contains(new Vector2(point.x, point.y)); }
 
         public static bool operator ==(Rect a, Rect b) { return a.x_ == b.x_ && a.y_ == b.y_ && a.width_ == b.width_ && a.height_ == b.height_; }
         public static bool operator !=(Rect a, Rect b) { return !(a == b); }

@@ -68,7 +68,6 @@ namespace UnityEngine
             }
         }
 
-
         public int pixelWidth
         {
             get { return targetTexture != null ? targetTexture.width : Mathf.RoundToInt(Screen.width * rect.width); }

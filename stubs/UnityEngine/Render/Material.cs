@@ -22,7 +22,6 @@ namespace UnityEngine
 
         public int renderQueue { get; set; } = 2000;
 
-
         // Shaders are known by name only; the same name gives the same shader.
         public static Shader Find(string name)
         {
@@ -64,18 +63,14 @@ namespace UnityEngine
             }
         }
 
-        public static void SetGlobalFloat(string name, float value) { SetGlobalFloat(PropertyToID(name), value); }
         public static void SetGlobalFloat(int nameID, float value) { globalFloats_[nameID] = value; }
-        public static float GetGlobalFloat(string name) { return GetGlobalFloat(PropertyToID(name)); }
         public static float GetGlobalFloat(int nameID)
         {
             float v;
             return globalFloats_.TryGetValue(nameID, out v) ? v : 0f;
         }
 
-        public static void SetGlobalTexture(string name, Texture value) { SetGlobalTexture(PropertyToID(name), value); }
         public static void SetGlobalTexture(int nameID, Texture value) { globalTextures_[nameID] = value; }
-        public static Texture GetGlobalTexture(string name) { return GetGlobalTexture(PropertyToID(name)); }
         public static Texture GetGlobalTexture(int nameID)
         {
             Texture t;
@@ -178,7 +173,6 @@ namespace UnityEngine
             return i >= 0;
         }
 
-
         public void SetFloat(string name, float value) { Set(name, Kind.Float, new Vector4(value, 0f, 0f, 0f), null); }
         public void SetFloat(int nameID, float value) { SetFloat(Shader.IDToName(nameID), value); }
         public float GetFloat(string name)
@@ -191,38 +185,30 @@ namespace UnityEngine
         // Ints are kept as floats, as Unity does.
         public void SetInt(string name, int value) { SetFloat(name, value); }
         public void SetInt(int nameID, int value) { SetFloat(nameID, value); }
-        public int GetInt(string name) { return (int)GetFloat(name); }
         public int GetInt(int nameID) { return (int)GetFloat(nameID); }
 
         // Colors and vectors are the same four numbers, as in Unity.
         public void SetColor(string name, Color value) { Set(name, Kind.Vector, value, null); }
-        public void SetColor(int nameID, Color value) { SetColor(Shader.IDToName(nameID), value); }
         public Color GetColor(string name)
         {
             Property p;
             if (TryGet(name, Kind.Vector, out p)) return p.value;
             return name == "_Color" ? Color.white : new Color(0f, 0f, 0f, 0f);
         }
-        public Color GetColor(int nameID) { return GetColor(Shader.IDToName(nameID)); }
 
         public void SetVector(string name, Vector4 value) { Set(name, Kind.Vector, value, null); }
-        public void SetVector(int nameID, Vector4 value) { SetVector(Shader.IDToName(nameID), value); }
         public Vector4 GetVector(string name)
         {
             Property p;
             return TryGet(name, Kind.Vector, out p) ? p.value : Vector4.zero;
         }
-        public Vector4 GetVector(int nameID) { return GetVector(Shader.IDToName(nameID)); }
 
         public void SetTexture(string name, Texture value) { Set(name, Kind.Texture, Vector4.zero, value); }
-        public void SetTexture(int nameID, Texture value) { SetTexture(Shader.IDToName(nameID), value); }
         public Texture GetTexture(string name)
         {
             Property p;
             return TryGet(name, Kind.Texture, out p) ? p.texture : null;
         }
-        public Texture GetTexture(int nameID) { return GetTexture(Shader.IDToName(nameID)); }
-
 
         public void CopyPropertiesFromMaterial(Material mat)
         {

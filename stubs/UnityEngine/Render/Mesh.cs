@@ -29,24 +29,6 @@ namespace UnityEngine
             name = "";
         }
 
-        internal static Mesh Copy(Mesh src)
-        {
-            Mesh m = new Mesh();
-            m.name = src.name;
-            m.vertices_ = (Vector3[])src.vertices_.Clone();
-            m.normals_ = (Vector3[])src.normals_.Clone();
-            m.tangents_ = (Vector4[])src.tangents_.Clone();
-            m.uv_ = (Vector2[])src.uv_.Clone();
-            m.uv2_ = (Vector2[])src.uv2_.Clone();
-            m.uv3_ = (Vector2[])src.uv3_.Clone();
-            m.uv4_ = (Vector2[])src.uv4_.Clone();
-            m.colors_ = (Color[])src.colors_.Clone();
-            m.subMeshes_ = new List<int[]>();
-            foreach (int[] t in src.subMeshes_) m.subMeshes_.Add((int[])t.Clone());
-            m.bounds_ = src.bounds_;
-            return m;
-        }
-
         static T[] Copy<T>(T[] a) { return a == null ? new T[0] : (T[])a.Clone(); }
 
         // The getters return copies, as Unity's do.
@@ -58,7 +40,6 @@ namespace UnityEngine
         public Vector2[] uv3 { get { return Copy(uv3_); } set { uv3_ = Copy(value); } }
         public Vector2[] uv4 { get { return Copy(uv4_); } set { uv4_ = Copy(value); } }
         public Color[] colors { get { return Copy(colors_); } set { colors_ = Copy(value); } }
-
 
         public int subMeshCount
         {
@@ -95,7 +76,6 @@ namespace UnityEngine
             return Copy(subMeshes_[submesh]);
         }
 
-
         public void SetTriangles(int[] triangles, int submesh) { SetTriangles(triangles, submesh, true); }
 
         public void SetTriangles(int[] triangles, int submesh, bool calculateBounds)
@@ -106,8 +86,6 @@ namespace UnityEngine
         }
 
         public void SetTriangles(List<int> triangles, int submesh) { SetTriangles(triangles.ToArray(), submesh, true); }
-
-        public void SetTriangles(List<int> triangles, int submesh, bool calculateBounds) { SetTriangles(triangles.ToArray(), submesh, calculateBounds); }
 
         void CheckSubMesh(int submesh)
         {
@@ -179,8 +157,6 @@ namespace UnityEngine
 
         // Area-weighted face normals summed per vertex.
         public void CombineMeshes(CombineInstance[] combine) { CombineMeshes(combine, true, true); }
-
-        public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes) { CombineMeshes(combine, mergeSubMeshes, true); }
 
         // Appends each instance's vertices (moved by its matrix when useMatrices) and the triangles of its
         // sub-mesh; all into one sub-mesh when mergeSubMeshes, else one sub-mesh per instance.

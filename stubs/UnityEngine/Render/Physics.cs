@@ -136,7 +136,6 @@ namespace UnityEngine
 
     public static class Physics
     {
-
         // Unity's default: raycasts also hit trigger colliders.
         public static bool queriesHitTriggers { get; set; } = true;
 

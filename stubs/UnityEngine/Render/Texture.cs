@@ -84,7 +84,6 @@ namespace UnityEngine
         public void Apply()
         {
         }
-
     }
 
     public class RenderTexture : Texture

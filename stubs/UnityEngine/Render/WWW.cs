@@ -120,7 +120,6 @@ namespace UnityEngine
             }
         }
 
-
         Result Wait()
         {
             return task_.GetAwaiter().GetResult();
