@@ -214,9 +214,13 @@ namespace Host
             {
                 Scripts.Set(pool, "objectPrefabs", new[]
                 {
-                    Template(pool, "LevelObject", "LevelObject2"),
+                    LevelTemplate(pool),
                     GateTemplate(pool),
                     Template(pool, "FriendPin", "FriendPin"),
+                    // The map's particle effects (gate opening, cube levels, celebrations).
+                    Resources.Load<GameObject>("Pool/GateDust"),
+                    Resources.Load<GameObject>("Pool/SideIconEffect"),
+                    Resources.Load<GameObject>("Pool/ColorPaperEffect2"),
                 });
             }
 
@@ -245,6 +249,11 @@ namespace Host
                 var scroller = Scripts.Add(Scripts.Object("WorldScroller", scene.transform), "WorldScroller");
                 Scripts.Set(scroller, "camScroller", cameraScroller);
                 Scripts.Set(scene, "worldMap", worldMap);
+                // The player's pin, with its moves to the next level and to the next gate.
+                var pin = Scripts.Add(Scripts.Object("PlayerPin", scene.transform), "PlayerPin");
+                Scripts.Set(pin, "goNextLevelAEX", Runner(pin, "goNextLevelAEX", "GoNextLevelAEX", "$player_pin", pin.gameObject));
+                Scripts.Set(pin, "goNextGateAEX", Runner(pin, "goNextGateAEX", "GoNextGateAEX", "$player_pin", pin.gameObject));
+                Scripts.Set(scene, "playerPin", pin);
                 Scripts.Set(scene, "mainCamera", cameraGo.GetComponent<Camera>());
                 Scripts.Set(scene, "scroller", scroller);
                 Scripts.Set(scene, "shaderVariants", new ShaderVariantCollection());
@@ -310,6 +319,28 @@ namespace Host
         {
             var go = Scripts.Object(name, pool.transform, false);
             Scripts.Add(go, className);
+            return go;
+        }
+
+        /// <summary>The level marker's template: its display pulses (the action script
+        /// "action_icon_wave") when the level opens.</summary>
+        static GameObject LevelTemplate(Component pool)
+        {
+            var go = Template(pool, "LevelObject", "LevelObject2");
+            var display = Scripts.Add(Scripts.Object("display", go.transform), "LevelDisplay2");
+            var action = Scripts.Add(Scripts.Object("activateAction", display.transform), "ActionObject");
+            Scripts.Set(action, "actionJson", Resources.Load<TextAsset>(ActionScriptFolder + "/action_icon_wave"));
+            var floats = new List<object>();
+            foreach (var pair in new[] { new KeyValuePair<string, float>("$big_val", 1.5f), new KeyValuePair<string, float>("$normal_val", 1f) })
+            {
+                var prop = Scripts.Make("FloatProp");
+                Scripts.Set(prop, "key", pair.Key);
+                Scripts.Set(prop, "value", pair.Value);
+                floats.Add(prop);
+            }
+            Scripts.Set(action, "floats", floats.ToArray());
+            Scripts.Set(display, "activateAction", action);
+            Scripts.Set(go.GetComponent(Scripts.Find("LevelObject2")), "display", display);
             return go;
         }
 
