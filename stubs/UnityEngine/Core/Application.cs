@@ -84,6 +84,12 @@ namespace UnityEngine
         // The thread that runs the player loop: as in Unity, logMessageReceived is raised for its logs only.
         internal static int mainThread_ = System.Environment.CurrentManagedThreadId;
 
+        // A new start of the player (PlayerLoop.Reset) forgets the handlers of the previous one.
+        internal static void ClearLogHandlers()
+        {
+            logMessageReceived = null;
+        }
+
         internal static void RaiseLog(string condition, string stackTrace, LogType type)
         {
             if (System.Environment.CurrentManagedThreadId != mainThread_)

@@ -98,6 +98,7 @@ namespace UnityEngine
             frame_ = 0;
             insideFrame_ = false;
             Application.mainThread_ = Environment.CurrentManagedThreadId;
+            Application.ClearLogHandlers();
             QuitRequested = false;
             Time.Reset();
             Input.Reset();
