@@ -17,6 +17,11 @@ namespace Game.Tests
         public static void Start(string dataDir = null)
         {
             PlayerLoop.Reset();
+            // A new start of the app, as a new process: SceneLoader's scene history is static.
+            foreach (var name in new[] { "lastParam_", "currentParam_" })
+            {
+                typeof(SceneLoader).GetField(name, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+            }
             DOTween.KillAll();
             UnityEngine.Purchasing.FakeStore.ResetForTest();
             DataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid().ToString("N"));
