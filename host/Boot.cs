@@ -416,14 +416,20 @@ namespace Host
             if (character != null)
             {
                 // Its parts (movement, animation states, ...) are awake when GameScene's Awake
-                // initializes the character; the travel controller moves the actor on its own
-                // object (RequireComponent ActorMovement).
-                var actor = Scripts.Object("actor", character.transform);
+                // initializes the character. The movement and travel controllers sit on the
+                // character's own object: it reads its cell from its own transform, which the
+                // movement's controller moves.
+                var actor = character.gameObject;
                 Scripts.Set(character, "actorMovement", Scripts.Add(actor, "ActorMovement"));
-                // The character stands on the map blocks' colliders, which the block prefab puts on layer 8.
-                Scripts.Set(actor.GetComponent<PlatformerCharacterController>(), "layerMask", (LayerMask)(1 << 8));
+                // The character stands on the map blocks' colliders, which the block prefab puts on
+                // layer 8; its box is smaller than a cell, so its rays start above the block below.
+                var controller = actor.GetComponent<PlatformerCharacterController>();
+                Scripts.Set(controller, "layerMask", (LayerMask)(1 << 8));
+                Scripts.Set(controller, "size", new Vector3(0.8f, 0.8f, 0.8f));
                 Scripts.Set(character, "travelController", Scripts.Add(actor, "ActorTravelController"));
                 Scripts.AddParts(character);
+                // The animation states start idle.
+                Scripts.Set(Scripts.Get(character, "animStateMachine"), "defaultState", "CharacterIdleAnimState");
                 Scripts.Set(focus, "mainTarget", character.transform);
             }
             // One touch area: dragging rotates the view, a tap moves the character.

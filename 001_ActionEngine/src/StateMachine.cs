@@ -15,6 +15,13 @@ public class StateMachine : MonoBehaviour, IStateContext
 
     private static readonly Dictionary<string, Type> stateTypes_ = new Dictionary<string, Type>();
 
+    /// <summary>
+    /// The class name of the state the machine enters at its first ProceedState when no state
+    /// has been asked for.
+    /// </summary>
+    [SerializeField]
+    private string defaultState;
+
     private readonly Dictionary<string, StateBehaviour> states_ = new Dictionary<string, StateBehaviour>();
     private bool hasNextState_;
     private string nextStateName_;
@@ -47,6 +54,10 @@ public class StateMachine : MonoBehaviour, IStateContext
 
     public void ProceedState()
     {
+        if (CurrentState == null && !hasNextState_ && !string.IsNullOrEmpty(defaultState))
+        {
+            SetState(defaultState);
+        }
         if (!hasNextState_)
         {
             if (CurrentState != null)
