@@ -437,7 +437,14 @@ namespace Host
             Scripts.Set(Scripts.Add(touchGo, "DragToRotationController"), "rotationController", rotation);
             Scripts.Add(touchGo, "ClickAndGoController");
             Scripts.Set(Scripts.Add(touchGo, "DragTrailController"), "targetCamera", gameCamera);
-            Scripts.New("SkillControls");
+            // The skills (one child per skill control), their item buttons and the hint button.
+            var skills = Scripts.New("SkillControls");
+            if (skills != null)
+            {
+                OnePerClass(skills.transform, "SkillControlBase");
+            }
+            OnePerClass(Scripts.UiObject("SkillItems").transform, "SkillItemBase", true);
+            Scripts.NewUi("HintButton", null);
             Scripts.New("HintStatus");
             // The status displays (UI) are the StatusGroup's children, which it collects with
             // GetComponentsInChildren: one child per status class.

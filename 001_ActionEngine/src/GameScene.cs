@@ -643,7 +643,7 @@ public sealed class GameScene : LazySceneBehaviour<GameSceneParam> {
         (int)result.overallScore);
   }
 
-  public Coroutine NextPhase(Vector3 checkpointPos, PhaseControl.Direction directionType = PhaseControl.Direction.NONE) {
+  public Coroutine NextPhase(Vector3 checkpointPos, PhaseControl.Direction directionType = PhaseControl.Direction.NORMAL) {
     return StartCoroutine(_NextPhase(checkpointPos, directionType));
   }
 

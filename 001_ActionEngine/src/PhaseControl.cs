@@ -9,7 +9,6 @@ public sealed class PhaseControl
 	public enum Direction {
 		NORMAL,
 		FALLING,
-		NONE,
 	}
 
 	private GameScene gameContext_;

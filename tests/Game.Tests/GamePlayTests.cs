@@ -138,15 +138,18 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Holding_right_walks_the_character_over_the_cookies()
+        public void Holding_right_walks_over_the_cookies_to_the_checkpoint_and_the_next_phase()
         {
             var game = PlaySteps.Play(4);
             Assert.True(Frames.RunUntil(() => game.Character.IsActorGrounded, 120));
+            var firstMap = game.ActiveMap;
             Input.SetKey(KeyCode.D, true);
-            Frames.RunUntil(() => game.ActiveMap.CookieFlatObjectManager.CurrentScore > 0, 600);
-            Input.SetKey(KeyCode.D, false);
+            Frames.RunUntil(() => firstMap.CookieFlatObjectManager.CurrentScore > 0, 600);
             Assert.True(game.Character.ViewPosition.x > 0);
-            Assert.True(game.ActiveMap.CookieFlatObjectManager.CurrentScore > 0);
+            Assert.True(Frames.RunUntil(() => game.PhaseIndex == 1, 1200));
+            Input.SetKey(KeyCode.D, false);
+            Assert.Equal(firstMap.CookieFlatObjectManager.TotalScore, firstMap.CookieFlatObjectManager.CurrentScore);
+            Assert.True(Frames.RunUntil(() => game.ActiveMap != firstMap && game.Character.IsActorGrounded, 600));
         }
 
         [Fact]
