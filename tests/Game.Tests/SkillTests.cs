@@ -1,10 +1,25 @@
+using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
-    // Job 22: skills and their items in a level.
+    // Jobs 18 and 22: turning the view by dragging, and skills with their items in a level.
     public class SkillTests
     {
+        [Fact]
+        public void Dragging_across_the_screen_turns_the_view_to_the_next_side()
+        {
+            var game = PlaySteps.Play(4);
+            Assert.True(Frames.RunUntil(() => game.Character.IsRotateInputable, 120));
+            Assert.Equal(ViewType.FRONT, game.ViewType);
+            var rotations = game.FindOrCreateActionCounter<ActionEngine.RotationPhaseActionCounter>().Count;
+
+            Assert.True(UnityEngine.EventSystems.EventSystem.Drag("TouchControl", new UnityEngine.Vector2(-Screen.width * 0.4f, 0), 20));
+            Assert.True(Frames.RunUntil(() => !game.IsRotating, 300));
+            Assert.NotEqual(ViewType.FRONT, game.ViewType);
+            Assert.Equal(rotations + 1, game.FindOrCreateActionCounter<ActionEngine.RotationPhaseActionCounter>().Count);
+        }
+
         [Fact]
         public void A_skill_button_with_no_stock_opens_the_shop_and_with_stock_shows_its_control()
         {
