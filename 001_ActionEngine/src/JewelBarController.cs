@@ -1,31 +1,26 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
-/// Top bar showing the player's jewels. FakeUpdateCount shifts the shown count, so jewels that are
-/// still flying to the bar are not counted before they land.
+/// Top bar showing the player's jewels.
 /// </summary>
-public sealed class JewelBarController : MonoBehaviour, IMoneyBarController
+public sealed class JewelBarController : MoneyBarController
 {
-    /// <summary>
-    /// Unscaled seconds the shown count takes to roll to a new value.
-    /// </summary>
-    private const float TweenDuration = 0.5f;
-
     public GameObject jewelIcon;
-
-    [SerializeField]
-    private Text countText;
-
-    private int fakeDelta_;
-    private int shownCount_;
-    private int tweenFrom_;
-    private float tweenTime_ = -1.0f;
 
     /// <summary>
     /// The bar of the current scene; null when the scene has none.
     /// </summary>
     public static JewelBarController instance { get; private set; }
+
+    protected override string ItemId
+    {
+        get { return "jewel"; }
+    }
+
+    public override GameObject GetMoneyIcon()
+    {
+        return jewelIcon;
+    }
 
     private void Awake()
     {
@@ -38,68 +33,5 @@ public sealed class JewelBarController : MonoBehaviour, IMoneyBarController
         {
             instance = null;
         }
-    }
-
-    /// <summary>
-    /// Shows the real count plus delta from now on; delta 0 goes back to the real count. With
-    /// useTween the shown number rolls to the new value.
-    /// </summary>
-    public void FakeUpdateCount(int delta, bool useTween = false)
-    {
-        fakeDelta_ = delta;
-        if (useTween)
-        {
-            tweenFrom_ = shownCount_;
-            tweenTime_ = 0.0f;
-        }
-        else
-        {
-            tweenTime_ = -1.0f;
-        }
-
-        Refresh(0.0f);
-    }
-
-    public GameObject GetMoneyIcon()
-    {
-        return jewelIcon;
-    }
-
-    private void Update()
-    {
-        Refresh(Time.unscaledDeltaTime);
-    }
-
-    private void Refresh(float deltaTime)
-    {
-        var target = GetRealCount() + fakeDelta_;
-
-        if (tweenTime_ >= 0.0f)
-        {
-            tweenTime_ += deltaTime;
-            var t = Mathf.Clamp01(tweenTime_ / TweenDuration);
-            shownCount_ = Mathf.RoundToInt(Mathf.Lerp(tweenFrom_, target, t));
-            if (t >= 1.0f)
-            {
-                tweenTime_ = -1.0f;
-            }
-        }
-        else
-        {
-            shownCount_ = target;
-        }
-
-        countText.text = shownCount_.ToString();
-    }
-
-    private static int GetRealCount()
-    {
-        var stateManager = Backpack.Locator.Resolve<PlayerStateManager>();
-        if (stateManager == null)
-        {
-            return 0;
-        }
-
-        return stateManager.GetService<PlayerInventoryService>().GetItem("jewel").safeCount.UnsafeValue;
     }
 }
