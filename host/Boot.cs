@@ -76,9 +76,6 @@ namespace Host
             Scripts.Set(config, "showCheatButton", true);
             Scripts.Set(config, "features.isPremium", false);
             Scripts.Set(config, "serverUrl", serverUrl_);
-            Scripts.Set(config, "rewardedVideoAdUnitId", "host-test-rewarded-video");
-            Scripts.Set(config, "interstitialAdUnitId", "host-test-interstitial");
-            Scripts.Set(config, "bannerAdUnitId", "host-test-banner");
             Scripts.Set(Scripts.Add(configGo, "GameConfigServiceInjector"), "gameConfig", config);
 
             // The crash screen starts hidden (it shows the first exception).
@@ -135,8 +132,8 @@ namespace Host
             pivot.AddComponent<CanvasGroup>();
             Scripts.Set(loader, "pivot", pivot);
             var display = Scripts.Add(Scripts.Object("SceneLoaderDisplay", pivot.transform), "SceneLoaderDisplay");
-            Scripts.Set(display, "showAEX", Runner(display, "showAEX", "SceneLoader_ShowAEX", "$pivot", pivot.transform));
-            Scripts.Set(display, "hideAEX", Runner(display, "hideAEX", "SceneLoader_HideAEX", "$pivot", pivot.transform));
+            Runner(display, "showAEX", "SceneLoader_ShowAEX", "$pivot", pivot.transform);
+            Runner(display, "hideAEX", "SceneLoader_HideAEX", "$pivot", pivot.transform);
             Scripts.Set(loader, "display", display);
             var tips = Scripts.Add(Scripts.Object("TipProvider", loader.transform), "TipProvider");
             Scripts.Set(tips, "tipIcons", new[] { BlankSprite("tip") });
@@ -156,18 +153,18 @@ namespace Host
             var canvas = Scripts.UiObject("Canvas");
             canvas.AddComponent<Canvas>();
             var ui = canvas.transform;
-            Scripts.Set(Scripts.NewUi("DebugWindow", ui), "debugFuncClass", debugFuncClass);
-            Scripts.Set(Scripts.NewUi("CommonLayout", ui), "objectPool", pool ?? Scripts.New("ObjectPool"));
-            var top = Scripts.NewUi("TopCanvas", ui);
+            Scripts.Set(Scripts.New("DebugWindow", ui, true), "debugFuncClass", debugFuncClass);
+            Scripts.Set(Scripts.New("CommonLayout", ui, true), "objectPool", pool ?? Scripts.New("ObjectPool"));
+            var top = Scripts.New("TopCanvas", ui, true);
             if (top != null)
             {
                 Scripts.Set(top, "blackBoard", Board(top, "blackBoard", "BlackBoard"));
                 Scripts.Set(top, "whiteBoard", Board(top, "whiteBoard", "WhiteBoard"));
-                Scripts.NewUi("HeartBarController", top.transform);
-                Scripts.NewUi("JewelBarController", top.transform);
-                Scripts.NewUi("CubeBarController", top.transform);
+                Scripts.New("HeartBarController", top.transform, true);
+                Scripts.New("JewelBarController", top.transform, true);
+                Scripts.New("CubeBarController", top.transform, true);
             }
-            var toast = Scripts.NewUi("Toast", ui);
+            var toast = Scripts.New("Toast", ui, true);
             if (toast != null)
             {
                 // ToastBody fades with the CanvasGroup of its own object.
@@ -197,7 +194,7 @@ namespace Host
                 var text = status.AddComponent<Text>();
                 Scripts.Set(scene, "loadStatusText", text);
                 // "Tap to play" blinks the status text.
-                Scripts.Set(scene, "tapToPlayAEX", Runner(scene, "tapToPlayAEX", "Splash_TapToPlayAEX", "$play_text", status));
+                Runner(scene, "tapToPlayAEX", "Splash_TapToPlayAEX", "$play_text", status);
                 Scripts.Set(scene, "shaderVariants", new ShaderVariantCollection());
             }
             BuildSceneUi("WorldMapDebugFunctions", null);
@@ -235,7 +232,7 @@ namespace Host
             var curved = Scripts.Add(cameraGo, "CurvedCamera");
             var cameraScroller = Scripts.Add(cameraGo, "CameraScroller");
             // Dragging the map's panel scrolls the camera.
-            Scripts.Set(Scripts.NewUi("CameraScrollPanel", ui), "scroller", cameraScroller);
+            Scripts.Set(Scripts.New("CameraScrollPanel", ui, true), "scroller", cameraScroller);
 
             var scene = Scripts.New("World3DScene");
             if (scene != null)
@@ -251,8 +248,8 @@ namespace Host
                 Scripts.Set(scene, "worldMap", worldMap);
                 // The player's pin, with its moves to the next level and to the next gate.
                 var pin = Scripts.Add(Scripts.Object("PlayerPin", scene.transform), "PlayerPin");
-                Scripts.Set(pin, "goNextLevelAEX", Runner(pin, "goNextLevelAEX", "GoNextLevelAEX", "$player_pin", pin.gameObject));
-                Scripts.Set(pin, "goNextGateAEX", Runner(pin, "goNextGateAEX", "GoNextGateAEX", "$player_pin", pin.gameObject));
+                Runner(pin, "goNextLevelAEX", "GoNextLevelAEX", "$player_pin", pin.gameObject);
+                Runner(pin, "goNextGateAEX", "GoNextGateAEX", "$player_pin", pin.gameObject);
                 Scripts.Set(scene, "playerPin", pin);
                 Scripts.Set(scene, "mainCamera", cameraGo.GetComponent<Camera>());
                 Scripts.Set(scene, "scroller", scroller);
@@ -260,10 +257,10 @@ namespace Host
                 // The world's title, which the intro and the world transition show.
                 var title = Scripts.Object("WorldTitle", scene.transform);
                 Scripts.Set(Scripts.Add(title, "WorldTitleController"), "scroller", scroller);
-                Scripts.Set(scene, "worldIntroAEX", Runner(scene, "worldIntroAEX", "WorldIntroAEX", "$world_title", title));
-                Scripts.Set(scene, "hardModeUnlockedAEX", Runner(scene, "hardModeUnlockedAEX", "HardModeUnlockedAEX"));
-                Scripts.Set(scene, "cubeLevelUnlockedAEX", Runner(scene, "cubeLevelUnlockedAEX", "CubeLevelUnlockedAEX"));
-                Scripts.Set(scene, "worldTransitionAEX", Runner(scene, "worldTransitionAEX", "WorldTransitionAEX", "$world_title", title));
+                Runner(scene, "worldIntroAEX", "WorldIntroAEX", "$world_title", title);
+                Runner(scene, "hardModeUnlockedAEX", "HardModeUnlockedAEX");
+                Runner(scene, "cubeLevelUnlockedAEX", "CubeLevelUnlockedAEX");
+                Runner(scene, "worldTransitionAEX", "WorldTransitionAEX", "$world_title", title);
             }
             Scripts.Set(injector, "world3DScene", scene);
             Scripts.Set(injector, "curvedCamera", curved);
@@ -362,7 +359,6 @@ namespace Host
                 Scripts.Set(data, "type", "Vector3");
                 Scripts.AddToList(runner, "data", data);
             }
-            Scripts.Set(gate, "unlockAEX", runner);
             return go;
         }
 
@@ -384,12 +380,12 @@ namespace Host
             // The game's own UI and effects, which its scripts find by their static instance.
             foreach (var name in new[] { "CharacterControlDisplay", "ClickFlag", "InGameDescText", "TutorialBlackBoard", "FeedbackNoticeController", "MenuDisplay" })
             {
-                Scripts.NewUi(name, ui);
+                Scripts.New(name, ui, true);
             }
             // Fields of the abstract Graphic type: a text and two images.
-            Scripts.SetPart(Scripts.NewUi("Letterbox", ui), "skipText", typeof(Text));
-            Scripts.SetPart(Scripts.NewUi("BossWarning", ui), "skipText", typeof(Text));
-            var resultBackground = Scripts.NewUi("ResultBackgroundDisplay", ui);
+            Scripts.SetPart(Scripts.New("Letterbox", ui, true), "skipText", typeof(Text));
+            Scripts.SetPart(Scripts.New("BossWarning", ui, true), "skipText", typeof(Text));
+            var resultBackground = Scripts.New("ResultBackgroundDisplay", ui, true);
             Scripts.SetPart(resultBackground, "rayColor", typeof(Image));
             Scripts.SetPart(resultBackground, "glowColor", typeof(Image));
             var controlDisplay = ui.Find("CharacterControlDisplay");
@@ -444,7 +440,7 @@ namespace Host
                 OnePerClass(skills.transform, "SkillControlBase");
             }
             OnePerClass(Scripts.UiObject("SkillItems").transform, "SkillItemBase", true);
-            Scripts.NewUi("HintButton", null);
+            Scripts.New("HintButton", null, true);
             Scripts.New("HintStatus");
             // The status displays (UI) are the StatusGroup's children, which it collects with
             // GetComponentsInChildren: one child per status class.
@@ -473,8 +469,8 @@ namespace Host
                         {
                             var active = Scripts.UiObject("activeObj", star.transform);
                             Scripts.Set(star, "activeObj", active.transform);
-                            Scripts.Set(star, "activateAEX", Runner(star, "activateAEX", "ScoreStatus_StarActivateAEX", "$star_tr", active.transform));
-                            Scripts.Set(star, "deactivateAEX", Runner(star, "deactivateAEX", "ScoreStatus_StarDeactivateAEX", "$star_tr", active.transform));
+                            Runner(star, "activateAEX", "ScoreStatus_StarActivateAEX", "$star_tr", active.transform);
+                            Runner(star, "deactivateAEX", "ScoreStatus_StarDeactivateAEX", "$star_tr", active.transform);
                         }
                     }
                 }
@@ -522,15 +518,16 @@ namespace Host
             return obj;
         }
 
-        /// <summary>An AEScriptRunner on a child of owner that plays the named action script,
-        /// with values given as key, value pairs (Transform or GameObject).</summary>
-        static Component Runner(Component owner, string name, string script, params object[] keyValues)
+        /// <summary>Sets owner's field to an AEScriptRunner on a child named after it that plays the
+        /// named action script, with values given as key, value pairs (Transform or GameObject).</summary>
+        static Component Runner(Component owner, string field, string script, params object[] keyValues)
         {
             if (owner == null)
             {
                 return null;
             }
-            var runner = Scripts.Add(Scripts.Object(name, owner.transform), "ActionEngine.AEScriptRunner");
+            var runner = Scripts.Add(Scripts.Object(field, owner.transform), "ActionEngine.AEScriptRunner");
+            Scripts.Set(owner, field, runner);
             Scripts.Set(runner, "script", script);
             for (int i = 0; i + 1 < keyValues.Length; i += 2)
             {
@@ -574,9 +571,8 @@ namespace Host
         // The number of worlds in the world data (WorldDataManager, set up by GameManager).
         static int WorldCount()
         {
-            var manager = Scripts.Resolve("WorldDataManager");
-            var last = manager == null ? null : manager.GetType().GetMethod("GetLastPlayableWorld");
-            return last == null ? 0 : (int)last.Invoke(manager, null);
+            var last = Scripts.Call(Scripts.Resolve("WorldDataManager"), "GetLastPlayableWorld");
+            return last == null ? 0 : (int)last;
         }
 
         // Prints a toast once its body shows it (Toast.onToastShow fires just before).

@@ -56,27 +56,16 @@ namespace Host
             return type == null ? null : go.AddComponent(type);
         }
 
-        /// <summary>A new object named after the class, with that script; null when the class is not in the build.</summary>
-        public static Component New(string className, Transform parent = null)
-        {
-            var type = Find(className);
-            if (type == null)
-            {
-                return null;
-            }
-            return Object(type.Name, parent).AddComponent(type);
-        }
-
-        /// <summary>A new UI object (RectTransform) named after the class, with that script; null
+        /// <summary>A new object (a UI object when ui) named after the class, with that script; null
         /// when the class is not in the build.</summary>
-        public static Component NewUi(string className, Transform parent)
+        public static Component New(string className, Transform parent = null, bool ui = false)
         {
             var type = Find(className);
             if (type == null)
             {
                 return null;
             }
-            return UiObject(type.Name, parent).AddComponent(type);
+            return (ui ? UiObject(type.Name, parent) : Object(type.Name, parent)).AddComponent(type);
         }
 
         /// <summary>

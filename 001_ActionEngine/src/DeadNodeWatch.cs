@@ -1,4 +1,4 @@
-using UnityEngine;
+using System.Collections.Generic;
 
 /// <summary>
 /// Watches for the player reaching a dead node of the path data: a position and view from which
@@ -10,7 +10,7 @@ public sealed class DeadNodeWatch : ICharacterTravelEvent, ICharacterRotationEve
 {
     GameScene gameContext_;
     Map loggedMap_;
-    readonly System.Collections.Generic.HashSet<MapNodeState> logged_ = new System.Collections.Generic.HashSet<MapNodeState>();
+    readonly HashSet<MapNodeState> logged_ = new HashSet<MapNodeState>();
 
     public void Initialize(GameScene gameContext)
     {

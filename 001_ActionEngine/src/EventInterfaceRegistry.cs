@@ -3,8 +3,8 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Listeners registered under an event interface T (one of TBase's), and calls to all of them.
-/// Each listener is kept once per interface, in the order registered. A listener registered or
-/// unregistered during an Emit takes effect from the next Emit.
+/// Each listener is kept once per interface, in the order registered. A listener registered during
+/// an Emit is called from the next Emit; one unregistered during an Emit is not called by it.
 /// </summary>
 public sealed class EventInterfaceRegistry<TBase>
 {

@@ -1,12 +1,7 @@
 /// <summary>
-/// A pinch update: the fingers' distance over their distance when the pinch began.
+/// The data of a pinch update (IPinchZoomEvent.OnUpdate); nothing in the game raises pinches, so
+/// it carries nothing.
 /// </summary>
 public sealed class PinchZoomEventData
 {
-    public PinchZoomEventData(float scale)
-    {
-        this.scale = scale;
-    }
-
-    public readonly float scale;
 }

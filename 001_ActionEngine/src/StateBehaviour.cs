@@ -31,10 +31,10 @@ public abstract class StateBehaviour
     }
 
     /// <summary>
-    /// Moves the machine to state T at its next ProceedState.
+    /// Moves the machine to state T (with no param) at its next ProceedState.
     /// </summary>
-    protected void SetState<T>(object param = null) where T : StateBehaviour
+    protected void SetState<T>() where T : StateBehaviour
     {
-        Context.SetState<T>(param);
+        Context.SetState<T>(null);
     }
 }

@@ -8,18 +8,11 @@ using UnityEngine;
 public class EvledorProfileSprite : MonoBehaviour {
 	[SerializeField] Sprite defaultSprite;
 
-	string url_;
-
-
-
 	/// <summary>
 	/// Shows defaultSprite until a picture for url is at hand; this plain build draws nothing, so
-	/// no picture is fetched and the URL is only kept. useCache lets a picture already fetched for
-	/// the same URL be reused.
+	/// no picture is fetched. useCache lets a picture already fetched for the same URL be reused.
 	/// </summary>
 	public void SetImage(string url, bool useCache = false) {
-		url_ = url;
-
 		var spriteRenderer = GetComponent<SpriteRenderer>();
 		if (spriteRenderer != null)
 			spriteRenderer.sprite = defaultSprite;

@@ -5,14 +5,11 @@ namespace AppetizerPlugin
 {
     public static class AppetizerPlugin
     {
-        public static bool IsInitialized { get; private set; }
-
         /// <summary>
         /// (Spelled as the project calls it.)
         /// </summary>
         public static void Initiailize()
         {
-            IsInitialized = true;
             Debug.Log("[AppetizerPlugin] initialized");
         }
     }

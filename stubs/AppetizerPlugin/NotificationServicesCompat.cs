@@ -9,11 +9,6 @@ namespace AppetizerPlugin
         static readonly List<LocalNotificationCompat> scheduled_ = new List<LocalNotificationCompat>();
 
         /// <summary>
-        /// True once Register asked for permission to notify (always granted here).
-        /// </summary>
-        public static bool IsRegistered { get; private set; }
-
-        /// <summary>
         /// The notifications scheduled and not cancelled, in the order they were scheduled.
         /// </summary>
         public static IList<LocalNotificationCompat> ScheduledNotifications
@@ -23,7 +18,6 @@ namespace AppetizerPlugin
 
         public static void Register()
         {
-            IsRegistered = true;
             Debug.Log("[Notifications] registered");
         }
 

@@ -1,41 +1,19 @@
 // Stand-in for DOTween (DG.Tweening): the enums and delegates the game uses (Ease, LoopType, RotateMode, TweenCallback, EaseFunction; Core.DOGetter/DOSetter).
 namespace DG.Tweening
 {
-    /// <summary>Easing curves. Unset means the default ease (OutQuad); the rest are the standard Penner curves.</summary>
+    /// <summary>Easing curves (the ones the game names). Unset means the default ease (OutQuad); the rest are
+    /// the standard Penner curves.</summary>
     public enum Ease
     {
         Unset,
         Linear,
         InSine,
-        OutSine,
-        InOutSine,
         InQuad,
         OutQuad,
         InOutQuad,
-        InCubic,
-        OutCubic,
-        InOutCubic,
-        InQuart,
-        OutQuart,
-        InOutQuart,
-        InQuint,
-        OutQuint,
-        InOutQuint,
-        InExpo,
         OutExpo,
-        InOutExpo,
-        InCirc,
-        OutCirc,
-        InOutCirc,
-        InElastic,
-        OutElastic,
-        InOutElastic,
         InBack,
         OutBack,
-        InOutBack,
-        InBounce,
-        OutBounce,
-        InOutBounce,
     }
 
     /// <summary>How a looping tween starts each new loop: from the start again, or back and forth.</summary>

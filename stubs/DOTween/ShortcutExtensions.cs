@@ -1,5 +1,6 @@
 // Stand-in for DOTween (DG.Tweening): ShortcutExtensions, the DO* shortcuts on Transform, RectTransform, Graphic, Image, SpriteRenderer, CanvasGroup, and DOKill.
 using System;
+using DG.Tweening.Core;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -190,25 +191,19 @@ namespace DG.Tweening
 
         // ---- helpers ----
 
-        static Tweener Make(object target, Func<float> getter, Action<float> setter, float endValue, float duration)
+        static Tweener Make(object target, DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
         {
-            var t = new TweenerCore<float>(() => getter(), v => setter(v), endValue, duration, TweenMath.Lerp, TweenMath.Add);
-            t.target = target;
-            return t;
+            return DOTween.To(getter, setter, endValue, duration).SetTarget(target);
         }
 
-        static Tweener Make(object target, Func<Vector3> getter, Action<Vector3> setter, Vector3 endValue, float duration)
+        static Tweener Make(object target, DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration)
         {
-            var t = new TweenerCore<Vector3>(() => getter(), v => setter(v), endValue, duration, TweenMath.Lerp, TweenMath.Add);
-            t.target = target;
-            return t;
+            return DOTween.To(getter, setter, endValue, duration).SetTarget(target);
         }
 
-        static Tweener Make(object target, Func<Color> getter, Action<Color> setter, Color endValue, float duration)
+        static Tweener Make(object target, DOGetter<Color> getter, DOSetter<Color> setter, Color endValue, float duration)
         {
-            var t = new TweenerCore<Color>(() => getter(), v => setter(v), endValue, duration, TweenMath.Lerp, TweenMath.Add);
-            t.target = target;
-            return t;
+            return DOTween.To(getter, setter, endValue, duration).SetTarget(target);
         }
 
         static Tweener Rotation(TweenerCore<Vector3> t, Transform target, RotateMode mode)

@@ -13,12 +13,11 @@ namespace DG.Tweening
     /// </summary>
     public abstract class Tween
     {
-        /// <summary>Overshoot of the Back eases, amplitude of the Elastic ones.</summary>
+        /// <summary>Overshoot of the Back eases.</summary>
         public float easeOvershootOrAmplitude = 1.70158f;
 
         internal object id;
         internal object target;
-        internal float easePeriod;
         internal Ease easeType;
         internal EaseFunction customEase;
         internal float delay;
@@ -29,9 +28,7 @@ namespace DG.Tweening
         internal bool isRelative;
 
         internal TweenCallback onPlay;
-        internal TweenCallback onStart;
         internal TweenCallback onUpdate;
-        internal TweenCallback onStepComplete;
         internal TweenCallback onComplete;
         internal TweenCallback onKill;
 
@@ -48,7 +45,6 @@ namespace DG.Tweening
         internal bool delayDone;
         float elapsedDelay_;
         bool playPending_;
-        bool started_;
 
         internal Tween()
         {
@@ -119,7 +115,7 @@ namespace DG.Tweening
 
         /// <summary>
         /// Moves the tween to full position to (clamped), rendering every loop passed on the way. The tween's
-        /// own OnStart/OnStepComplete/OnComplete/OnUpdate fire when ownCallbacks, nested callbacks when
+        /// own OnComplete/OnUpdate fire when ownCallbacks, nested callbacks when
         /// nestedCallbacks.
         /// </summary>
         internal void GotoFull(float to, bool ownCallbacks, bool nestedCallbacks)
@@ -141,14 +137,6 @@ namespace DG.Tweening
             {
                 Startup();
             }
-            if (!started_)
-            {
-                started_ = true;
-                if (ownCallbacks)
-                {
-                    Fire(onStart);
-                }
-            }
             float from = fullPosition;
             if (to >= from || !rendered)
             {
@@ -162,10 +150,6 @@ namespace DG.Tweening
                 for (int c = c0; c < c1 && active; c++)
                 {
                     RenderLoop(c, duration, nestedCallbacks);
-                    if (ownCallbacks)
-                    {
-                        Fire(onStepComplete);
-                    }
                     if (!IsLastLoop(c + 1))
                     {
                         BeginNextLoop();
@@ -293,7 +277,7 @@ namespace DG.Tweening
             }
         }
 
-        internal void DoGoto(float to, bool andPlay)
+        internal void DoGoto(float to)
         {
             if (!active || sequenceParent != null)
             {
@@ -309,11 +293,6 @@ namespace DG.Tweening
             if (isComplete && autoKill)
             {
                 KillNow();
-                return;
-            }
-            if (andPlay)
-            {
-                DoPlay();
             }
         }
 
@@ -389,7 +368,7 @@ namespace DG.Tweening
 
         internal float Evaluate(float time)
         {
-            return EaseManager.Evaluate(easeType, customEase, time, duration, easeOvershootOrAmplitude, easePeriod);
+            return EaseManager.Evaluate(easeType, customEase, time, duration, easeOvershootOrAmplitude);
         }
     }
 
@@ -509,7 +488,6 @@ namespace DG.Tweening
         }
 
         readonly List<Item> items_ = new List<Item>();
-        float lastAddedAt_;
         // Eased local time last rendered in the current loop; -1 before the loop starts.
         float lastLocal_ = -1f;
 
@@ -537,7 +515,6 @@ namespace DG.Tweening
             t.delay = 0f;
             t.delayDone = true;
             items_.Add(new Item { start = start, tween = t });
-            lastAddedAt_ = atPosition;
             duration = Math.Max(duration, start + t.FullDuration);
             return this;
         }
@@ -547,38 +524,14 @@ namespace DG.Tweening
             return InsertTween(duration, t);
         }
 
-        internal Sequence JoinTween(Tween t)
-        {
-            return InsertTween(lastAddedAt_, t);
-        }
-
-        internal Sequence PrependTween(Tween t)
-        {
-            if (t == null || !t.active || t.sequenceParent != null)
-            {
-                return InsertTween(0f, t);
-            }
-            Shift(t.delay + (t.loops < 0 ? t.duration * int.MaxValue : t.FullDuration));
-            return InsertTween(0f, t);
-        }
-
         internal Sequence AppendIntervalTime(float interval)
         {
-            lastAddedAt_ = duration;
             duration += Math.Max(interval, 0f);
-            return this;
-        }
-
-        internal Sequence PrependIntervalTime(float interval)
-        {
-            Shift(Math.Max(interval, 0f));
-            lastAddedAt_ = 0f;
             return this;
         }
 
         internal Sequence InsertCallbackAt(float atPosition, TweenCallback callback)
         {
-            lastAddedAt_ = atPosition;
             if (callback == null)
             {
                 return this;
@@ -591,17 +544,6 @@ namespace DG.Tweening
         internal Sequence AppendCallbackAtEnd(TweenCallback callback)
         {
             return InsertCallbackAt(duration, callback);
-        }
-
-        void Shift(float by)
-        {
-            for (int i = 0; i < items_.Count; i++)
-            {
-                var item = items_[i];
-                item.start += by;
-                items_[i] = item;
-            }
-            duration += by;
         }
 
         internal override void Startup()

@@ -51,12 +51,12 @@ namespace DG.Tweening
             t.DoPlay();
         }
 
-        /// <summary>Jumps to a time (delay excluded, loops included) and pauses there, or plays on with andPlay.</summary>
-        public static void Goto(this Tween t, float to, bool andPlay = false)
+        /// <summary>Jumps to a time (delay excluded, loops included) and pauses there.</summary>
+        public static void Goto(this Tween t, float to)
         {
             if (t != null)
             {
-                t.DoGoto(to, andPlay);
+                t.DoGoto(to);
             }
         }
 

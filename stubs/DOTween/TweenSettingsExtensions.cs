@@ -122,29 +122,11 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T OnStart<T>(this T t, TweenCallback action) where T : Tween
-        {
-            if (t != null)
-            {
-                t.onStart = action;
-            }
-            return t;
-        }
-
         public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween
         {
             if (t != null)
             {
                 t.onUpdate = action;
-            }
-            return t;
-        }
-
-        public static T OnStepComplete<T>(this T t, TweenCallback action) where T : Tween
-        {
-            if (t != null)
-            {
-                t.onStepComplete = action;
             }
             return t;
         }
@@ -172,29 +154,14 @@ namespace DG.Tweening
             return s.AppendTween(t);
         }
 
-        public static Sequence Join(this Sequence s, Tween t)
-        {
-            return s.JoinTween(t);
-        }
-
         public static Sequence Insert(this Sequence s, float atPosition, Tween t)
         {
             return s.InsertTween(atPosition, t);
         }
 
-        public static Sequence Prepend(this Sequence s, Tween t)
-        {
-            return s.PrependTween(t);
-        }
-
         public static Sequence AppendInterval(this Sequence s, float interval)
         {
             return s.AppendIntervalTime(interval);
-        }
-
-        public static Sequence PrependInterval(this Sequence s, float interval)
-        {
-            return s.PrependIntervalTime(interval);
         }
 
         public static Sequence AppendCallback(this Sequence s, TweenCallback callback)

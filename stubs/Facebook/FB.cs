@@ -76,7 +76,7 @@ namespace Facebook.Unity
         /// "/me/friends" and "/me/apprequests" an empty "data" list. Other paths, and any call
         /// while logged out, answer with an error.
         /// </summary>
-        public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
+        public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null)
         {
             var result = new FacebookResult();
             string path = (query ?? string.Empty).Split('?')[0].Trim('/');

@@ -18,13 +18,12 @@ namespace GameServer
         public static void Main(string[] args)
         {
             var port = 8301;
-            var localFbId = "100000000000001";
             for (int i = 0; i + 1 < args.Length; i += 2)
             {
                 if (args[i] == "--port") port = int.Parse(args[i + 1]);
-                if (args[i] == "--fb-id") localFbId = args[i + 1];
             }
-            var server = new Server("fb@" + localFbId);
+            // The Facebook stand-in's one local user (FB.LocalUserId).
+            var server = new Server("fb@100000000000001");
             var listener = new HttpListener();
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             listener.Start();

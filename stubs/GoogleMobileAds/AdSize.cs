@@ -1,4 +1,4 @@
-// Stand-in for Google Mobile Ads (GoogleMobileAds.Api.AdSize): plain, a banner size in dp.
+// Stand-in for Google Mobile Ads (GoogleMobileAds.Api.AdSize): plain, a banner size; nothing is drawn, so it holds nothing.
 namespace GoogleMobileAds.Api
 {
     public sealed class AdSize
@@ -6,15 +6,10 @@ namespace GoogleMobileAds.Api
         /// <summary>
         /// The standard 320x50 banner.
         /// </summary>
-        public static readonly AdSize Banner = new AdSize(320, 50);
+        public static readonly AdSize Banner = new AdSize();
 
-        readonly int width_;
-        readonly int height_;
-
-        public AdSize(int width, int height)
+        AdSize()
         {
-            width_ = width;
-            height_ = height;
         }
     }
 }

@@ -51,7 +51,7 @@ namespace GoogleMobileAds.Api
 
         /// <summary>
         /// A loaded video is watched to the end at once, before this returns: OnAdOpening,
-        /// OnAdStarted, OnAdRewarded (one "reward"), then OnAdClosed. It must be loaded again
+        /// OnAdStarted, OnAdRewarded, then OnAdClosed. It must be loaded again
         /// before the next showing; a video that isn't loaded shows nothing.
         /// </summary>
         public void Show()
@@ -62,8 +62,7 @@ namespace GoogleMobileAds.Api
                 return;
             }
             loaded_ = false;
-            var reward = new Reward { Type = "reward", Amount = 1 };
-            Debug.Log("[GoogleMobileAds] rewarded video " + adUnitId_ + " watched, reward " + reward.Amount + " " + reward.Type);
+            Debug.Log("[GoogleMobileAds] rewarded video " + adUnitId_ + " watched");
             if (OnAdOpening != null)
             {
                 OnAdOpening(this, EventArgs.Empty);
@@ -74,7 +73,7 @@ namespace GoogleMobileAds.Api
             }
             if (OnAdRewarded != null)
             {
-                OnAdRewarded(this, reward);
+                OnAdRewarded(this, new Reward());
             }
             if (OnAdClosed != null)
             {

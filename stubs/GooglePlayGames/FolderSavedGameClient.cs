@@ -41,7 +41,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
                 return;
             }
             var path = Path.Combine(Folder, Uri.EscapeDataString(filename) + ".bin");
-            completedCallback(SavedGameRequestStatus.Success, new Metadata(filename, path, true, null, TimeSpan.Zero));
+            completedCallback(SavedGameRequestStatus.Success, new Metadata(filename, path, true));
         }
 
         /// <summary>
@@ -74,8 +74,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
         }
 
         /// <summary>
-        /// Writes the bytes and closes the slot; the callback gets a closed handle carrying the
-        /// updated description and play time.
+        /// Writes the bytes and closes the slot; the callback gets a closed handle.
         /// </summary>
         public void CommitUpdate(ISavedGameMetadata metadata, SavedGameMetadataUpdate updateForMetadata, byte[] updatedBinaryData,
             Action<SavedGameRequestStatus, ISavedGameMetadata> completedCallback)
@@ -102,28 +101,21 @@ namespace GooglePlayGames.BasicApi.SavedGame
                 return;
             }
             slot.IsOpen = false;
-            var committed = new Metadata(slot.Filename, slot.Path, false,
-                updateForMetadata.UpdatedDescription ?? slot.Description,
-                updateForMetadata.UpdatedPlayedTime ?? slot.TotalTimePlayed);
-            completedCallback(SavedGameRequestStatus.Success, committed);
+            completedCallback(SavedGameRequestStatus.Success, new Metadata(slot.Filename, slot.Path, false));
         }
 
         sealed class Metadata : ISavedGameMetadata
         {
-            internal Metadata(string filename, string path, bool isOpen, string description, TimeSpan totalTimePlayed)
+            internal Metadata(string filename, string path, bool isOpen)
             {
                 Filename = filename;
                 Path = path;
                 IsOpen = isOpen;
-                Description = description;
-                TotalTimePlayed = totalTimePlayed;
             }
 
             public bool IsOpen { get; internal set; }
             public string Filename { get; private set; }
             internal string Path { get; private set; }
-            internal string Description { get; private set; }
-            internal TimeSpan TotalTimePlayed { get; private set; }
         }
     }
 }

@@ -12,14 +12,12 @@ namespace GooglePlayGames
     {
         static PlayGamesPlatform instance_;
 
-        readonly PlayGamesClientConfiguration configuration_;
         readonly PlayGamesLocalUser localUser_;
         readonly ISavedGameClient savedGameClient_;
         readonly Dictionary<string, double> achievements_ = new Dictionary<string, double>();
 
-        PlayGamesPlatform(PlayGamesClientConfiguration configuration)
+        PlayGamesPlatform()
         {
-            configuration_ = configuration;
             localUser_ = new PlayGamesLocalUser();
             savedGameClient_ = new FolderSavedGameClient(() => localUser_.authenticated);
         }
@@ -30,7 +28,7 @@ namespace GooglePlayGames
         public static bool DebugLogEnabled { get; set; }
 
         /// <summary>
-        /// The platform; made with the default configuration if InitializeInstance wasn't called.
+        /// The platform; made on first use if InitializeInstance wasn't called.
         /// </summary>
         public static PlayGamesPlatform Instance
         {
@@ -38,14 +36,15 @@ namespace GooglePlayGames
             {
                 if (instance_ == null)
                 {
-                    instance_ = new PlayGamesPlatform(new PlayGamesClientConfiguration.Builder().Build());
+                    instance_ = new PlayGamesPlatform();
                 }
                 return instance_;
             }
         }
 
         /// <summary>
-        /// Makes the platform with this configuration; ignored once the platform exists.
+        /// Makes the platform (saved games, the one feature asked for, are always on); ignored once
+        /// the platform exists.
         /// </summary>
         public static void InitializeInstance(PlayGamesClientConfiguration configuration)
         {
@@ -54,7 +53,7 @@ namespace GooglePlayGames
                 Log("already initialized; this configuration is ignored");
                 return;
             }
-            instance_ = new PlayGamesPlatform(configuration);
+            instance_ = new PlayGamesPlatform();
         }
 
         /// <summary>

@@ -12,9 +12,9 @@ namespace MiniMessagePack
         /// Unpacks one MessagePack value. The bytes are plain MessagePack: nothing is deciphered.
         /// Maps become Dictionary&lt;string, object&gt; (keys that aren't strings by their
         /// invariant text; a repeated key keeps its last value), arrays List&lt;object&gt;, integers
-        /// int when they fit (else long, or ulong above long's range), floats double, strings
-        /// string, binary byte[], nil null, booleans bool, timestamps DateTime (UTC).
-        /// Truncated or malformed bytes throw.
+        /// int when they fit (else long), floats double, strings string, nil null, booleans bool:
+        /// the kinds the game's packed data holds. Binary, extensions, truncated or malformed bytes
+        /// throw.
         /// </summary>
         public static object EncUnpack(byte[] data)
         {
@@ -36,25 +36,11 @@ namespace MiniMessagePack
                 case MessagePackType.Boolean:
                     return reader.ReadBoolean();
                 case MessagePackType.Integer:
-                    if (reader.NextCode == MessagePackCode.UInt64)
-                    {
-                        ulong u = reader.ReadUInt64();
-                        if (u > long.MaxValue)
-                        {
-                            return u;
-                        }
-                        return Narrow((long)u);
-                    }
                     return Narrow(reader.ReadInt64());
                 case MessagePackType.Float:
                     return reader.ReadDouble();
                 case MessagePackType.String:
                     return reader.ReadString();
-                case MessagePackType.Binary:
-                {
-                    var bytes = reader.ReadBytes();
-                    return bytes.HasValue ? ToArray(bytes.Value) : null;
-                }
                 case MessagePackType.Array:
                 {
                     int count = reader.ReadArrayHeader();
@@ -77,18 +63,8 @@ namespace MiniMessagePack
                     }
                     return dict;
                 }
-                case MessagePackType.Extension:
-                {
-                    var peek = reader.CreatePeekReader();
-                    var header = peek.ReadExtensionFormatHeader();
-                    if (header.TypeCode == ReservedMessagePackExtensionTypeCode.DateTime)
-                    {
-                        return reader.ReadDateTime();
-                    }
-                    throw new MessagePackSerializationException("Unsupported MessagePack extension type " + header.TypeCode);
-                }
                 default:
-                    throw new MessagePackSerializationException("Unknown MessagePack code " + reader.NextCode);
+                    throw new MessagePackSerializationException("Unsupported MessagePack code " + reader.NextCode);
             }
         }
 
@@ -99,18 +75,6 @@ namespace MiniMessagePack
                 return (int)value;
             }
             return value;
-        }
-
-        static byte[] ToArray(System.Buffers.ReadOnlySequence<byte> sequence)
-        {
-            var bytes = new byte[sequence.Length];
-            int offset = 0;
-            foreach (var segment in sequence)
-            {
-                segment.Span.CopyTo(new Span<byte>(bytes, offset, segment.Length));
-                offset += segment.Length;
-            }
-            return bytes;
         }
     }
 }

@@ -4,23 +4,14 @@ using UnityEngine;
 
 public static class OneSignal
 {
+    /// <summary>
+    /// Only named by the project (OneSignalPlatform.SetLogLevel); no level is used.
+    /// </summary>
     public enum LOG_LEVEL
     {
-        NONE,
-        FATAL,
-        ERROR,
-        WARN,
-        INFO,
-        DEBUG,
-        VERBOSE,
     }
 
     static readonly Dictionary<string, string> tags_ = new Dictionary<string, string>();
-
-    /// <summary>
-    /// The app id given to the last completed StartInit(...).EndInit(), or null before.
-    /// </summary>
-    public static string AppId { get; private set; }
 
     /// <summary>
     /// The tags sent so far; a tag sent again keeps its newest value.
@@ -55,7 +46,6 @@ public static class OneSignal
 
         public void EndInit()
         {
-            AppId = appId_;
             Debug.Log("[OneSignal] initialized for app " + appId_);
         }
     }

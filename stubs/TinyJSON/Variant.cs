@@ -1,7 +1,6 @@
 // Stand-in for the TinyJSON library (TinyJSON.Variant): a loaded JSON value that Make<T>() decodes into public fields of the given type.
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
 using System.Text.Json;
@@ -11,9 +10,9 @@ namespace TinyJSON
     /// <summary>
     /// One loaded JSON value. Make&lt;T&gt;() builds a T from it: a class or struct gets its public
     /// instance fields filled from the object members of the same name (fields with no member keep
-    /// the values their type gives them, members with no field are skipped); lists and arrays
-    /// from JSON arrays; enums from their name or their number; numbers, strings and bools
-    /// converted to the field's type.
+    /// the values their type gives them, members with no field are skipped); lists from JSON
+    /// arrays; enums from their name or their number; numbers, strings and bools converted to the
+    /// field's type. (The kinds of fields the game's world data has.)
     /// </summary>
     public sealed class Variant
     {
@@ -31,23 +30,9 @@ namespace TinyJSON
 
         static object Decode(JsonElement e, Type type)
         {
-            var underlying = Nullable.GetUnderlyingType(type);
-            if (e.ValueKind == JsonValueKind.Null || e.ValueKind == JsonValueKind.Undefined)
+            if (e.ValueKind == JsonValueKind.Null)
             {
-                if (type.IsValueType && underlying == null)
-                {
-                    return Activator.CreateInstance(type);
-                }
-                return null;
-            }
-            if (underlying != null)
-            {
-                type = underlying;
-            }
-
-            if (type == typeof(object))
-            {
-                return Plain(e);
+                return type.IsValueType ? Activator.CreateInstance(type) : null;
             }
             if (type == typeof(string))
             {
@@ -57,46 +42,30 @@ namespace TinyJSON
             {
                 return DecodeEnum(e, type);
             }
-            if (type.IsPrimitive || type == typeof(decimal))
+            if (type.IsPrimitive)
             {
                 return DecodePrimitive(e, type);
             }
-            if (type.IsArray)
-            {
-                var elementType = type.GetElementType();
-                var items = DecodeItems(e, elementType, type);
-                var array = Array.CreateInstance(elementType, items.Count);
-                for (int i = 0; i < items.Count; i++)
-                {
-                    array.SetValue(items[i], i);
-                }
-                return array;
-            }
             if (typeof(IList).IsAssignableFrom(type) && type.IsGenericType)
             {
-                var list = (IList)Activator.CreateInstance(type);
-                var items = DecodeItems(e, type.GetGenericArguments()[0], type);
-                for (int i = 0; i < items.Count; i++)
-                {
-                    list.Add(items[i]);
-                }
-                return list;
+                return DecodeList(e, type);
             }
             return DecodeObject(e, type);
         }
 
-        static List<object> DecodeItems(JsonElement e, Type elementType, Type listType)
+        static IList DecodeList(JsonElement e, Type listType)
         {
             if (e.ValueKind != JsonValueKind.Array)
             {
                 throw new DecodeException("Expected a JSON array for " + listType + ", got " + e.ValueKind);
             }
-            var items = new List<object>();
+            var list = (IList)Activator.CreateInstance(listType);
+            var elementType = listType.GetGenericArguments()[0];
             foreach (var item in e.EnumerateArray())
             {
-                items.Add(Decode(item, elementType));
+                list.Add(Decode(item, elementType));
             }
-            return items;
+            return list;
         }
 
         static object DecodeObject(JsonElement e, Type type)
@@ -157,9 +126,7 @@ namespace TinyJSON
             {
                 case JsonValueKind.Number:
                     long l;
-                    ulong ul;
                     if (e.TryGetInt64(out l)) source = l;
-                    else if (e.TryGetUInt64(out ul)) source = ul;
                     else source = e.GetDouble();
                     break;
                 case JsonValueKind.String: source = e.GetString(); break;
@@ -174,39 +141,6 @@ namespace TinyJSON
             catch (Exception ex) when (ex is InvalidCastException || ex is FormatException || ex is OverflowException)
             {
                 throw new DecodeException("Can't make " + type + " from " + e.GetRawText(), ex);
-            }
-        }
-
-        /// <summary>
-        /// For fields of type object: objects as Dictionary&lt;string, object&gt;, arrays as
-        /// List&lt;object&gt;, whole numbers long, other numbers double.
-        /// </summary>
-        static object Plain(JsonElement e)
-        {
-            switch (e.ValueKind)
-            {
-                case JsonValueKind.Object:
-                    var dict = new Dictionary<string, object>();
-                    foreach (var member in e.EnumerateObject())
-                    {
-                        dict[member.Name] = Plain(member.Value);
-                    }
-                    return dict;
-                case JsonValueKind.Array:
-                    var list = new List<object>();
-                    foreach (var item in e.EnumerateArray())
-                    {
-                        list.Add(Plain(item));
-                    }
-                    return list;
-                case JsonValueKind.String: return e.GetString();
-                case JsonValueKind.Number:
-                    long l;
-                    if (e.TryGetInt64(out l)) return l;
-                    return e.GetDouble();
-                case JsonValueKind.True: return true;
-                case JsonValueKind.False: return false;
-                default: return null;
             }
         }
     }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.Social): plain, forwards to the active social platform (Play Games once activated).
+// Stand-in for the Unity engine (UnityEngine.Social): plain, forwards to the active social platform (Play Games, the only one here).
 using System;
 using UnityEngine.SocialPlatforms;
 
@@ -9,8 +9,9 @@ namespace UnityEngine
         static ISocialPlatform active_;
 
         /// <summary>
-        /// The platform that Social calls go to. Until one is set (PlayGamesPlatform.Activate sets
-        /// itself), it is the default local platform, as in Unity.
+        /// The platform that Social calls go to (PlayGamesPlatform.Activate sets itself). Until one
+        /// is set it is Play Games' platform too: as Unity's default local platform would, it has one
+        /// local player and keeps achievements in memory.
         /// </summary>
         public static ISocialPlatform Active
         {
@@ -18,7 +19,7 @@ namespace UnityEngine
             {
                 if (active_ == null)
                 {
-                    active_ = new Local();
+                    active_ = GooglePlayGames.PlayGamesPlatform.Instance;
                 }
                 return active_;
             }

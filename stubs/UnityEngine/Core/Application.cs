@@ -4,18 +4,6 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform
-    {
-        OSXEditor = 0,
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
-        WindowsEditor = 7,
-        IPhonePlayer = 8,
-        Android = 11,
-        LinuxPlayer = 13,
-        LinuxEditor = 16,
-    }
-
     public static class Application
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
@@ -28,13 +16,6 @@ namespace UnityEngine
         {
             get { return true; }
         }
-
-        public static bool isEditor
-        {
-            get { return false; }
-        }
-
-        public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
 
         /// <summary>The game's version (Unity: the bundle version); the host may change it.</summary>
         public static string version { get; set; } = "1.0.0";

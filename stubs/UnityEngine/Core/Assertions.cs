@@ -18,11 +18,5 @@ namespace UnityEngine.Serialization
     [System.AttributeUsage(System.AttributeTargets.Field, AllowMultiple = true)]
     public sealed class FormerlySerializedAsAttribute : System.Attribute
     {
-        public FormerlySerializedAsAttribute(string oldName)
-        {
-            this.oldName = oldName;
-        }
-
-        public string oldName { get; private set; }
     }
 }

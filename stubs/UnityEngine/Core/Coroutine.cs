@@ -14,8 +14,6 @@ namespace UnityEngine
         static readonly List<Coroutine> running_ = new List<Coroutine>();
 
         internal MonoBehaviour owner_;
-        internal IEnumerator root_;
-        internal string methodName_;
         internal bool done_;
         readonly Stack<IEnumerator> stack_ = new Stack<IEnumerator>();
         object wait_;
@@ -26,14 +24,14 @@ namespace UnityEngine
         {
         }
 
-        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
             if (ReferenceEquals(owner.gameObject_, null) || !owner.gameObject_.activeInHierarchy)
             {
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine { owner_ = owner, root_ = routine, methodName_ = methodName };
+            var c = new Coroutine { owner_ = owner };
             c.stack_.Push(routine);
             running_.Add(c);
             c.Step();
@@ -240,36 +238,6 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate_;
-
-        public WaitUntil(Func<bool> predicate)
-        {
-            predicate_ = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return !predicate_(); }
-        }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate_;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            predicate_ = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return predicate_(); }
-        }
-    }
-
     /// <summary>An operation that finishes over frames (scene loads); yield it in a coroutine to wait for it.</summary>
     public class AsyncOperation : YieldInstruction
     {
@@ -281,8 +249,6 @@ namespace UnityEngine
         }
 
         public float progress { get; internal set; }
-
-        public int priority { get; set; }
 
         public bool allowSceneActivation { get; set; } = true;
 

@@ -6,7 +6,6 @@ namespace UnityEngine
     public enum LogType
     {
         Error = 0,
-        Assert = 1,
         Warning = 2,
         Log = 3,
         Exception = 4,
@@ -19,17 +18,7 @@ namespace UnityEngine
             Write(LogType.Log, message, null);
         }
 
-        public static void Log(object message, Object context)
-        {
-            Write(LogType.Log, message, null);
-        }
-
         public static void LogWarning(object message)
-        {
-            Write(LogType.Warning, message, null);
-        }
-
-        public static void LogWarning(object message, Object context)
         {
             Write(LogType.Warning, message, null);
         }
@@ -39,19 +28,9 @@ namespace UnityEngine
             Write(LogType.Error, message, null);
         }
 
-        public static void LogError(object message, Object context)
-        {
-            Write(LogType.Error, message, null);
-        }
-
         public static void LogException(Exception exception)
         {
             Write(LogType.Exception, exception.GetType().FullName + ": " + exception.Message, exception.ToString());
-        }
-
-        public static void LogException(Exception exception, Object context)
-        {
-            LogException(exception);
         }
 
         static void Write(LogType type, object message, string stackTrace)

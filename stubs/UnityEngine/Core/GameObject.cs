@@ -23,14 +23,6 @@ namespace UnityEngine
         {
         }
 
-        public GameObject(string name, params Type[] components) : this(typeof(Transform), name)
-        {
-            foreach (var t in components)
-            {
-                AddComponent(t);
-            }
-        }
-
         // A GameObject whose transform is of the given type (RectTransform for copies of UI objects).
         internal static GameObject Create(string name, Type transformType)
         {
@@ -220,11 +212,6 @@ namespace UnityEngine
             }
         }
 
-        public Component GetComponentInChildren(Type type)
-        {
-            return GetComponentInChildren(type, false);
-        }
-
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
             var list = new List<Component>();
@@ -242,18 +229,6 @@ namespace UnityEngine
             return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
         }
 
-        public Component[] GetComponentsInChildren(Type type)
-        {
-            return GetComponentsInChildren(type, false);
-        }
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive)
-        {
-            var list = new List<Component>();
-            CollectInChildren(type, includeInactive, list, false);
-            return list.ToArray();
-        }
-
         public T[] GetComponentsInChildren<T>()
         {
             return GetComponentsInChildren<T>(false);
@@ -264,11 +239,6 @@ namespace UnityEngine
             var list = new List<T>();
             GetComponentsInChildren<T>(includeInactive, list);
             return list.ToArray();
-        }
-
-        public void GetComponentsInChildren<T>(List<T> results)
-        {
-            GetComponentsInChildren<T>(false, results);
         }
 
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
@@ -304,11 +274,6 @@ namespace UnityEngine
             return (T)(object)GetComponentInParent(typeof(T));
         }
 
-        public Component[] GetComponentsInParent(Type type)
-        {
-            return GetComponentsInParent(type, false);
-        }
-
         public Component[] GetComponentsInParent(Type type, bool includeInactive)
         {
             var list = new List<Component>();
@@ -323,18 +288,6 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public T[] GetComponentsInParent<T>()
-        {
-            return GetComponentsInParent<T>(false);
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            var list = new List<T>();
-            GetComponentsInParent<T>(includeInactive, list);
-            return list.ToArray();
-        }
-
         public void GetComponentsInParent<T>(bool includeInactive, List<T> results)
         {
             results.Clear();
@@ -346,51 +299,21 @@ namespace UnityEngine
 
         // ---- messages ----
 
-        public void SendMessage(string methodName)
-        {
-            SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        }
-
         public void SendMessage(string methodName, SendMessageOptions options)
         {
-            SendMessage(methodName, null, options);
-        }
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            bool received = Send(methodName, value);
+            bool received = Send(methodName);
             if (!received && options == SendMessageOptions.RequireReceiver)
             {
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
             }
         }
 
-        public void SendMessageUpwards(string methodName)
-        {
-            SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessageUpwards(string methodName, object value)
-        {
-            SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver);
-        }
-
         public void SendMessageUpwards(string methodName, SendMessageOptions options)
-        {
-            SendMessageUpwards(methodName, null, options);
-        }
-
-        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
         {
             bool received = false;
             for (var t = transform_; t != null; t = t.parent_)
             {
-                received |= t.gameObject_.Send(methodName, value);
+                received |= t.gameObject_.Send(methodName);
             }
             if (!received && options == SendMessageOptions.RequireReceiver)
             {
@@ -399,7 +322,7 @@ namespace UnityEngine
         }
 
         // Calls the method on every MonoBehaviour of this object; true if one had it.
-        bool Send(string methodName, object value)
+        bool Send(string methodName)
         {
             bool received = false;
             foreach (var c in components_.ToArray())
@@ -409,14 +332,13 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                MethodInfo m = value == null ? PlayerLoop.FindMessage(mb.GetType(), methodName, -1)
-                    : PlayerLoop.FindMessage(mb.GetType(), methodName, 1) ?? PlayerLoop.FindMessage(mb.GetType(), methodName, 0);
+                MethodInfo m = PlayerLoop.FindMessage(mb.GetType(), methodName, -1);
                 if (m == null)
                 {
                     continue;
                 }
                 received = true;
-                PlayerLoop.Call(mb, m, m.GetParameters().Length == 0 ? null : new object[] { value });
+                PlayerLoop.Call(mb, m, m.GetParameters().Length == 0 ? null : new object[] { null });
             }
             return received;
         }

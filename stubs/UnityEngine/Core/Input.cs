@@ -5,49 +5,11 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None = 0,
-        Backspace = 8,
-        Tab = 9,
-        Return = 13,
         Escape = 27,
-        Space = 32,
-        Alpha0 = 48,
-        Alpha1 = 49,
-        Alpha2 = 50,
-        Alpha3 = 51,
-        Alpha4 = 52,
-        Alpha5 = 53,
-        Alpha6 = 54,
-        Alpha7 = 55,
-        Alpha8 = 56,
-        Alpha9 = 57,
         A = 97,
-        B = 98,
-        C = 99,
         D = 100,
-        E = 101,
-        F = 102,
-        G = 103,
-        H = 104,
-        I = 105,
-        J = 106,
-        K = 107,
-        L = 108,
-        M = 109,
-        N = 110,
-        O = 111,
-        P = 112,
-        Q = 113,
-        R = 114,
         S = 115,
-        T = 116,
-        U = 117,
-        V = 118,
         W = 119,
-        X = 120,
-        Y = 121,
-        Z = 122,
-        Delete = 127,
         UpArrow = 273,
         DownArrow = 274,
         RightArrow = 275,
@@ -57,13 +19,6 @@ namespace UnityEngine
         F3 = 284,
         F4 = 285,
         F5 = 286,
-        F6 = 287,
-        F7 = 288,
-        F8 = 289,
-        F9 = 290,
-        F10 = 291,
-        F11 = 292,
-        F12 = 293,
         Mouse0 = 323,
         Mouse1 = 324,
         Mouse2 = 325,
@@ -75,60 +30,26 @@ namespace UnityEngine
         Moved = 1,
         Stationary = 2,
         Ended = 3,
-        Canceled = 4,
     }
 
     public enum TouchType
     {
-        Direct = 0,
-        Indirect = 1,
-        Stylus = 2,
     }
 
     public struct Touch
     {
-        public int fingerId { get; set; }
-
-        public Vector2 position { get; set; }
-
-        public Vector2 rawPosition { get; set; }
-
-        public Vector2 deltaPosition { get; set; }
-
-        public float deltaTime { get; set; }
-
-        public int tapCount { get; set; }
-
-        public TouchPhase phase { get; set; }
-
-        public float pressure { get; set; }
-
-        public TouchType type { get; set; }
     }
 
     public struct AccelerationEvent
     {
-        public Vector3 acceleration { get; set; }
-
-        public float deltaTime { get; set; }
     }
 
     public enum DeviceOrientation
     {
-        Unknown = 0,
-        Portrait = 1,
-        PortraitUpsideDown = 2,
-        LandscapeLeft = 3,
-        LandscapeRight = 4,
-        FaceUp = 5,
-        FaceDown = 6,
     }
 
     public enum IMECompositionMode
     {
-        Auto = 0,
-        On = 1,
-        Off = 2,
     }
 
     public class Compass
@@ -140,7 +61,7 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Host side: PressKey / SetKey / SetMouse / SetTouches say what the coming frame sees; each frame start
+    /// Host side: PressKey / SetKey say what the coming frame sees; each frame start
     /// (PlayerLoop.RunFrame) turns it into the frame's state, with the Down/Up edges against the frame before.
     /// </summary>
     public static class Input
@@ -149,8 +70,7 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> pressOnce_ = new HashSet<KeyCode>();
         static HashSet<KeyCode> held_ = new HashSet<KeyCode>();
         static HashSet<KeyCode> previous_ = new HashSet<KeyCode>();
-        static Touch[] pendingTouches_ = new Touch[0];
-        static Touch[] touches_ = new Touch[0];
+        static readonly Touch[] touches_ = new Touch[0];
         static readonly Compass compass_ = new Compass();
         static readonly Gyroscope gyro_ = new Gyroscope();
 
@@ -175,27 +95,12 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Moves the mouse and holds or releases its buttons (0 left, 1 right, 2 middle) from the next frame on.</summary>
-        public static void SetMouse(Vector3 position, bool leftHeld)
-        {
-            mousePosition = position;
-            SetKey(KeyCode.Mouse0, leftHeld);
-        }
-
-        /// <summary>The touches that the next frame sees (only that frame).</summary>
-        public static void SetTouches(params Touch[] touches)
-        {
-            pendingTouches_ = touches ?? new Touch[0];
-        }
-
         internal static void BeginFrame()
         {
             previous_ = held_;
             held_ = new HashSet<KeyCode>(requested_);
             held_.UnionWith(pressOnce_);
             pressOnce_.Clear();
-            touches_ = pendingTouches_;
-            pendingTouches_ = new Touch[0];
         }
 
         internal static void Reset()
@@ -204,8 +109,6 @@ namespace UnityEngine
             pressOnce_.Clear();
             held_ = new HashSet<KeyCode>();
             previous_ = new HashSet<KeyCode>();
-            pendingTouches_ = new Touch[0];
-            touches_ = new Touch[0];
             mousePosition = Vector3.zero;
         }
 

@@ -45,11 +45,6 @@ namespace UnityEngine
             Save();
         }
 
-        public static string GetString(string key)
-        {
-            return GetString(key, "");
-        }
-
         public static string GetString(string key, string defaultValue)
         {
             string v;

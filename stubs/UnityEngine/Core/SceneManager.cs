@@ -4,12 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode
-    {
-        Single = 0,
-        Additive = 1,
-    }
-
     public struct Scene
     {
         readonly string name_;
@@ -51,7 +45,6 @@ namespace UnityEngine.SceneManagement
         class Pending
         {
             public string name;
-            public LoadSceneMode mode;
             public AsyncOperation op;
         }
 
@@ -72,30 +65,20 @@ namespace UnityEngine.SceneManagement
 
         public static void LoadScene(string sceneName)
         {
-            LoadScene(sceneName, LoadSceneMode.Single);
-        }
-
-        public static void LoadScene(string sceneName, LoadSceneMode mode)
-        {
             if (Check(sceneName))
             {
-                pending_.Add(new Pending { name = sceneName, mode = mode });
+                pending_.Add(new Pending { name = sceneName });
             }
         }
 
         public static AsyncOperation LoadSceneAsync(string sceneName)
-        {
-            return LoadSceneAsync(sceneName, LoadSceneMode.Single);
-        }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             if (!Check(sceneName))
             {
                 return null;
             }
             var op = new AsyncOperation();
-            pending_.Add(new Pending { name = sceneName, mode = mode, op = op });
+            pending_.Add(new Pending { name = sceneName, op = op });
             return op;
         }
 
@@ -128,7 +111,7 @@ namespace UnityEngine.SceneManagement
                     }
                 }
                 pending_.RemoveAt(0);
-                Load(p.name, p.mode);
+                Load(p.name);
                 if (p.op != null)
                 {
                     p.op.Complete();
@@ -136,19 +119,16 @@ namespace UnityEngine.SceneManagement
             }
         }
 
-        static void Load(string name, LoadSceneMode mode)
+        static void Load(string name)
         {
-            if (mode == LoadSceneMode.Single)
+            foreach (var go in GetActiveScene().GetRootGameObjects())
             {
-                foreach (var go in GetActiveScene().GetRootGameObjects())
+                if (!go.isAsset_)
                 {
-                    if (!go.isAsset_)
-                    {
-                        PlayerLoop.DestroyNow(go);
-                    }
+                    PlayerLoop.DestroyNow(go);
                 }
-                active_ = name;
             }
+            active_ = name;
             try
             {
                 PlayerLoop.Build(builders_[name]);

@@ -202,7 +202,7 @@ namespace UnityEngine
 
     static class Cloner
     {
-        internal static Object Instantiate(Object original, Transform parent, bool worldSpace, bool setPose, Vector3 position, Quaternion rotation)
+        internal static Object Instantiate(Object original, Transform parent)
         {
             if (!Object.IsAlive(original))
             {
@@ -231,28 +231,13 @@ namespace UnityEngine
             {
                 CopyComponent(p.Key, p.Value, map);
             }
-            // Place the copy: under the parent, keeping the original's local or world pose.
+            // Place the copy: under the parent keeping the original's local pose, or at its world pose.
             var t = root.transform_;
             var src = srcRoot.transform_;
             if (parent != null)
             {
                 t.parent_ = parent;
                 parent.children_.Add(t);
-                if (setPose)
-                {
-                    t.position = position;
-                    t.rotation = rotation;
-                }
-                else if (worldSpace)
-                {
-                    t.position = src.position;
-                    t.rotation = src.rotation;
-                }
-            }
-            else if (setPose)
-            {
-                t.localPosition_ = position;
-                t.localRotation_ = rotation;
             }
             else
             {

@@ -39,11 +39,6 @@ namespace UnityEngine
             get { return (float)unscaledTime_; }
         }
 
-        public static float realtimeSinceStartup
-        {
-            get { return (float)unscaledTime_; }
-        }
-
         public static int frameCount
         {
             get { return PlayerLoop.frame_; }

@@ -74,18 +74,6 @@ namespace UnityEngine
             set { rotation = Quaternion.LookRotation(value); }
         }
 
-        public Vector3 up
-        {
-            get { return rotation * Vector3.up; }
-            set { rotation = Quaternion.FromToRotation(Vector3.up, value); }
-        }
-
-        public Vector3 right
-        {
-            get { return rotation * Vector3.right; }
-            set { rotation = Quaternion.FromToRotation(Vector3.right, value); }
-        }
-
         public Matrix4x4 localToWorldMatrix
         {
             get
@@ -120,25 +108,6 @@ namespace UnityEngine
                 position = Divide(Quaternion.Inverse(t.localRotation_) * (position - t.localPosition_), t.localScale_);
             }
             return position;
-        }
-
-        public Vector3 TransformDirection(Vector3 direction)
-        {
-            return rotation * direction;
-        }
-
-        public Vector3 InverseTransformDirection(Vector3 direction)
-        {
-            return Quaternion.Inverse(rotation) * direction;
-        }
-
-        public Vector3 TransformVector(Vector3 vector)
-        {
-            for (var t = this; t != null; t = t.parent_)
-            {
-                vector = t.localRotation_ * Vector3.Scale(t.localScale_, vector);
-            }
-            return vector;
         }
 
         public Vector3 InverseTransformVector(Vector3 vector)
@@ -338,15 +307,7 @@ namespace UnityEngine
 
     public class UnityException : Exception
     {
-        public UnityException()
-        {
-        }
-
         public UnityException(string message) : base(message)
-        {
-        }
-
-        public UnityException(string message, Exception innerException) : base(message, innerException)
         {
         }
     }

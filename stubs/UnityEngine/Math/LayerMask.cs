@@ -22,8 +22,6 @@ namespace UnityEngine
         }
 
         public int value { get { return mask_; } set { mask_ = value; } }
-
-        public static implicit operator int(LayerMask mask) { return mask.mask_; }
         public static implicit operator LayerMask(int intVal)
         {
             LayerMask m;

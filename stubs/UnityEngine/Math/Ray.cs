@@ -9,12 +9,6 @@ namespace UnityEngine
         Vector3 origin_;
         Vector3 direction_;
 
-        public Ray(Vector3 origin, Vector3 direction)
-        {
-            origin_ = origin;
-            direction_ = direction.normalized;
-        }
-
         public Vector3 origin { get { return origin_; } set { origin_ = value; } }
         public Vector3 direction { get { return direction_; } set { direction_ = value.normalized; } }
 

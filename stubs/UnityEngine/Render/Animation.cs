@@ -10,12 +10,10 @@ namespace UnityEngine
 
     public enum WrapMode
     {
-        Once = 1,
         Loop = 2,
         PingPong = 4,
         Default = 0,
         ClampForever = 8,
-        Clamp = 1,
     }
 
     public class AnimationClip : Object
@@ -28,12 +26,9 @@ namespace UnityEngine
     {
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
-        // The state last asked for by Play (nothing animates here).
-        internal string playingState_;
-
+        // Nothing animates here.
         public void Play(string stateName)
         {
-            playingState_ = stateName;
         }
     }
 
@@ -129,12 +124,6 @@ namespace UnityEngine
             }
         }
 
-        public void AddClip(AnimationClip clip, string newName)
-        {
-            states_.RemoveAll(s => s.name == newName);
-            states_.Add(new AnimationState(clip, newName));
-        }
-
         public AnimationClip GetClip(string name)
         {
             AnimationState s = this[name];
@@ -170,12 +159,6 @@ namespace UnityEngine
             }
         }
 
-        public bool IsPlaying(string name)
-        {
-            AnimationState s = this[name];
-            return s != null && s.Playing;
-        }
-
         public bool Play()
         {
             if (m_Animation == null) return false;
@@ -204,11 +187,6 @@ namespace UnityEngine
         public void CrossFade(string animation, float fadeLength)
         {
             Play(animation);
-        }
-
-        public void Stop()
-        {
-            foreach (AnimationState s in states_) Stop(s);
         }
 
         // Stopping rewinds the clip.

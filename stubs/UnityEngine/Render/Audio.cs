@@ -20,17 +20,6 @@ namespace UnityEngine
         public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
 
-        // Seconds into the clip.
-        public float time
-        {
-            get
-            {
-                if (!isPlaying) return 0f;
-                float t = (Time.unscaledTime - startedAt_) * Mathf.Abs(pitch);
-                return loop && clip.length > 0f ? t % clip.length : t;
-            }
-        }
-
         public bool isPlaying
         {
             get

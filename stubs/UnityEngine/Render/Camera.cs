@@ -6,19 +6,12 @@ namespace UnityEngine
 {
     public enum TransparencySortMode
     {
-        Default = 0,
-        Perspective = 1,
-        Orthographic = 2,
         CustomAxis = 3,
     }
 
     public enum CameraClearFlags
     {
         Skybox = 1,
-        Color = 2,
-        SolidColor = 2,
-        Depth = 3,
-        Nothing = 4,
     }
 
     public class Camera : Behaviour
@@ -171,18 +164,6 @@ namespace UnityEngine
         public Vector3 WorldToScreenPoint(Vector3 position)
         {
             return ViewportToScreenPoint(WorldToViewportPoint(position));
-        }
-
-        public Ray ViewportPointToRay(Vector3 position)
-        {
-            Vector3 near = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
-            Vector3 far = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane + 1f));
-            return new Ray(near, far - near);
-        }
-
-        public Ray ScreenPointToRay(Vector3 position)
-        {
-            return ViewportPointToRay(ScreenToViewportPoint(position));
         }
 
         // Takes the other camera's settings, and its transform's place, as Unity does.

@@ -8,8 +8,6 @@ namespace UnityEngine
         static readonly Dictionary<string, int> ids_ = new Dictionary<string, int>();
         static readonly List<string> names_ = new List<string>();
         static readonly Dictionary<string, Shader> found_ = new Dictionary<string, Shader>();
-        static readonly Dictionary<int, float> globalFloats_ = new Dictionary<int, float>();
-        static readonly Dictionary<int, Texture> globalTextures_ = new Dictionary<int, Texture>();
 
         public Shader()
         {
@@ -19,8 +17,6 @@ namespace UnityEngine
         {
             this.name = name;
         }
-
-        public int renderQueue { get; set; } = 2000;
 
         // Shaders are known by name only; the same name gives the same shader.
         public static Shader Find(string name)
@@ -63,19 +59,10 @@ namespace UnityEngine
             }
         }
 
-        public static void SetGlobalFloat(int nameID, float value) { globalFloats_[nameID] = value; }
-        public static float GetGlobalFloat(int nameID)
-        {
-            float v;
-            return globalFloats_.TryGetValue(nameID, out v) ? v : 0f;
-        }
+        // Global shader values only matter to drawing, and nothing is drawn.
+        public static void SetGlobalFloat(int nameID, float value) { }
 
-        public static void SetGlobalTexture(int nameID, Texture value) { globalTextures_[nameID] = value; }
-        public static Texture GetGlobalTexture(int nameID)
-        {
-            Texture t;
-            return globalTextures_.TryGetValue(nameID, out t) ? t : null;
-        }
+        public static void SetGlobalTexture(int nameID, Texture value) { }
     }
 
     public class ShaderVariantCollection : Object
@@ -95,7 +82,6 @@ namespace UnityEngine
         enum Kind
         {
             Float,
-            Color,
             Vector,
             Texture,
         }
@@ -109,8 +95,6 @@ namespace UnityEngine
             public Texture texture;
         }
 
-        Shader shader_;
-        int renderQueue_ = -1;
         List<Property> properties_ = new List<Property>();
 
         // A blank material (the stand-in's placeholder for art that is not here).
@@ -120,7 +104,6 @@ namespace UnityEngine
 
         public Material(Shader shader)
         {
-            shader_ = shader;
             name = "";
         }
 
@@ -128,22 +111,7 @@ namespace UnityEngine
         public Material(Material source)
         {
             name = source.name;
-            shader_ = source.shader_;
-            renderQueue_ = source.renderQueue_;
             CopyPropertiesFromMaterial(source);
-        }
-
-        public Shader shader { get { return shader_; } set { shader_ = value; } }
-
-        // -1 means "the shader's queue".
-        public int renderQueue
-        {
-            get
-            {
-                if (renderQueue_ >= 0) return renderQueue_;
-                return shader_ != null ? shader_.renderQueue : 2000;
-            }
-            set { renderQueue_ = value; }
         }
 
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
@@ -197,11 +165,6 @@ namespace UnityEngine
         }
 
         public void SetVector(string name, Vector4 value) { Set(name, Kind.Vector, value, null); }
-        public Vector4 GetVector(string name)
-        {
-            Property p;
-            return TryGet(name, Kind.Vector, out p) ? p.value : Vector4.zero;
-        }
 
         public void SetTexture(string name, Texture value) { Set(name, Kind.Texture, Vector4.zero, value); }
         public Texture GetTexture(string name)

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.Mesh, CombineInstance): plain mesh data (arrays, sub-meshes, bounds, combining).
+// Stand-in for the Unity engine (UnityEngine.Mesh, CombineInstance): plain mesh data (arrays, sub-meshes, combining).
 using System;
 using System.Collections.Generic;
 
@@ -22,7 +22,6 @@ namespace UnityEngine
         Vector2[] uv4_ = new Vector2[0];
         Color[] colors_ = new Color[0];
         List<int[]> subMeshes_ = new List<int[]> { new int[0] };
-        Bounds bounds_;
 
         public Mesh()
         {
@@ -52,7 +51,7 @@ namespace UnityEngine
             }
         }
 
-        // All sub-meshes' triangles together; setting makes it one sub-mesh and recalculates the bounds.
+        // All sub-meshes' triangles together; setting makes it one sub-mesh.
         public int[] triangles
         {
             get
@@ -64,11 +63,8 @@ namespace UnityEngine
             set
             {
                 subMeshes_ = new List<int[]> { Copy(value) };
-                RecalculateBounds();
             }
         }
-
-        public Bounds bounds { get { return bounds_; } set { bounds_ = value; } }
 
         public int[] GetTriangles(int submesh)
         {
@@ -82,7 +78,6 @@ namespace UnityEngine
         {
             CheckSubMesh(submesh);
             subMeshes_[submesh] = Copy(triangles);
-            if (calculateBounds) RecalculateBounds();
         }
 
         public void SetTriangles(List<int> triangles, int submesh) { SetTriangles(triangles.ToArray(), submesh, true); }
@@ -125,7 +120,6 @@ namespace UnityEngine
             uv4_ = new Vector2[0];
             colors_ = new Color[0];
             subMeshes_ = new List<int[]> { new int[0] };
-            bounds_ = new Bounds();
         }
 
         // GPU hints: nothing to do.
@@ -135,24 +129,6 @@ namespace UnityEngine
 
         public void UploadMeshData(bool markNoLongerReadable)
         {
-        }
-
-        public void RecalculateBounds()
-        {
-            if (vertices_.Length == 0)
-            {
-                bounds_ = new Bounds();
-                return;
-            }
-            Vector3 min = vertices_[0], max = vertices_[0];
-            for (int i = 1; i < vertices_.Length; i++)
-            {
-                min = Vector3.Min(min, vertices_[i]);
-                max = Vector3.Max(max, vertices_[i]);
-            }
-            Bounds b = new Bounds();
-            b.SetMinMax(min, max);
-            bounds_ = b;
         }
 
         // Area-weighted face normals summed per vertex.
@@ -237,7 +213,6 @@ namespace UnityEngine
             if (mergeSubMeshes) subs.Add(merged.ToArray());
             if (subs.Count == 0) subs.Add(new int[0]);
             subMeshes_ = subs;
-            RecalculateBounds();
         }
     }
 }

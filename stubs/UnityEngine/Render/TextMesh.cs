@@ -4,25 +4,14 @@ namespace UnityEngine
     public enum TextAnchor
     {
         UpperLeft = 0,
-        UpperCenter = 1,
-        UpperRight = 2,
         MiddleLeft = 3,
         MiddleCenter = 4,
-        MiddleRight = 5,
-        LowerLeft = 6,
-        LowerCenter = 7,
-        LowerRight = 8,
     }
 
     public class Font : Object
     {
         public Font()
         {
-        }
-
-        public Font(string name)
-        {
-            this.name = name;
         }
     }
 
@@ -31,7 +20,5 @@ namespace UnityEngine
         public string text { get; set; } = "";
         public Font font { get; set; }
         public int fontSize { get; set; }
-        public TextAnchor anchor { get; set; } = TextAnchor.UpperLeft;
-        public Color color { get; set; } = Color.white;
     }
 }

@@ -5,30 +5,18 @@ namespace UnityEngine
 {
     public enum TextureFormat
     {
-        Alpha8 = 1,
-        ARGB4444 = 2,
         RGB24 = 3,
-        RGBA32 = 4,
-        ARGB32 = 5,
-        RGB565 = 7,
     }
 
     public enum TextureWrapMode
     {
-        Repeat = 0,
         Clamp = 1,
-        Mirror = 2,
-        MirrorOnce = 3,
     }
 
     public enum RenderTextureFormat
     {
         ARGB32 = 0,
-        Depth = 1,
-        ARGBHalf = 2,
         RGB565 = 4,
-        ARGB4444 = 5,
-        Default = 7,
     }
 
     public class Texture : Object
@@ -38,11 +26,9 @@ namespace UnityEngine
         public TextureWrapMode wrapMode { get; set; }
     }
 
-    // Keeps its pixels; starts blank (clear), as a new texture's contents are undefined.
+    // A texture of a size; its pixels are not kept, since nothing draws or reads them.
     public class Texture2D : Texture
     {
-        Color[] pixels_ = new Color[0];
-
         // A blank 0x0 texture (the stand-in's placeholder for art that is not here).
         Texture2D()
         {
@@ -52,32 +38,10 @@ namespace UnityEngine
         {
             base.width = width;
             base.height = height;
-            format = textureFormat;
-            pixels_ = new Color[width * height];
         }
-
-        public TextureFormat format { get; private set; }
 
         public void SetPixel(int x, int y, Color color)
         {
-            if (x < 0 || y < 0 || x >= width || y >= height) return;
-            pixels_[y * width + x] = color;
-        }
-
-        public Color GetPixel(int x, int y)
-        {
-            if (width == 0 || height == 0) return new Color(0f, 0f, 0f, 0f);
-            if (wrapMode == TextureWrapMode.Clamp)
-            {
-                x = Mathf.Clamp(x, 0, width - 1);
-                y = Mathf.Clamp(y, 0, height - 1);
-            }
-            else
-            {
-                x = ((x % width) + width) % width;
-                y = ((y % height) + height) % height;
-            }
-            return pixels_[y * width + x];
         }
 
         // Uploading to the GPU: nothing to do.

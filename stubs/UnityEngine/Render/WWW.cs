@@ -101,9 +101,6 @@ namespace UnityEngine
 
         public override bool keepWaiting { get { return !isDone; } }
 
-        // 0 until the answer is in, then 1.
-        public float progress { get { return isDone ? 1f : 0f; } }
-
         // null when the request succeeded; else a message (for HTTP, the status code and reason).
         public string error { get { return Wait().error; } }
 

@@ -1,17 +1,10 @@
-// Stand-in for the Unity engine (UnityEngine.Canvas, CanvasGroup, ICanvasRaycastFilter, RenderMode): plain, draws nothing.
+// Stand-in for the Unity engine (UnityEngine.Canvas, CanvasGroup, ICanvasRaycastFilter): plain, draws nothing.
 namespace UnityEngine
 {
-    public enum RenderMode
-    {
-        ScreenSpaceOverlay = 0,
-        ScreenSpaceCamera = 1,
-        WorldSpace = 2,
-    }
-
     /// <summary>
     /// The root of a UI tree. A screen-space root canvas's rect covers the screen (Screen.width x
     /// Screen.height divided by scaleFactor). Layout and graphic rebuilds run after LateUpdate each frame
-    /// (CanvasUpdateRegistry), or at once through ForceUpdateCanvases.
+    /// (CanvasUpdateRegistry).
     /// </summary>
     public sealed class Canvas : Behaviour
     {
@@ -20,16 +13,6 @@ namespace UnityEngine
         Canvas()
         {
         }
-
-        public RenderMode renderMode { get; set; }
-
-        public Camera worldCamera { get; set; }
-
-        public int sortingOrder { get; set; }
-
-        public bool overrideSorting { get; set; }
-
-        public float planeDistance { get; set; }
 
         public float referencePixelsPerUnit { get; set; } = 100f;
 
@@ -66,12 +49,6 @@ namespace UnityEngine
                 }
                 return root;
             }
-        }
-
-        /// <summary>Runs the pending layout and graphic rebuilds now.</summary>
-        public static void ForceUpdateCanvases()
-        {
-            UI.CanvasUpdateRegistry.instance.PerformUpdate();
         }
     }
 

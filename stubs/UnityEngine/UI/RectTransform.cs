@@ -79,20 +79,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 anchoredPosition3D
-        {
-            get
-            {
-                var p = anchoredPosition;
-                return new Vector3(p.x, p.y, localPosition.z);
-            }
-            set
-            {
-                var reference = AnchorReference();
-                localPosition = new Vector3(reference.x + value.x, reference.y + value.y, value.z);
-            }
-        }
-
         /// <summary>Lower-left corner of the rect relative to the lower-left anchor.</summary>
         public Vector2 offsetMin
         {
@@ -183,7 +169,7 @@ namespace UnityEngine
         Vector2 Size()
         {
             var canvas = GetComponent<Canvas>();
-            if (canvas != null && canvas.isRootCanvas && canvas.renderMode != RenderMode.WorldSpace)
+            if (canvas != null && canvas.isRootCanvas)
             {
                 // A screen-space root canvas is driven to the screen's size.
                 return new Vector2(Screen.width, Screen.height) / canvas.scaleFactor;
@@ -274,31 +260,19 @@ namespace UnityEngine
     [Flags]
     public enum DrivenTransformProperties
     {
-        None = 0,
-        All = -1,
         AnchoredPositionX = 2,
         AnchoredPositionY = 4,
-        AnchoredPositionZ = 8,
-        Rotation = 16,
-        ScaleX = 32,
-        ScaleY = 64,
-        ScaleZ = 128,
         AnchorMinX = 256,
         AnchorMinY = 512,
         AnchorMaxX = 1024,
         AnchorMaxY = 2048,
         SizeDeltaX = 4096,
         SizeDeltaY = 8192,
-        PivotX = 16384,
-        PivotY = 32768,
         AnchoredPosition = AnchoredPositionX | AnchoredPositionY,
-        AnchoredPosition3D = AnchoredPosition | AnchoredPositionZ,
-        Scale = ScaleX | ScaleY | ScaleZ,
         AnchorMin = AnchorMinX | AnchorMinY,
         AnchorMax = AnchorMaxX | AnchorMaxY,
         Anchors = AnchorMin | AnchorMax,
         SizeDelta = SizeDeltaX | SizeDeltaY,
-        Pivot = PivotX | PivotY,
     }
 
     /// <summary>

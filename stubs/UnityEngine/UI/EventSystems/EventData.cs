@@ -23,23 +23,8 @@ namespace UnityEngine.EventSystems
 
     public class BaseEventData : AbstractEventData
     {
-        readonly EventSystem eventSystem_;
-
         public BaseEventData(EventSystem eventSystem)
         {
-            eventSystem_ = eventSystem;
-        }
-
-        public GameObject selectedObject
-        {
-            get { return eventSystem_ == null ? null : eventSystem_.currentSelectedGameObject; }
-            set
-            {
-                if (eventSystem_ != null)
-                {
-                    eventSystem_.SetSelectedGameObject(value, this);
-                }
-            }
         }
     }
 
@@ -52,8 +37,6 @@ namespace UnityEngine.EventSystems
         public enum InputButton
         {
             Left = 0,
-            Right = 1,
-            Middle = 2,
         }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem)
@@ -61,21 +44,13 @@ namespace UnityEngine.EventSystems
             eligibleForClick = false;
             pointerId = -1;
             position = Vector2.zero;
-            delta = Vector2.zero;
             pressPosition = Vector2.zero;
-            clickTime = 0f;
             clickCount = 0;
             scrollDelta = Vector2.zero;
             useDragThreshold = true;
             dragging = false;
             button = InputButton.Left;
         }
-
-        public GameObject pointerEnter { get; set; }
-
-        public GameObject lastPress { get; private set; }
-
-        public GameObject rawPointerPress { get; set; }
 
         public GameObject pointerDrag { get; set; }
 
@@ -86,11 +61,7 @@ namespace UnityEngine.EventSystems
 
         public Vector2 position { get; set; }
 
-        public Vector2 delta { get; set; }
-
         public Vector2 pressPosition { get; set; }
-
-        public float clickTime { get; set; }
 
         public int clickCount { get; set; }
 
@@ -102,31 +73,7 @@ namespace UnityEngine.EventSystems
 
         public InputButton button { get; set; }
 
-        public bool IsPointerMoving()
-        {
-            return delta.sqrMagnitude > 0f;
-        }
-
-        public bool IsScrolling()
-        {
-            return scrollDelta.sqrMagnitude > 0f;
-        }
-
-        GameObject pointerPress_;
-
-        /// <summary>The object that received the press; setting it remembers the previous one as lastPress.</summary>
-        public GameObject pointerPress
-        {
-            get { return pointerPress_; }
-            set
-            {
-                if (ReferenceEquals(pointerPress_, value))
-                {
-                    return;
-                }
-                lastPress = pointerPress_;
-                pointerPress_ = value;
-            }
-        }
+        /// <summary>The object that received the press.</summary>
+        public GameObject pointerPress { get; set; }
     }
 }

@@ -45,7 +45,6 @@ namespace UnityEngine.EventSystems
             data.pointerId = pointerId;
             data.position = ScreenPositionOf(target);
             data.pressPosition = data.position;
-            data.delta = Vector2.zero;
             data.eligibleForClick = true;
             data.useDragThreshold = true;
 
@@ -54,7 +53,6 @@ namespace UnityEngine.EventSystems
 
             SendEnter(touch);
 
-            data.rawPointerPress = target;
             var pressed = ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
             if (pressed == null)
             {
@@ -70,7 +68,6 @@ namespace UnityEngine.EventSystems
             {
                 data.clickCount = 1;
             }
-            data.clickTime = now;
             data.pointerPress = pressed;
 
             data.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(target);
@@ -91,7 +88,6 @@ namespace UnityEngine.EventSystems
             }
             var data = touch.data;
             data.Reset();
-            data.delta = screenDelta;
             data.position = data.position + screenDelta;
 
             if (data.pointerDrag == null)
@@ -114,7 +110,6 @@ namespace UnityEngine.EventSystems
                     ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
                     data.eligibleForClick = false;
                     data.pointerPress = null;
-                    data.rawPointerPress = null;
                 }
                 ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.dragHandler);
             }
@@ -132,7 +127,6 @@ namespace UnityEngine.EventSystems
             touches_.Remove(pointerId);
             var data = touch.data;
             data.Reset();
-            data.delta = Vector2.zero;
 
             ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
 
@@ -150,7 +144,6 @@ namespace UnityEngine.EventSystems
 
             data.eligibleForClick = false;
             data.pointerPress = null;
-            data.rawPointerPress = null;
 
             if (data.pointerDrag != null && data.dragging)
             {
@@ -277,7 +270,6 @@ namespace UnityEngine.EventSystems
 
         static void SendEnter(Touch touch)
         {
-            touch.data.pointerEnter = touch.over;
             for (var t = touch.over.transform; t != null; t = t.parent)
             {
                 ExecuteEvents.Execute(t.gameObject, touch.data, ExecuteEvents.pointerEnterHandler);
@@ -293,7 +285,6 @@ namespace UnityEngine.EventSystems
                     ExecuteEvents.Execute(t.gameObject, touch.data, ExecuteEvents.pointerExitHandler);
                 }
             }
-            touch.data.pointerEnter = null;
         }
     }
 }

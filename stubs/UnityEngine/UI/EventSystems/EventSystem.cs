@@ -42,11 +42,6 @@ namespace UnityEngine.EventSystems
 
         public void SetSelectedGameObject(GameObject selected)
         {
-            SetSelectedGameObject(selected, new BaseEventData(this));
-        }
-
-        public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
-        {
             if (selecting_)
             {
                 Debug.LogError("Attempting to select " + selected + "while already selecting an object.");

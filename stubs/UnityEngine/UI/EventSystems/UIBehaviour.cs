@@ -2,7 +2,7 @@
 namespace UnityEngine.EventSystems
 {
     /// <summary>
-    /// The player loop calls Awake, OnEnable, Start, OnDisable and OnDestroy as for any script;
+    /// The player loop calls OnEnable and OnDisable as for any script;
     /// OnRectTransformDimensionsChange is sent by RectTransform when the object's rect changes size.
     /// </summary>
     public abstract class UIBehaviour : MonoBehaviour
@@ -11,23 +11,11 @@ namespace UnityEngine.EventSystems
         {
         }
 
-        protected virtual void Awake()
-        {
-        }
-
         protected virtual void OnEnable()
         {
         }
 
-        protected virtual void Start()
-        {
-        }
-
         protected virtual void OnDisable()
-        {
-        }
-
-        protected virtual void OnDestroy()
         {
         }
 
@@ -47,22 +35,9 @@ namespace UnityEngine.EventSystems
         {
         }
 
-        protected virtual void OnTransformParentChanged()
-        {
-        }
-
-        protected virtual void OnCanvasGroupChanged()
-        {
-        }
-
         internal void SendRectTransformDimensionsChange()
         {
             OnRectTransformDimensionsChange();
-        }
-
-        internal void SendCanvasGroupChanged()
-        {
-            OnCanvasGroupChanged();
         }
     }
 }

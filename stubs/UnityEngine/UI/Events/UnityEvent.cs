@@ -58,11 +58,6 @@ namespace UnityEngine.Events
         [System.NonSerialized]
         List<System.Delegate> listeners_;
 
-        public void RemoveAllListeners()
-        {
-            listeners_ = null;
-        }
-
         internal void AddDelegate(System.Delegate call)
         {
             if (call == null)
@@ -105,11 +100,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call)
         {
             AddDelegate(call);
-        }
-
-        public void RemoveListener(UnityAction call)
-        {
-            RemoveDelegate(call);
         }
 
         public void Invoke()

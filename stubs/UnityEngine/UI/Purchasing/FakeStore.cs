@@ -52,8 +52,8 @@ namespace UnityEngine.Purchasing
             var list = new List<Product>();
             foreach (var d in builder.ordered)
             {
-                var metadata = new ProductMetadata("$0.01", "Fake title for " + d.id, "Fake description for " + d.id, "USD", 0.01m);
-                list.Add(new Product(d, metadata) { availableToPurchase = true });
+                var metadata = new ProductMetadata("$0.01");
+                list.Add(new Product(d, metadata));
             }
             var store = new FakeStore(listener, new ProductCollection(list));
             listener.OnInitialized(store, store);
@@ -64,17 +64,12 @@ namespace UnityEngine.Purchasing
             get { return products_; }
         }
 
-        public T GetExtension<T>() where T : IStoreExtension
-        {
-            return default(T);
-        }
-
         public void InitiatePurchase(string productId)
         {
             var product = products_.WithID(productId);
             if (product == null)
             {
-                listener_.OnPurchaseFailed(new Product(new ProductDefinition(productId, ProductType.Consumable), new ProductMetadata("", "", "", "", 0m)), PurchaseFailureReason.ProductUnavailable);
+                listener_.OnPurchaseFailed(new Product(new ProductDefinition(productId, ProductType.Consumable), new ProductMetadata("")), PurchaseFailureReason.ProductUnavailable);
                 return;
             }
             InitiatePurchase(product);
@@ -112,15 +107,6 @@ namespace UnityEngine.Purchasing
                 pending_.Add(product);
             }
             else
-            {
-                Finish(product);
-            }
-        }
-
-        /// <summary>Completes a purchase that ProcessPurchase left Pending.</summary>
-        public void ConfirmPendingPurchase(Product product)
-        {
-            if (product != null && pending_.Remove(product))
             {
                 Finish(product);
             }

@@ -7,7 +7,6 @@ namespace UnityEngine.Purchasing
     {
         Consumable = 0,
         NonConsumable = 1,
-        Subscription = 2,
     }
 
     public class ProductDefinition
@@ -41,27 +40,15 @@ namespace UnityEngine.Purchasing
         }
     }
 
-    /// <summary>What the store says about a product: its localized price and texts.</summary>
+    /// <summary>What the store says about a product: its localized price.</summary>
     public class ProductMetadata
     {
-        public ProductMetadata(string priceString, string title, string description, string currencyCode, decimal localizedPrice)
+        public ProductMetadata(string priceString)
         {
             localizedPriceString = priceString;
-            localizedTitle = title;
-            localizedDescription = description;
-            isoCurrencyCode = currencyCode;
-            this.localizedPrice = localizedPrice;
         }
 
         public string localizedPriceString { get; internal set; }
-
-        public string localizedTitle { get; internal set; }
-
-        public string localizedDescription { get; internal set; }
-
-        public string isoCurrencyCode { get; internal set; }
-
-        public decimal localizedPrice { get; internal set; }
     }
 
     public class Product
@@ -75,8 +62,6 @@ namespace UnityEngine.Purchasing
         public ProductDefinition definition { get; private set; }
 
         public ProductMetadata metadata { get; internal set; }
-
-        public bool availableToPurchase { get; internal set; }
 
         /// <summary>The purchase receipt; null until a purchase of the product was approved.</summary>
         public string receipt { get; internal set; }
@@ -96,11 +81,6 @@ namespace UnityEngine.Purchasing
         internal ProductCollection(List<Product> products)
         {
             products_ = products;
-        }
-
-        public Product[] all
-        {
-            get { return products_.ToArray(); }
         }
 
         /// <summary>The product with this id, or null.</summary>

@@ -7,8 +7,6 @@ namespace UnityEngine.Purchasing
     public enum InitializationFailureReason
     {
         PurchasingUnavailable = 0,
-        NoProductsAvailable = 1,
-        AppNotKnown = 2,
     }
 
     public enum PurchaseFailureReason
@@ -16,11 +14,8 @@ namespace UnityEngine.Purchasing
         PurchasingUnavailable = 0,
         ExistingPurchasePending = 1,
         ProductUnavailable = 2,
-        SignatureInvalid = 3,
         UserCancelled = 4,
         PaymentDeclined = 5,
-        DuplicateTransaction = 6,
-        Unknown = 7,
     }
 
     public enum PurchaseProcessingResult
@@ -40,24 +35,15 @@ namespace UnityEngine.Purchasing
     }
 
     /// <summary>Store-specific extensions; the stand-in store has none.</summary>
-    public interface IStoreExtension
-    {
-    }
-
     public interface IExtensionProvider
     {
-        T GetExtension<T>() where T : IStoreExtension;
     }
 
     public interface IStoreController
     {
         ProductCollection products { get; }
 
-        void InitiatePurchase(Product product);
-
         void InitiatePurchase(string productId);
-
-        void ConfirmPendingPurchase(Product product);
     }
 
     /// <summary>The game's side of the store: told when the store is ready and how purchases end.</summary>
@@ -104,11 +90,6 @@ namespace UnityEngine.Purchasing
         public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest)
         {
             return new ConfigurationBuilder();
-        }
-
-        public HashSet<ProductDefinition> products
-        {
-            get { return products_; }
         }
 
         internal List<ProductDefinition> ordered

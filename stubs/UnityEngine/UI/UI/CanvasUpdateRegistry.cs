@@ -9,7 +9,6 @@ namespace UnityEngine.UI
         Layout = 1,
         PostLayout = 2,
         PreRender = 3,
-        LatePreRender = 4,
         MaxUpdateValue = 5,
     }
 
@@ -61,11 +60,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public static void RegisterCanvasElementForLayoutRebuild(ICanvasElement element)
-        {
-            TryRegisterCanvasElementForLayoutRebuild(element);
-        }
-
         public static bool TryRegisterCanvasElementForLayoutRebuild(ICanvasElement element)
         {
             var q = instance.layoutQueue_;
@@ -102,16 +96,6 @@ namespace UnityEngine.UI
         {
             instance.layoutQueue_.Remove(element);
             instance.graphicQueue_.Remove(element);
-        }
-
-        public static bool IsRebuildingLayout()
-        {
-            return instance.performingLayout_;
-        }
-
-        public static bool IsRebuildingGraphics()
-        {
-            return instance.performingGraphics_;
         }
 
         internal void PerformUpdate()

@@ -16,13 +16,7 @@ namespace UnityEngine.UI
         static Material defaultGraphicMaterial_;
 
         [SerializeField]
-        protected Material m_Material;
-
-        [SerializeField]
         Color m_Color = Color.white;
-
-        [SerializeField]
-        bool m_RaycastTarget = true;
 
         RectTransform rectTransform_;
         bool vertsDirty_;
@@ -61,13 +55,6 @@ namespace UnityEngine.UI
             }
         }
 
-        /// <summary>Whether touches can hit this graphic.</summary>
-        public virtual bool raycastTarget
-        {
-            get { return m_RaycastTarget; }
-            set { m_RaycastTarget = value; }
-        }
-
         public RectTransform rectTransform
         {
             get
@@ -89,25 +76,6 @@ namespace UnityEngine.UI
         public virtual Material defaultMaterial
         {
             get { return defaultGraphicMaterial; }
-        }
-
-        public virtual Material material
-        {
-            get { return m_Material != null ? m_Material : defaultMaterial; }
-            set
-            {
-                if (m_Material == value)
-                {
-                    return;
-                }
-                m_Material = value;
-                SetMaterialDirty();
-            }
-        }
-
-        public virtual Material materialForRendering
-        {
-            get { return material; }
         }
 
         public virtual void SetAllDirty()
@@ -207,34 +175,9 @@ namespace UnityEngine.UI
             OnFillVBO(vertices_);
         }
 
-        /// <summary>Fills one quad covering the rect, in the graphic's colour.</summary>
+        /// <summary>Fills the vertices of what the graphic shows; with nothing drawn, the base fills none.</summary>
         protected virtual void OnFillVBO(List<UIVertex> vbo)
         {
-            var r = GetPixelAdjustedRect();
-            AddQuad(vbo, new Vector2(r.xMin, r.yMin), new Vector2(r.xMax, r.yMax), color);
-        }
-
-        internal static void AddQuad(List<UIVertex> vbo, Vector2 min, Vector2 max, Color c)
-        {
-            var v = UIVertex.simpleVert;
-            v.color = c;
-            v.position = new Vector3(min.x, min.y);
-            v.uv0 = new Vector2(0f, 0f);
-            vbo.Add(v);
-            v.position = new Vector3(min.x, max.y);
-            v.uv0 = new Vector2(0f, 1f);
-            vbo.Add(v);
-            v.position = new Vector3(max.x, max.y);
-            v.uv0 = new Vector2(1f, 1f);
-            vbo.Add(v);
-            v.position = new Vector3(max.x, min.y);
-            v.uv0 = new Vector2(1f, 0f);
-            vbo.Add(v);
-        }
-
-        public Rect GetPixelAdjustedRect()
-        {
-            return rectTransform == null ? new Rect() : rectTransform.rect;
         }
 
         /// <summary>Sizes the rect to the graphic's natural size (Image: its sprite).</summary>
@@ -246,21 +189,5 @@ namespace UnityEngine.UI
     /// <summary>A graphic that masks (stencils) can clip; masking draws nothing in the stand-in.</summary>
     public abstract class MaskableGraphic : Graphic
     {
-        [SerializeField]
-        bool m_Maskable = true;
-
-        public bool maskable
-        {
-            get { return m_Maskable; }
-            set
-            {
-                if (m_Maskable == value)
-                {
-                    return;
-                }
-                m_Maskable = value;
-                SetMaterialDirty();
-            }
-        }
     }
 }

@@ -1,48 +1,15 @@
 // Stand-in for the Unity engine UI (UnityEngine.UI.Image): sprite, fill and native size; plain, draws nothing.
-using System.Collections.Generic;
 
 namespace UnityEngine.UI
 {
     /// <summary>Shows a sprite. Its natural size is the sprite's pixel size over the canvas's reference pixels per unit.</summary>
     public class Image : MaskableGraphic, ILayoutElement, ICanvasRaycastFilter
     {
-        public enum Type
-        {
-            Simple = 0,
-            Sliced = 1,
-            Tiled = 2,
-            Filled = 3,
-        }
-
-        public enum FillMethod
-        {
-            Horizontal = 0,
-            Vertical = 1,
-            Radial90 = 2,
-            Radial180 = 3,
-            Radial360 = 4,
-        }
-
         [SerializeField]
         Sprite m_Sprite;
 
         [SerializeField]
-        Type m_Type = Type.Simple;
-
-        [SerializeField]
-        bool m_PreserveAspect;
-
-        [SerializeField]
-        FillMethod m_FillMethod = FillMethod.Radial360;
-
-        [SerializeField]
         float m_FillAmount = 1f;
-
-        [SerializeField]
-        bool m_FillClockwise = true;
-
-        [SerializeField]
-        int m_FillOrigin;
 
         Sprite overrideSprite_;
 
@@ -79,40 +46,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public Type type
-        {
-            get { return m_Type; }
-            set
-            {
-                if (m_Type == value)
-                {
-                    return;
-                }
-                m_Type = value;
-                SetVerticesDirty();
-            }
-        }
-
-        public bool preserveAspect
-        {
-            get { return m_PreserveAspect; }
-            set
-            {
-                m_PreserveAspect = value;
-                SetVerticesDirty();
-            }
-        }
-
-        public FillMethod fillMethod
-        {
-            get { return m_FillMethod; }
-            set
-            {
-                m_FillMethod = value;
-                SetVerticesDirty();
-            }
-        }
-
         /// <summary>Shown part of a Filled image, 0 to 1.</summary>
         public float fillAmount
         {
@@ -125,26 +58,6 @@ namespace UnityEngine.UI
                     return;
                 }
                 m_FillAmount = v;
-                SetVerticesDirty();
-            }
-        }
-
-        public bool fillClockwise
-        {
-            get { return m_FillClockwise; }
-            set
-            {
-                m_FillClockwise = value;
-                SetVerticesDirty();
-            }
-        }
-
-        public int fillOrigin
-        {
-            get { return m_FillOrigin; }
-            set
-            {
-                m_FillOrigin = value;
                 SetVerticesDirty();
             }
         }
@@ -165,11 +78,6 @@ namespace UnityEngine.UI
             }
         }
 
-        protected override void OnEnable()
-        {
-            base.OnEnable();
-        }
-
         /// <summary>Sizes the rect to the sprite (anchors collapsed, sizeDelta = sprite size).</summary>
         public override void SetNativeSize()
         {
@@ -183,44 +91,6 @@ namespace UnityEngine.UI
             rectTransform.anchorMax = rectTransform.anchorMin;
             rectTransform.sizeDelta = size;
             SetAllDirty();
-        }
-
-        /// <summary>A Filled image shows fillAmount of its rect along its fill (a radial fill is approximated by the same share).</summary>
-        protected override void OnFillVBO(List<UIVertex> vbo)
-        {
-            var r = GetPixelAdjustedRect();
-            var min = new Vector2(r.xMin, r.yMin);
-            var max = new Vector2(r.xMax, r.yMax);
-            if (m_Type == Type.Filled)
-            {
-                if (m_FillAmount <= 0f)
-                {
-                    return;
-                }
-                if (m_FillMethod == FillMethod.Vertical)
-                {
-                    if (m_FillOrigin == 0)
-                    {
-                        max.y = min.y + r.height * m_FillAmount;
-                    }
-                    else
-                    {
-                        min.y = max.y - r.height * m_FillAmount;
-                    }
-                }
-                else
-                {
-                    if (m_FillOrigin == 0)
-                    {
-                        max.x = min.x + r.width * m_FillAmount;
-                    }
-                    else
-                    {
-                        min.x = max.x - r.width * m_FillAmount;
-                    }
-                }
-            }
-            AddQuad(vbo, min, max, color);
         }
 
         public virtual void CalculateLayoutInputHorizontal()
@@ -259,11 +129,6 @@ namespace UnityEngine.UI
         public virtual float flexibleHeight
         {
             get { return -1f; }
-        }
-
-        public virtual int layoutPriority
-        {
-            get { return 0; }
         }
 
         /// <summary>Every point of the rect hits the image.</summary>

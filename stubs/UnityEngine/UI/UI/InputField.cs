@@ -23,13 +23,7 @@ namespace UnityEngine.UI
         }
 
         [SerializeField]
-        protected Text m_TextComponent;
-
-        [SerializeField]
         protected string m_Text = string.Empty;
-
-        [SerializeField]
-        int m_CharacterLimit;
 
         [SerializeField]
         SubmitEvent m_OnEndEdit = new SubmitEvent();
@@ -43,42 +37,20 @@ namespace UnityEngine.UI
         {
         }
 
-        /// <summary>The text; setting it (cut to characterLimit) raises onValueChanged when it changes.</summary>
+        /// <summary>The text; setting it raises onValueChanged when it changes.</summary>
         public string text
         {
             get { return m_Text; }
             set
             {
                 var v = value ?? string.Empty;
-                if (m_CharacterLimit > 0 && v.Length > m_CharacterLimit)
-                {
-                    v = v.Substring(0, m_CharacterLimit);
-                }
                 if (m_Text == v)
                 {
                     return;
                 }
                 m_Text = v;
-                if (m_TextComponent != null)
-                {
-                    m_TextComponent.text = v;
-                }
                 onValueChanged.Invoke(v);
             }
-        }
-
-        /// <summary>The Text that shows the field's text.</summary>
-        public Text textComponent
-        {
-            get { return m_TextComponent; }
-            set { m_TextComponent = value; }
-        }
-
-        /// <summary>Most characters the field takes; 0 for no limit.</summary>
-        public int characterLimit
-        {
-            get { return m_CharacterLimit; }
-            set { m_CharacterLimit = Math.Max(0, value); }
         }
 
         public SubmitEvent onEndEdit
@@ -99,12 +71,6 @@ namespace UnityEngine.UI
         {
             get { return onValueChanged; }
             set { onValueChanged = value; }
-        }
-
-        /// <summary>True while the field takes typing.</summary>
-        public bool isFocused
-        {
-            get { return focused_; }
         }
 
         /// <summary>Gives the field focus (an active, interactable field only).</summary>

@@ -22,8 +22,6 @@ namespace UnityEngine.UI
         float preferredHeight { get; }
 
         float flexibleHeight { get; }
-
-        int layoutPriority { get; }
     }
 
     /// <summary>Something that sets rect sizes and positions; horizontal first, then vertical.</summary>
@@ -158,11 +156,6 @@ namespace UnityEngine.UI
             get { return GetTotalFlexibleSize(1); }
         }
 
-        public virtual int layoutPriority
-        {
-            get { return 0; }
-        }
-
         public abstract void SetLayoutHorizontal();
 
         public abstract void SetLayoutVertical();
@@ -207,19 +200,6 @@ namespace UnityEngine.UI
             totalMinSize_[axis] = totalMin;
             totalPreferredSize_[axis] = totalPreferred;
             totalFlexibleSize_[axis] = totalFlexible;
-        }
-
-        /// <summary>Places a child along an axis: pos from the left (axis 0) or top (axis 1) edge, keeping its size.</summary>
-        protected void SetChildAlongAxis(RectTransform rect, int axis, float pos)
-        {
-            if (rect == null)
-            {
-                return;
-            }
-            m_Tracker.Add(this, rect, DrivenTransformProperties.Anchors
-                | (axis == 0 ? DrivenTransformProperties.AnchoredPositionX : DrivenTransformProperties.AnchoredPositionY));
-            float size = rect.sizeDelta[axis];
-            rect.SetInsetAndSizeFromParentEdge(axis == 0 ? RectTransform.Edge.Left : RectTransform.Edge.Top, pos, size);
         }
 
         /// <summary>Places and sizes a child along an axis: pos from the left (axis 0) or top (axis 1) edge.</summary>
@@ -409,12 +389,6 @@ namespace UnityEngine.UI
                 return;
             }
             CanvasUpdateRegistry.TryRegisterCanvasElementForLayoutRebuild(new LayoutRebuilder(root));
-        }
-
-        /// <summary>Lays out the tree under layoutRoot now.</summary>
-        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot)
-        {
-            Layout(layoutRoot);
         }
 
         static void Layout(RectTransform root)

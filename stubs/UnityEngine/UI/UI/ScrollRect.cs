@@ -83,47 +83,10 @@ namespace UnityEngine.UI
             set { m_Viewport = value; }
         }
 
-        public bool horizontal
-        {
-            get { return m_Horizontal; }
-            set { m_Horizontal = value; }
-        }
-
-        public bool vertical
-        {
-            get { return m_Vertical; }
-            set { m_Vertical = value; }
-        }
-
         public MovementType movementType
         {
             get { return m_MovementType; }
             set { m_MovementType = value; }
-        }
-
-        public float elasticity
-        {
-            get { return m_Elasticity; }
-            set { m_Elasticity = value; }
-        }
-
-        public bool inertia
-        {
-            get { return m_Inertia; }
-            set { m_Inertia = value; }
-        }
-
-        /// <summary>Share of the velocity left after one second of inertia.</summary>
-        public float decelerationRate
-        {
-            get { return m_DecelerationRate; }
-            set { m_DecelerationRate = value; }
-        }
-
-        public float scrollSensitivity
-        {
-            get { return m_ScrollSensitivity; }
-            set { m_ScrollSensitivity = value; }
         }
 
         public ScrollRectEvent onValueChanged

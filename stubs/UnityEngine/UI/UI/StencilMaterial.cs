@@ -94,14 +94,5 @@ namespace UnityEngine.UI
                 return;
             }
         }
-
-        public static void ClearAll()
-        {
-            foreach (var e in entries_)
-            {
-                Object.DestroyImmediate(e.customMat);
-            }
-            entries_.Clear();
-        }
     }
 }

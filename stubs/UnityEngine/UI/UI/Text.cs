@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine UI (UnityEngine.UI.Text): the string and its style; sizes are rough estimates, nothing is drawn.
-using System.Collections.Generic;
 using System.Text.RegularExpressions;
 
 namespace UnityEngine.UI
@@ -94,42 +93,10 @@ namespace UnityEngine.UI
             }
         }
 
-        public float lineSpacing
-        {
-            get { return m_LineSpacing; }
-            set
-            {
-                m_LineSpacing = value;
-                SetVerticesDirty();
-                SetLayoutDirty();
-            }
-        }
-
-        public bool supportRichText
-        {
-            get { return m_RichText; }
-            set
-            {
-                m_RichText = value;
-                SetVerticesDirty();
-                SetLayoutDirty();
-            }
-        }
-
         string[] VisibleLines()
         {
             var s = m_RichText ? tags_.Replace(m_Text, string.Empty) : m_Text;
             return s.Split('\n');
-        }
-
-        /// <summary>One quad over the rect while there is text.</summary>
-        protected override void OnFillVBO(List<UIVertex> vbo)
-        {
-            if (string.IsNullOrEmpty(m_Text))
-            {
-                return;
-            }
-            base.OnFillVBO(vbo);
         }
 
         public virtual void CalculateLayoutInputHorizontal()
@@ -178,11 +145,6 @@ namespace UnityEngine.UI
         public virtual float flexibleHeight
         {
             get { return -1f; }
-        }
-
-        public virtual int layoutPriority
-        {
-            get { return 0; }
         }
     }
 }
