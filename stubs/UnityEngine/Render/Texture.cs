@@ -6,6 +6,7 @@ namespace UnityEngine
     public enum TextureFormat
     {
         RGB24 = 3,
+        RGBA32 = 4,
     }
 
     public enum TextureWrapMode
@@ -38,10 +39,18 @@ namespace UnityEngine
         {
             base.width = width;
             base.height = height;
+            pixels_ = new Color[width * height];
         }
+
+        // Row 0 is the bottom row, as in Unity.
+        internal Color[] pixels_ = new Color[0];
 
         public void SetPixel(int x, int y, Color color)
         {
+            if (x >= 0 && y >= 0 && x < width && y < height)
+            {
+                pixels_[y * width + x] = color;
+            }
         }
 
         // Uploading to the GPU: nothing to do.
