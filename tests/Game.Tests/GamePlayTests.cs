@@ -65,6 +65,18 @@ namespace Game.Tests
             return GameScene.instance;
         }
 
+        /// <summary>The boss level (10, behind the gate) started from its start popup, as a tap on its marker does.</summary>
+        public static GameScene PlayBossLevel()
+        {
+            GameBoot.Start();
+            Console("SetPlayAnyLevel true");
+            Assert.True(Frames.RunUntil(() => GameBoot.Scene == "WorldMapScene" && !SceneLoader.IsLoading, 900));
+            Popup<GameStartPopup, GameStartPopupProp>.Create().SetLevelId(LevelId.WorldLevel(10)).Open();
+            Assert.True(Tap("startButton"));
+            Assert.True(Frames.RunUntil(Playing, 900));
+            return GameScene.instance;
+        }
+
         public static bool Playing()
         {
             // The loading screen takes no input until it has gone (SceneLoader drops a load asked for before).
@@ -176,14 +188,7 @@ namespace Game.Tests
         [Fact]
         public void The_boss_level_plays_the_boss_rule_and_a_time_out_costs_the_player_a_life()
         {
-            GameBoot.Start();
-            PlaySteps.Console("SetPlayAnyLevel true");
-            Assert.True(Frames.RunUntil(() => GameBoot.Scene == "WorldMapScene" && !SceneLoader.IsLoading, 900));
-            // What a tap on the level's marker does.
-            Popup<GameStartPopup, GameStartPopupProp>.Create().SetLevelId(LevelId.WorldLevel(10)).Open();
-            Assert.True(PlaySteps.Tap("startButton"));
-            Assert.True(Frames.RunUntil(PlaySteps.Playing, 900));
-            var game = GameScene.instance;
+            var game = PlaySteps.PlayBossLevel();
             Assert.IsType<BossModeRule>(game.PlayModeRule);
             Assert.Equal("w2_boss", game.ActiveMap.name);
             Assert.NotNull(Object.FindObjectOfType<Boss>());

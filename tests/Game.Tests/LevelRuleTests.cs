@@ -75,13 +75,7 @@ namespace Game.Tests
         [Fact]
         public void Each_checkpoint_of_the_boss_level_hits_the_boss_and_the_third_wins_it()
         {
-            GameBoot.Start();
-            PlaySteps.Console("SetPlayAnyLevel true");
-            Assert.True(Frames.RunUntil(() => GameBoot.Scene == "WorldMapScene" && !SceneLoader.IsLoading, 900));
-            Popup<GameStartPopup, GameStartPopupProp>.Create().SetLevelId(LevelId.WorldLevel(10)).Open();
-            Assert.True(PlaySteps.Tap("startButton"));
-            Assert.True(Frames.RunUntil(PlaySteps.Playing, 900));
-            var game = GameScene.instance;
+            var game = PlaySteps.PlayBossLevel();
             Assert.Equal(new[] { "w2_boss", "w2_a", "w2_b" }, game.MapSystem.Maps.ConvertAll(m => m.name).ToArray());
             var health = game.FindOrCreateActionCounter<BossScoreActionCounter>();
             Assert.True(Frames.RunUntil(() => game.Character.IsActorGrounded, 120));
