@@ -81,22 +81,16 @@ namespace Host
             // The crash screen starts hidden (it shows the first exception).
             var exceptionScreen = Scripts.New("ExceptionScreen");
             Keep(exceptionScreen);
-            if (exceptionScreen != null)
-            {
-                Scripts.Set(exceptionScreen, "screenObject", Scripts.Object("screenObject", exceptionScreen.transform, false));
-            }
+            Scripts.Set(exceptionScreen, "screenObject", Scripts.Object("screenObject", exceptionScreen.transform, false));
 
             // The services that ApplicationServiceInjector hands out, on its children.
             var gameManager = Scripts.New("GameManager", injectorGo.transform);
             Scripts.Set(gameManager, "exceptionScreen", exceptionScreen);
             var wwwClient = Scripts.New("WWWClient", injectorGo.transform);
             var gamingService = Scripts.New("SocialGaming.GamingService", injectorGo.transform);
-            if (gamingService != null)
-            {
-                var rest = Scripts.Add(gamingService.gameObject, "SocialGaming.PuppyRest");
-                Scripts.Set(rest, "client", wwwClient);
-                Scripts.Set(gamingService, "rest", rest);
-            }
+            var rest = Scripts.Add(gamingService.gameObject, "SocialGaming.PuppyRest");
+            Scripts.Set(rest, "client", wwwClient);
+            Scripts.Set(gamingService, "rest", rest);
             var shareManager = Scripts.New("ShareManager", injectorGo.transform);
             // The off-screen share views it copies for a capture (prefabs in the data folder).
             foreach (var view in new[] { "mascotShare", "resultShare", "friendBeatenShare" })
@@ -123,10 +117,6 @@ namespace Host
         static void BuildSceneLoader()
         {
             var loader = Keep(Scripts.New("SceneLoader"));
-            if (loader == null)
-            {
-                return;
-            }
             // The loading screen: its pivot fades in and out (CanvasGroup), with a tip.
             var pivot = Scripts.Object("pivot", loader.transform);
             pivot.AddComponent<CanvasGroup>();
@@ -156,23 +146,17 @@ namespace Host
             Scripts.Set(Scripts.New("DebugWindow", ui, true), "debugFuncClass", debugFuncClass);
             Scripts.Set(Scripts.New("CommonLayout", ui, true), "objectPool", pool ?? Scripts.New("ObjectPool"));
             var top = Scripts.New("TopCanvas", ui, true);
-            if (top != null)
-            {
-                Scripts.Set(top, "blackBoard", Board(top, "blackBoard", "BlackBoard"));
-                Scripts.Set(top, "whiteBoard", Board(top, "whiteBoard", "WhiteBoard"));
-                Scripts.New("HeartBarController", top.transform, true);
-                Scripts.New("JewelBarController", top.transform, true);
-                Scripts.New("CubeBarController", top.transform, true);
-            }
+            Scripts.Set(top, "blackBoard", Board(top, "blackBoard", "BlackBoard"));
+            Scripts.Set(top, "whiteBoard", Board(top, "whiteBoard", "WhiteBoard"));
+            Scripts.New("HeartBarController", top.transform, true);
+            Scripts.New("JewelBarController", top.transform, true);
+            Scripts.New("CubeBarController", top.transform, true);
             var toast = Scripts.New("Toast", ui, true);
-            if (toast != null)
-            {
-                // ToastBody fades with the CanvasGroup of its own object.
-                var body = Scripts.UiObject("toastObj", toast.transform);
-                body.AddComponent<CanvasGroup>();
-                Scripts.Set(toast, "toastObj", Scripts.Add(body, "ToastBody"));
-                Scripts.Set(toast, "onToastShow", (Action)(() => pendingToast_ = toast));
-            }
+            // ToastBody fades with the CanvasGroup of its own object.
+            var body = Scripts.UiObject("toastObj", toast.transform);
+            body.AddComponent<CanvasGroup>();
+            Scripts.Set(toast, "toastObj", Scripts.Add(body, "ToastBody"));
+            Scripts.Set(toast, "onToastShow", (Action)(() => pendingToast_ = toast));
             return ui;
         }
 
@@ -188,15 +172,12 @@ namespace Host
         static void BuildLoginScene()
         {
             var scene = Scripts.New("LoginScene");
-            if (scene != null)
-            {
-                var status = Scripts.Object("loadStatusText", scene.transform);
-                var text = status.AddComponent<Text>();
-                Scripts.Set(scene, "loadStatusText", text);
-                // "Tap to play" blinks the status text.
-                Runner(scene, "tapToPlayAEX", "Splash_TapToPlayAEX", "$play_text", status);
-                Scripts.Set(scene, "shaderVariants", new ShaderVariantCollection());
-            }
+            var status = Scripts.Object("loadStatusText", scene.transform);
+            var text = status.AddComponent<Text>();
+            Scripts.Set(scene, "loadStatusText", text);
+            // "Tap to play" blinks the status text.
+            Runner(scene, "tapToPlayAEX", "Splash_TapToPlayAEX", "$play_text", status);
+            Scripts.Set(scene, "shaderVariants", new ShaderVariantCollection());
             BuildSceneUi("WorldMapDebugFunctions", null);
         }
 
@@ -207,19 +188,16 @@ namespace Host
             // The world map's pool hands out the level, gate and friend markers; it is awake
             // before the map asks for them.
             var pool = Scripts.New("ObjectPool");
-            if (pool != null)
+            Scripts.Set(pool, "objectPrefabs", new[]
             {
-                Scripts.Set(pool, "objectPrefabs", new[]
-                {
-                    LevelTemplate(pool),
-                    GateTemplate(pool),
-                    Template(pool, "FriendPin", "FriendPin"),
-                    // The map's particle effects (gate opening, cube levels, celebrations).
-                    Resources.Load<GameObject>("Pool/GateDust"),
-                    Resources.Load<GameObject>("Pool/SideIconEffect"),
-                    Resources.Load<GameObject>("Pool/ColorPaperEffect2"),
-                });
-            }
+                LevelTemplate(pool),
+                GateTemplate(pool),
+                Template(pool, "FriendPin", "FriendPin"),
+                // The map's particle effects (gate opening, cube levels, celebrations).
+                Resources.Load<GameObject>("Pool/GateDust"),
+                Resources.Load<GameObject>("Pool/SideIconEffect"),
+                Resources.Load<GameObject>("Pool/ColorPaperEffect2"),
+            });
 
             var ui = BuildSceneUi("WorldMapDebugFunctions", pool);
             Scripts.New("HiddenLevelController");
@@ -235,33 +213,30 @@ namespace Host
             Scripts.Set(Scripts.New("CameraScrollPanel", ui, true), "scroller", cameraScroller);
 
             var scene = Scripts.New("World3DScene");
-            if (scene != null)
+            var worldMap = Scripts.Add(Scripts.Object("WorldMap", scene.transform), "WorldMap");
+            // Worlds are the WorldMap's WorldObject2 children, one per world of the world data.
+            for (int world = 1; world <= WorldCount(); world++)
             {
-                var worldMap = Scripts.Add(Scripts.Object("WorldMap", scene.transform), "WorldMap");
-                // Worlds are the WorldMap's WorldObject2 children, one per world of the world data.
-                for (int world = 1; world <= WorldCount(); world++)
-                {
-                    BuildWorldObject(worldMap.transform, world);
-                }
-                var scroller = Scripts.Add(Scripts.Object("WorldScroller", scene.transform), "WorldScroller");
-                Scripts.Set(scroller, "camScroller", cameraScroller);
-                Scripts.Set(scene, "worldMap", worldMap);
-                // The player's pin, with its moves to the next level and to the next gate.
-                var pin = Scripts.Add(Scripts.Object("PlayerPin", scene.transform), "PlayerPin");
-                Runner(pin, "goNextLevelAEX", "GoNextLevelAEX", "$player_pin", pin.gameObject);
-                Runner(pin, "goNextGateAEX", "GoNextGateAEX", "$player_pin", pin.gameObject);
-                Scripts.Set(scene, "playerPin", pin);
-                Scripts.Set(scene, "mainCamera", cameraGo.GetComponent<Camera>());
-                Scripts.Set(scene, "scroller", scroller);
-                Scripts.Set(scene, "shaderVariants", new ShaderVariantCollection());
-                // The world's title, which the intro and the world transition show.
-                var title = Scripts.Object("WorldTitle", scene.transform);
-                Scripts.Set(Scripts.Add(title, "WorldTitleController"), "scroller", scroller);
-                Runner(scene, "worldIntroAEX", "WorldIntroAEX", "$world_title", title);
-                Runner(scene, "hardModeUnlockedAEX", "HardModeUnlockedAEX");
-                Runner(scene, "cubeLevelUnlockedAEX", "CubeLevelUnlockedAEX");
-                Runner(scene, "worldTransitionAEX", "WorldTransitionAEX", "$world_title", title);
+                BuildWorldObject(worldMap.transform, world);
             }
+            var scroller = Scripts.Add(Scripts.Object("WorldScroller", scene.transform), "WorldScroller");
+            Scripts.Set(scroller, "camScroller", cameraScroller);
+            Scripts.Set(scene, "worldMap", worldMap);
+            // The player's pin, with its moves to the next level and to the next gate.
+            var pin = Scripts.Add(Scripts.Object("PlayerPin", scene.transform), "PlayerPin");
+            Runner(pin, "goNextLevelAEX", "GoNextLevelAEX", "$player_pin", pin.gameObject);
+            Runner(pin, "goNextGateAEX", "GoNextGateAEX", "$player_pin", pin.gameObject);
+            Scripts.Set(scene, "playerPin", pin);
+            Scripts.Set(scene, "mainCamera", cameraGo.GetComponent<Camera>());
+            Scripts.Set(scene, "scroller", scroller);
+            Scripts.Set(scene, "shaderVariants", new ShaderVariantCollection());
+            // The world's title, which the intro and the world transition show.
+            var title = Scripts.Object("WorldTitle", scene.transform);
+            Scripts.Set(Scripts.Add(title, "WorldTitleController"), "scroller", scroller);
+            Runner(scene, "worldIntroAEX", "WorldIntroAEX", "$world_title", title);
+            Runner(scene, "hardModeUnlockedAEX", "HardModeUnlockedAEX");
+            Runner(scene, "cubeLevelUnlockedAEX", "CubeLevelUnlockedAEX");
+            Runner(scene, "worldTransitionAEX", "WorldTransitionAEX", "$world_title", title);
             Scripts.Set(injector, "world3DScene", scene);
             Scripts.Set(injector, "curvedCamera", curved);
         }
@@ -275,10 +250,6 @@ namespace Host
         {
             var go = Scripts.Object("World" + world, worldMap);
             var worldObj = Scripts.Add(go, "WorldObject2");
-            if (worldObj == null)
-            {
-                return;
-            }
             var size = (float)Scripts.Get(worldObj, "size");
             go.transform.localPosition = new Vector3(0f, 0f, (world - 1) * size);
 
@@ -368,13 +339,7 @@ namespace Host
             // skills and hint status below (FindObjectOfType) and hands them out, with GameScene.
             var injector = Scripts.New("GameSceneServiceInjector");
             // The game scene's pool (effects, the boss) ships as a prefab in the data folder.
-            Component pool = null;
-            var poolPrefab = Resources.Load<GameObject>("Pool/GameScenePool");
-            var poolType = Scripts.Find("ObjectPool");
-            if (poolPrefab != null && poolType != null)
-            {
-                pool = UnityEngine.Object.Instantiate(poolPrefab).GetComponent(poolType);
-            }
+            var pool = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Pool/GameScenePool")).GetComponent(Scripts.Find("ObjectPool"));
 
             var ui = BuildSceneUi("GameDebugFunctions", pool);
             // The game's own UI and effects, which its scripts find by their static instance.
@@ -389,11 +354,8 @@ namespace Host
             Scripts.SetPart(resultBackground, "rayColor", typeof(Image));
             Scripts.SetPart(resultBackground, "glowColor", typeof(Image));
             var controlDisplay = ui.Find("CharacterControlDisplay");
-            if (controlDisplay != null)
-            {
-                // It slides in and out.
-                Scripts.Add(controlDisplay.gameObject, "EvledorAnchoredPositionFlip");
-            }
+            // It slides in and out.
+            Scripts.Add(controlDisplay.gameObject, "EvledorAnchoredPositionFlip");
             Scripts.New("TouchGrid");
             Scripts.New("ContrastController");
             Scripts.New("SkySystem");
@@ -409,25 +371,22 @@ namespace Host
 
             Scripts.New("RuntimeMapSystem");
             var character = Scripts.New("Character");
-            if (character != null)
-            {
-                // Its parts (movement, animation states, ...) are awake when GameScene's Awake
-                // initializes the character. The movement and travel controllers sit on the
-                // character's own object: it reads its cell from its own transform, which the
-                // movement's controller moves.
-                var actor = character.gameObject;
-                Scripts.Set(character, "actorMovement", Scripts.Add(actor, "ActorMovement"));
-                // The character stands on the map blocks' colliders, which the block prefab puts on
-                // layer 8; its box is smaller than a cell, so its rays start above the block below.
-                var controller = actor.GetComponent<PlatformerCharacterController>();
-                Scripts.Set(controller, "layerMask", (LayerMask)(1 << 8));
-                Scripts.Set(controller, "size", new Vector3(0.8f, 0.8f, 0.8f));
-                Scripts.Set(character, "travelController", Scripts.Add(actor, "ActorTravelController"));
-                Scripts.AddParts(character);
-                // The animation states start idle.
-                Scripts.Set(Scripts.Get(character, "animStateMachine"), "defaultState", "CharacterIdleAnimState");
-                Scripts.Set(focus, "mainTarget", character.transform);
-            }
+            // Its parts (movement, animation states, ...) are awake when GameScene's Awake
+            // initializes the character. The movement and travel controllers sit on the
+            // character's own object: it reads its cell from its own transform, which the
+            // movement's controller moves.
+            var actor = character.gameObject;
+            Scripts.Set(character, "actorMovement", Scripts.Add(actor, "ActorMovement"));
+            // The character stands on the map blocks' colliders, which the block prefab puts on
+            // layer 8; its box is smaller than a cell, so its rays start above the block below.
+            var controller = actor.GetComponent<PlatformerCharacterController>();
+            Scripts.Set(controller, "layerMask", (LayerMask)(1 << 8));
+            Scripts.Set(controller, "size", new Vector3(0.8f, 0.8f, 0.8f));
+            Scripts.Set(character, "travelController", Scripts.Add(actor, "ActorTravelController"));
+            Scripts.AddParts(character);
+            // The animation states start idle.
+            Scripts.Set(Scripts.Get(character, "animStateMachine"), "defaultState", "CharacterIdleAnimState");
+            Scripts.Set(focus, "mainTarget", character.transform);
             // One touch area: dragging rotates the view, a tap moves the character.
             var touchGo = Scripts.Object("TouchControl");
             Scripts.Set(Scripts.Add(touchGo, "DragToRotationController"), "rotationController", rotation);
@@ -435,43 +394,34 @@ namespace Host
             Scripts.Set(Scripts.Add(touchGo, "DragTrailController"), "targetCamera", gameCamera);
             // The skills (one child per skill control), their item buttons and the hint button.
             var skills = Scripts.New("SkillControls");
-            if (skills != null)
-            {
-                OnePerClass(skills.transform, "SkillControlBase");
-            }
+            OnePerClass(skills.transform, "SkillControlBase");
             OnePerClass(Scripts.UiObject("SkillItems").transform, "SkillItemBase", true);
             Scripts.New("HintButton", null, true);
             Scripts.New("HintStatus");
             // The status displays (UI) are the StatusGroup's children, which it collects with
             // GetComponentsInChildren: one child per status class.
             var statusGroup = Scripts.Add(Scripts.UiObject("StatusGroup"), "StatusGroup");
-            if (statusGroup != null)
+            foreach (var status in OnePerClass(statusGroup.transform, "IStatusBase", true))
             {
-                foreach (var status in OnePerClass(statusGroup.transform, "IStatusBase", true))
+                // The rotation/step counter blinks its image (EvledorColorEffect needs a
+                // Graphic on its object).
+                if (status.GetType().Name == "LimitStatus")
                 {
-                    // The rotation/step counter blinks its image (EvledorColorEffect needs a
-                    // Graphic on its object).
-                    if (status.GetType().Name == "LimitStatus")
+                    var display = Scripts.Add(Scripts.UiObject("display", status.transform), "LimitStatusDisplay");
+                    Scripts.Set(status, "display", display);
+                    var blink = Scripts.UiObject("colorEffect", display.transform);
+                    blink.AddComponent<Image>();
+                    Scripts.Set(display, "colorEffect", Scripts.Add(blink, "EvledorColorEffect"));
+                }
+                // The score bar's three stars, each with its on/off animation.
+                if (status.GetType().Name == "ScoreStatus")
+                {
+                    foreach (Component star in Scripts.AddArray(status, "stars", 3, true))
                     {
-                        var display = Scripts.Add(Scripts.UiObject("display", status.transform), "LimitStatusDisplay");
-                        Scripts.Set(status, "display", display);
-                        if (display != null)
-                        {
-                            var blink = Scripts.UiObject("colorEffect", display.transform);
-                            blink.AddComponent<Image>();
-                            Scripts.Set(display, "colorEffect", Scripts.Add(blink, "EvledorColorEffect"));
-                        }
-                    }
-                    // The score bar's three stars, each with its on/off animation.
-                    if (status.GetType().Name == "ScoreStatus")
-                    {
-                        foreach (Component star in Scripts.AddArray(status, "stars", 3, true))
-                        {
-                            var active = Scripts.UiObject("activeObj", star.transform);
-                            Scripts.Set(star, "activeObj", active.transform);
-                            Runner(star, "activateAEX", "ScoreStatus_StarActivateAEX", "$star_tr", active.transform);
-                            Runner(star, "deactivateAEX", "ScoreStatus_StarDeactivateAEX", "$star_tr", active.transform);
-                        }
+                        var active = Scripts.UiObject("activeObj", star.transform);
+                        Scripts.Set(star, "activeObj", active.transform);
+                        Runner(star, "activateAEX", "ScoreStatus_StarActivateAEX", "$star_tr", active.transform);
+                        Runner(star, "deactivateAEX", "ScoreStatus_StarDeactivateAEX", "$star_tr", active.transform);
                     }
                 }
             }
@@ -480,24 +430,20 @@ namespace Host
             // camera, the status group, ...).
             var scene = Scripts.New("GameScene");
             Scripts.Set(injector, "gameScene", scene);
-            if (scene != null)
+            Scripts.Set(scene, "rotationController", rotation);
+            Scripts.Set(scene, "gameCamera", gameCamera);
+            Scripts.Set(scene, "staticUiCamera", uiCamera);
+            Scripts.Set(scene, "shaderVariants", new ShaderVariantCollection());
+            // The worlds' themes, in world order (data folder "Themes": World1, World2, ...).
+            var themes = Resources.LoadAll("Themes", Scripts.Find("ThemePackage"));
+            Array.Sort(themes, (a, b) => string.CompareOrdinal(a.name, b.name));
+            Scripts.Set(scene, "themes", themes);
+            // GameScene picks its rule among its children (GetComponentsInChildren): one
+            // child per rule class.
+            var weights = Resources.Load<TextAsset>("PlayMode/weight");
+            foreach (var rule in OnePerClass(scene.transform, "PlayModeRuleBase"))
             {
-                Scripts.Set(scene, "rotationController", rotation);
-                Scripts.Set(scene, "gameCamera", gameCamera);
-                Scripts.Set(scene, "staticUiCamera", uiCamera);
-                Scripts.Set(scene, "shaderVariants", new ShaderVariantCollection());
-                // The worlds' themes, in world order (data folder "Themes": World1, World2, ...).
-                var themeType = Scripts.Find("ThemePackage");
-                var themes = themeType == null ? new UnityEngine.Object[0] : Resources.LoadAll("Themes", themeType);
-                Array.Sort(themes, (a, b) => string.CompareOrdinal(a.name, b.name));
-                Scripts.Set(scene, "themes", themes);
-                // GameScene picks its rule among its children (GetComponentsInChildren): one
-                // child per rule class.
-                var weights = Resources.Load<TextAsset>("PlayMode/weight");
-                foreach (var rule in OnePerClass(scene.transform, "PlayModeRuleBase"))
-                {
-                    Scripts.Set(rule, "weightFile", weights);
-                }
+                Scripts.Set(rule, "weightFile", weights);
             }
         }
 
@@ -522,10 +468,6 @@ namespace Host
         /// named action script, with values given as key, value pairs (Transform or GameObject).</summary>
         static Component Runner(Component owner, string field, string script, params object[] keyValues)
         {
-            if (owner == null)
-            {
-                return null;
-            }
             var runner = Scripts.Add(Scripts.Object(field, owner.transform), "ActionEngine.AEScriptRunner");
             Scripts.Set(owner, field, runner);
             Scripts.Set(runner, "script", script);
@@ -546,10 +488,6 @@ namespace Host
         {
             var list = new List<Component>();
             var baseType = Scripts.Find(baseClass);
-            if (baseType == null)
-            {
-                return list;
-            }
             foreach (var type in baseType.Assembly.GetTypes())
             {
                 if (baseType.IsAssignableFrom(type) && typeof(MonoBehaviour).IsAssignableFrom(type) && !type.IsAbstract && !type.IsGenericTypeDefinition)
@@ -571,8 +509,7 @@ namespace Host
         // The number of worlds in the world data (WorldDataManager, set up by GameManager).
         static int WorldCount()
         {
-            var last = Scripts.Call(Scripts.Resolve("WorldDataManager"), "GetLastPlayableWorld");
-            return last == null ? 0 : (int)last;
+            return (int)Scripts.Call(Scripts.Resolve("WorldDataManager"), "GetLastPlayableWorld");
         }
 
         // Prints a toast once its body shows it (Toast.onToastShow fires just before).
@@ -595,10 +532,6 @@ namespace Host
         static void PrintPopups()
         {
             var systemType = Scripts.Find("PopupSystem");
-            if (systemType == null)
-            {
-                return;
-            }
             shownPopups_.RemoveWhere(p => p == null || !(bool)p.GetType().GetProperty("IsOpen", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(p));
             var systems = (IList)systemType.GetProperty("Instances").GetValue(null);
             foreach (var system in systems)

@@ -139,7 +139,7 @@ namespace Host
         static void TypeIntoDebugWindow(string line)
         {
             var type = Scripts.Find("DebugWindow");
-            var window = type == null ? null : type.GetProperty("Instance").GetValue(null) as Component;
+            var window = type.GetProperty("Instance").GetValue(null) as Component;
             if (window == null)
             {
                 Console.WriteLine("[host] no debug console in this scene");

@@ -7,23 +7,17 @@ namespace Host
 {
     /// <summary>
     /// Puts the game's scripts on objects by class name, as Unity's scene files name them, and sets
-    /// their serialized fields. A class that is not in the build (yet) is reported and left
-    /// out, so the host builds and runs against whatever part of the game compiles.
+    /// their serialized fields.
     /// </summary>
     public static class Scripts
     {
         static readonly Assembly game_ = typeof(MonoBehaviour).Assembly;
         const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
-        /// <summary>The game's class of that full name, or null (reported) when it is not in the build.</summary>
+        /// <summary>The game's class of that full name.</summary>
         public static Type Find(string className)
         {
-            var type = game_.GetType(className);
-            if (type == null)
-            {
-                Console.WriteLine("[host] " + className + " is not in the build: left out");
-            }
-            return type;
+            return game_.GetType(className, true);
         }
 
         /// <summary>A new object, under parent when one is given.</summary>
@@ -49,22 +43,16 @@ namespace Host
             return go;
         }
 
-        /// <summary>Adds the script of that class to go; null when the class is not in the build.</summary>
+        /// <summary>Adds the script of that class to go.</summary>
         public static Component Add(GameObject go, string className)
         {
-            var type = Find(className);
-            return type == null ? null : go.AddComponent(type);
+            return go.AddComponent(Find(className));
         }
 
-        /// <summary>A new object (a UI object when ui) named after the class, with that script; null
-        /// when the class is not in the build.</summary>
+        /// <summary>A new object (a UI object when ui) named after the class, with that script.</summary>
         public static Component New(string className, Transform parent = null, bool ui = false)
         {
             var type = Find(className);
-            if (type == null)
-            {
-                return null;
-            }
             return (ui ? UiObject(type.Name, parent) : Object(type.Name, parent)).AddComponent(type);
         }
 
@@ -149,8 +137,7 @@ namespace Host
         /// <summary>A new instance of a serializable class of the game, by name.</summary>
         public static object Make(string className)
         {
-            var type = Find(className);
-            return type == null ? null : Activator.CreateInstance(type, true);
+            return Activator.CreateInstance(Find(className), true);
         }
 
         /// <summary>
@@ -161,10 +148,6 @@ namespace Host
         /// </summary>
         public static void AddParts(Component owner)
         {
-            if (owner == null)
-            {
-                return;
-            }
             for (var t = owner.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
             {
                 foreach (var f in t.GetFields(Fields | BindingFlags.DeclaredOnly))
@@ -185,10 +168,6 @@ namespace Host
         /// stand-in leaves unset).</summary>
         public static Component SetPart(Component owner, string field, Type type)
         {
-            if (owner == null)
-            {
-                return null;
-            }
             var part = UiObject(field, owner.transform).AddComponent(type);
             Set(owner, field, part);
             return part;
@@ -198,7 +177,7 @@ namespace Host
         /// ...), each with a component of the array's element type.</summary>
         public static Array AddArray(Component owner, string field, int count, bool ui = false)
         {
-            var f = owner == null ? null : FindField(owner.GetType(), field);
+            var f = FindField(owner.GetType(), field);
             if (f == null || !f.FieldType.IsArray)
             {
                 return null;
@@ -214,16 +193,10 @@ namespace Host
             return array;
         }
 
-        /// <summary>The service registered for that class in the game's Locator, or null.</summary>
+        /// <summary>The service registered for that class in the game's Locator.</summary>
         public static object Resolve(string className)
         {
-            var locator = game_.GetType("Backpack.Locator");
-            var type = game_.GetType(className);
-            if (locator == null || type == null)
-            {
-                return null;
-            }
-            return locator.GetMethod("Resolve").MakeGenericMethod(type).Invoke(null, null);
+            return Find("Backpack.Locator").GetMethod("Resolve").MakeGenericMethod(Find(className)).Invoke(null, null);
         }
 
         static FieldInfo FindField(Type type, string name)
