@@ -194,7 +194,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Sharing_a_result_writes_the_image_and_hands_it_to_the_share_sheet()
+        public void Sharing_a_result_or_a_beaten_friend_writes_the_image_and_hands_it_to_the_share_sheet()
         {
             GameBoot.Start();
             var shared = new List<string>();
@@ -204,17 +204,24 @@ namespace Game.Tests
             {
                 GameBoot.Resolve<ShareManager>().ShareResult(new ResultShareParam { levelTitle = "1-3", levelId = LevelId.WorldLevel(3), stars = 3, score = 120, mascotId = "max" });
                 Assert.True(Frames.RunUntil(() => shared.Count == 1, 10));
+                GameBoot.Resolve<ShareManager>().ShareFriendBeaten(new FriendBeatenShareParam { levelTitle = "1-3",
+                    me = new FriendBeatenProfile { name = "Me", rank = 1, score = 150 }, other = new FriendBeatenProfile { name = "Friend", rank = 2, score = 120 } });
+                Assert.True(Frames.RunUntil(() => shared.Count == 2, 90));
             }
             finally
             {
                 Application.logMessageReceived -= onLog;
             }
-            var file = Path.Combine(GameBoot.DataDir, "share_result.png");
-            Assert.Contains(file, shared[0]);
-            Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(file).Take(4));
-            // The share counts in the records a second later.
+            var files = new[] { "share_result.png", "share_friend_beaten.png" };
+            for (int i = 0; i < files.Length; i++)
+            {
+                var file = Path.Combine(GameBoot.DataDir, files[i]);
+                Assert.Contains(file, shared[i]);
+                Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(file).Take(4));
+            }
+            // Each share counts in the records a second later.
             var record = GameBoot.Player.GetService<PlayerRecordService>().GetState("share");
-            Assert.True(Frames.RunUntil(() => record.value == 1f, 90));
+            Assert.True(Frames.RunUntil(() => record.value == 2f, 90));
         }
 
         [Fact]
