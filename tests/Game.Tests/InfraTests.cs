@@ -105,16 +105,12 @@ namespace Game.Tests
                 Assert.Equal("레벨 3", Locale.Format("game.title", 3));
                 Assert.Equal("no.such.text", Locale.Text("no.such.text"));
 
-                // A localized label follows a change of language.
-                var label = new GameObject("label");
-                label.SetActive(false);
-                var text = label.AddComponent<Text>();
-                typeof(LocalizedText).GetField("textId", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                    .SetValue(label.AddComponent<LocalizedText>(), "login_scene.loading");
-                label.SetActive(true);
-                Assert.Equal("불러오는 중...", text.text);
+                // A popup's fixed label follows a change of language.
+                Popup<FreeHeartPopup, DefaultPopupProp>.Create().Open();
+                var text = PopupSystem.Default.TopPopup.transform.Find("getButton/text").GetComponent<Text>();
+                Assert.Equal("무료로 채우기", text.text);
                 Locale.Instance.SetLang(LocaleLang.LANG_ENGLISH);
-                Assert.Equal("Loading...", text.text);
+                Assert.Equal("Refill for free", text.text);
             }
             finally
             {
