@@ -30,7 +30,7 @@ public sealed class ShopHeartAdItem : MonoBehaviour {
 		RewardVideoHelper.OpenRewardVideo("shop_heart", (Reward reward) => {
 			Promise.Sequence(
 				// 하트를 준다
-				Promise.Delay(2f)
+				Promise.Delay(2f, true)
 					.WithSpinner(),
 
 				Promise.Action(() => {

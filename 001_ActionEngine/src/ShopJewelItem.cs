@@ -64,7 +64,7 @@ public sealed class ShopJewelItem : MonoBehaviour {
 
 				// play flying fx
 				// 보석이 충분히 생겨나는 것을 눈으로 확인하고자 잠시 딜레이를 둔다
-				return Promise.Delay(1.0f)
+				return Promise.Delay(1.0f, true)
 					.Then(() => {
 						// The bar's fake offset is released once the flying effect ends.
 						TopCanvas.instance.PlayFlyingItem(iconImage.sprite, srcObj, dstObj, true, 1.5f)
