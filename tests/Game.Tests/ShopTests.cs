@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Jobs 27 (shop popup), 31 (ads), 32 (mascots).
+    // Jobs 27 (shop popup), 31 (ads), 32 (mascots); issue 21 (the item page, the shop in a paused level).
     public class ShopTests
     {
         static GameObject Child(Component root, string path)
@@ -70,9 +70,39 @@ namespace Game.Tests
             Tap(shop, "heartPage/nonPremiumLayer/heart_1/buyButton");
             Assert.Equal(4, EconomyTests.Hearts.GetHeartCount());
             Assert.Equal(80, EconomyTests.Jewels);
+            Assert.Equal("10", Child(shop, "heartPage/nonPremiumLayer/heart_1/priceTag/priceText").GetComponent<Text>().text);
             // A video for a heart.
             Tap(shop, "heartPage/nonPremiumLayer/heartAd/buyButton");
             Assert.True(Frames.RunUntil(() => EconomyTests.Hearts.GetHeartCount() == 5, 600));
+        }
+
+        [Fact]
+        public void An_empty_high_jump_button_opens_the_item_page_where_its_pack_is_bought()
+        {
+            var game = PlaySteps.Play(4);
+            Assert.True(Frames.RunUntil(() => game.Character.IsSkillInputable, 120));
+            EconomyTests.Inventory.IncreaseJewel(20);
+            Assert.True(PlaySteps.Tap("VJumpSkillItem/button"));
+            var shop = WorldMapTests.WaitPopup<ShopPopup>();
+            Assert.True(Child(shop, "itemPage").activeSelf);
+            Tap(shop, "itemPage/vjumpGroup/vjump_3/button");
+            Assert.Equal(3, EconomyTests.Inventory.GetItem("vjump").safeCount.Value);
+            Assert.Equal(5, EconomyTests.Jewels);
+        }
+
+        [Fact]
+        public void A_jewel_pack_bought_in_the_paused_game_closes_its_spinner()
+        {
+            var game = PlaySteps.Play(4);
+            Input.PressKey(KeyCode.Escape);
+            Assert.True(PlaySteps.Tap("shopButton"));
+            var shop = WorldMapTests.WaitPopup<ShopPopup>();
+            Assert.Equal(0f, Time.timeScale);
+            FakeStore.ApproveNextPurchaseForTest();
+            Tap(shop, "jewelPage/jewel_1/buyButton");
+            Assert.Equal(100, EconomyTests.Jewels);
+            Assert.True(Frames.RunUntil(() => PopupSystems.Overlay.FindPopup<Spinner>() == null, 300));
+            Assert.True(game.IsPaused);
         }
 
         [Fact]
