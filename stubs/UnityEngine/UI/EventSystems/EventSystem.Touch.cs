@@ -4,9 +4,9 @@ using System.Collections.Generic;
 namespace UnityEngine.EventSystems
 {
     /// <summary>
-    /// What a finger on an object does, for the host and tests: the object is found by name among the
-    /// active objects (GameObject.Find), and the pointer events go to the handlers that a finger on it
-    /// would reach: the object itself or its nearest parent with a handler for that event.
+    /// What a finger on an object does, for the host and tests: the object is found by name or path among the
+    /// active objects (Pick; "NAME#N" is the Nth of that name), and the pointer events go to the handlers that
+    /// a finger on it would reach: the object itself or its nearest parent with a handler for that event.
     /// An object that a CanvasGroup with blocksRaycasts off, or an ICanvasRaycastFilter that refuses,
     /// keeps from being hit cannot be touched (the call returns false).
     /// Pointer ids are finger ids: 0 is the first finger.
@@ -26,11 +26,11 @@ namespace UnityEngine.EventSystems
         /// <summary>Finger down on the active object with this name (or path); false if none can be touched.</summary>
         public static bool TouchDown(string objectName, int pointerId = 0)
         {
-            return TouchDown(GameObject.Find(objectName), pointerId);
+            return TouchDown(Pick(objectName), pointerId);
         }
 
-        /// <summary>Finger down on the object, at its screen position.</summary>
-        public static bool TouchDown(GameObject target, int pointerId = 0)
+        /// <summary>Finger down on the object, at its screen position or at the given screen point.</summary>
+        public static bool TouchDown(GameObject target, int pointerId = 0, Vector2? screenPosition = null)
         {
             if (!IsTouchable(target))
             {
@@ -43,7 +43,7 @@ namespace UnityEngine.EventSystems
 
             var data = new PointerEventData(current);
             data.pointerId = pointerId;
-            data.position = ScreenPositionOf(target);
+            data.position = screenPosition ?? ScreenPositionOf(target);
             data.pressPosition = data.position;
             data.eligibleForClick = true;
             data.useDragThreshold = true;
@@ -159,12 +159,12 @@ namespace UnityEngine.EventSystems
         /// <summary>A tap: finger down and up on the named object in the same frame.</summary>
         public static bool Click(string objectName, int pointerId = 0)
         {
-            return Click(GameObject.Find(objectName), pointerId);
+            return Click(Pick(objectName), pointerId);
         }
 
-        public static bool Click(GameObject target, int pointerId = 0)
+        public static bool Click(GameObject target, int pointerId = 0, Vector2? screenPosition = null)
         {
-            if (!TouchDown(target, pointerId))
+            if (!TouchDown(target, pointerId, screenPosition))
             {
                 return false;
             }
@@ -177,7 +177,7 @@ namespace UnityEngine.EventSystems
         /// </summary>
         public static bool Drag(string objectName, Vector2 screenDelta, int frames = 10, int pointerId = 0)
         {
-            return Drag(GameObject.Find(objectName), screenDelta, frames, pointerId);
+            return Drag(Pick(objectName), screenDelta, frames, pointerId);
         }
 
         public static bool Drag(GameObject target, Vector2 screenDelta, int frames = 10, int pointerId = 0)
@@ -202,7 +202,7 @@ namespace UnityEngine.EventSystems
         /// <summary>A mouse wheel or two-finger scroll over the named object.</summary>
         public static bool Scroll(string objectName, Vector2 scrollDelta)
         {
-            var target = GameObject.Find(objectName);
+            var target = Pick(objectName);
             if (!IsTouchable(target))
             {
                 return false;
@@ -211,6 +211,38 @@ namespace UnityEngine.EventSystems
             data.position = ScreenPositionOf(target);
             data.scrollDelta = scrollDelta;
             return ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.scrollHandler) != null;
+        }
+
+        /// <summary>
+        /// The object of that name or path ("parent/child", "/root/child") among the active objects (all of
+        /// them with includeInactive), in the order they were made; "NAME#N" is the Nth of them (from 1).
+        /// </summary>
+        public static GameObject Pick(string objectName, bool includeInactive = false)
+        {
+            int n, hash = objectName.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(objectName.Substring(hash + 1), out n))
+            {
+                objectName = objectName.Substring(0, hash);
+            }
+            else
+            {
+                n = 1;
+            }
+            var names = objectName.TrimStart('/').Split('/');
+            foreach (var go in PlayerLoop.AllObjects())
+            {
+                var t = go.transform;
+                int i = names.Length - 1;
+                for (; i >= 0 && t != null && t.name == names[i]; i--)
+                {
+                    t = t.parent;
+                }
+                if (i < 0 && (t == null || !objectName.StartsWith("/")) && (includeInactive || go.activeInHierarchy) && --n == 0)
+                {
+                    return go;
+                }
+            }
+            return null;
         }
 
         /// <summary>Whether a finger on the object would hit it (active, not blocked by a CanvasGroup or a raycast filter).</summary>
