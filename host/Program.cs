@@ -129,6 +129,35 @@ namespace Host
                         Console.WriteLine("[host] nothing to touch named " + arg);
                     }
                     return Run(FramesPerLine);
+                case ":tap":
+                    var tap = arg.Split(' ');
+                    float x, y, z;
+                    if (tap.Length != 4 || !float.TryParse(tap[1], out x) || !float.TryParse(tap[2], out y) || !float.TryParse(tap[3], out z)
+                        || Camera.main == null)
+                    {
+                        Console.WriteLine("[host] :tap NAME X Y Z (in a scene with a camera)");
+                        return true;
+                    }
+                    if (!EventSystem.Click(EventSystem.Pick(tap[0]), 0, Camera.main.WorldToScreenPoint(new Vector3(x, y, z))))
+                    {
+                        Console.WriteLine("[host] nothing to touch named " + tap[0]);
+                    }
+                    return Run(FramesPerLine);
+                case ":show":
+                    var go = EventSystem.Pick(arg, true);
+                    if (go == null)
+                    {
+                        Console.WriteLine("[host] nothing named " + arg);
+                        return true;
+                    }
+                    var text = go.GetComponent<Text>();
+                    Console.WriteLine("[host] " + arg + ": active " + go.activeInHierarchy + ", position " + go.transform.position
+                        + ", scale " + go.transform.lossyScale + (text == null ? "" : ", text \"" + text.text + "\""));
+                    return true;
+                case ":pause":
+                case ":resume":
+                    PlayerLoop.SendApplicationPause(parts[0] == ":pause");
+                    return Run(FramesPerLine);
                 default:
                     TypeIntoDebugWindow(line);
                     return Run(FramesPerLine);
