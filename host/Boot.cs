@@ -76,6 +76,11 @@ namespace Host
             Scripts.Set(config, "showCheatButton", true);
             Scripts.Set(config, "features.isPremium", false);
             Scripts.Set(config, "serverUrl", serverUrl_);
+            // The store, review and invite links (plain examples).
+            Scripts.Set(config, "appDownloadLink", "https://example.com/app");
+            Scripts.Set(config, "appReviewLink", "https://example.com/app/review");
+            Scripts.Set(config, "facebookAppLink", "https://example.com/app/invite");
+            Scripts.Set(config, "facebookAppPreviewImage", "https://example.com/app/preview.png");
             Scripts.Set(Scripts.Add(configGo, "GameConfigServiceInjector"), "gameConfig", config);
 
             // The crash screen starts hidden (it shows the first exception).
@@ -347,6 +352,8 @@ namespace Host
             {
                 Scripts.New(name, ui, true);
             }
+            // The cheat button (on its button) opens and closes the debug console.
+            Scripts.Add(Scripts.New("InGameCheatButton", ui, true).gameObject, "EvledorButton");
             // Fields of the abstract Graphic type: a text and two images.
             Scripts.SetPart(Scripts.New("Letterbox", ui, true), "skipText", typeof(Text));
             Scripts.SetPart(Scripts.New("BossWarning", ui, true), "skipText", typeof(Text));
