@@ -158,9 +158,8 @@ public sealed class GameManager : MonoBehaviour, ISystemEventManager
             return result;
         }
 
-        // string.GetHashCode is not guaranteed to be stable between runtimes or runs, so the same
-        // value may give a different suffix in another session.
-        var hash = value.GetHashCode();
+        // The first four bytes of the value's MD5, so the same value gets the same suffix in every run.
+        var hash = BitConverter.ToInt32(System.Security.Cryptography.MD5.Create().ComputeHash(System.Text.Encoding.UTF8.GetBytes(value)), 0);
         var str = value;
 
         // Keeps the tail, so a 30-character value drops its first 9 characters.
