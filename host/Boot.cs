@@ -76,6 +76,7 @@ namespace Host
             Scripts.Set(config, "showCheatButton", true);
             Scripts.Set(config, "features.isPremium", false);
             Scripts.Set(config, "serverUrl", serverUrl_);
+            Scripts.Set(config, "logServerUrl", serverUrl_ + "/logs");
             Scripts.Set(Scripts.Add(configGo, "GameConfigServiceInjector"), "gameConfig", config);
 
             // The crash screen starts hidden (it shows the first exception).

@@ -31,6 +31,8 @@ public sealed class GameConfig : MonoBehaviour
 
     [Header("Server")]
     public string serverUrl = "http://127.0.0.1:8080";
+    // Where the remote logger posts its rows (RemoteLogger.Logger.TrySubmitLogs).
+    public string logServerUrl = "http://127.0.0.1:8080/logs";
 
     [Header("Ads")]
     // Google's published test ad units, so ads never serve real inventory unless set.

@@ -346,6 +346,7 @@ public sealed class GameManager : MonoBehaviour, ISystemEventManager
 
     private void SetupLogger()
     {
+        RemoteLogger.Logger.Instance = new RemoteLogger.Logger(new RemoteLogger.FileLogRepository(), gameConfig_.logServerUrl, Locator.Resolve<WWWClient>());
         LogMediator.OnLogEvent += LogMediator_OnLogEvent;
         LogMediator.OnLogProgression += LogMediator_OnLogProgression;
         LogMediator.OnLogTransaction += LogMediator_OnLogTransaction;

@@ -98,6 +98,19 @@ namespace GameServer
             {
                 return Error("BAD_REQUEST");
             }
+            // The remote logger's rows (RemoteLogger.Logger posts them, with no apiVersion), kept per
+            // persistent id; "/logs/list" lists them all.
+            if (path == "/logs")
+            {
+                var id = (string)request["persistent_id"];
+                if (logs_[id] == null) logs_[id] = new JsonArray();
+                foreach (var row in request["logs"].AsArray()) logs_[id].AsArray().Add(row.DeepClone());
+                return new JsonObject();
+            }
+            if (path == "/logs/list")
+            {
+                return logs_.DeepClone().AsObject();
+            }
             if ((string)request["apiVersion"] != API_VERSION)
             {
                 return Error("NOT_COMPATIBLE_VERSION");
@@ -239,6 +252,9 @@ namespace GameServer
             }
             return reply;
         }
+
+        // The remote logger's rows: persistent id -> array of rows.
+        readonly JsonObject logs_ = new JsonObject();
 
         static JsonObject Error(string reason)
         {

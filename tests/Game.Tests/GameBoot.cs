@@ -22,6 +22,11 @@ namespace Game.Tests
             {
                 typeof(SceneLoader).GetField(name, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
             }
+            // LogMediator's handlers as well (every boot's GameManager adds its own).
+            foreach (var name in new[] { "OnLogEvent", "OnLogProgression", "OnLogTransaction" })
+            {
+                typeof(LogMediator).GetField(name, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+            }
             DOTween.KillAll();
             UnityEngine.Purchasing.FakeStore.ResetForTest();
             DataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid().ToString("N"));

@@ -88,6 +88,52 @@ namespace Game.Tests
             Assert.Contains(GameAnalytics.Recorded.Skip(from), l => l.StartsWith("progression Fail 1:1:"));
         }
 
+        // The rows that the server stand-in lists for the install, oldest first.
+        static List<Dictionary<string, object>> ServerRows(string persistentId)
+        {
+            var list = (Dictionary<string, object>)MiniJSON.Json.Deserialize(new WWW(GameServerFixture.Url + "/logs/list").text);
+            object rows;
+            return list.TryGetValue(persistentId, out rows) ? ((List<object>)rows).Cast<Dictionary<string, object>>().ToList() : new List<Dictionary<string, object>>();
+        }
+
+        // The rows that the device keeps, not yet sent.
+        static List<Dictionary<string, object>> KeptRows()
+        {
+            var repository = new RemoteLogger.FileLogRepository();
+            repository.Initialize();
+            return repository.Fetch(int.MaxValue);
+        }
+
+        [Fact]
+        public void Log_rows_reach_the_log_server_on_a_scene_load_and_are_cleared()
+        {
+            EnterGameScene();
+            Assert.True(Frames.RunUntil(() => !KeptRows().Any(r => (string)r["category"] == "app")));
+            var sent = ServerRows(RemoteLogger.Logger.Instance.PersistentId);
+            Assert.Equal(new[] { "app start", "scene load" }, sent.Select(r => r["category"] + " " + r["action"]));
+        }
+
+        [Fact]
+        public void A_failed_send_keeps_the_rows_for_the_next_start_which_sends_them_numbered_on()
+        {
+            PlayerLoop.Reset();
+            var dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-" + Guid.NewGuid().ToString("N"));
+            Host.Boot.Start(dir, "http://127.0.0.1:" + GameServerFixture.FreePort());
+            Frames.RunUntil(() => false, 60);
+            var id = RemoteLogger.Logger.Instance.PersistentId;
+            PlayerLoop.SendApplicationPause(false);
+            Frames.RunUntil(() => false, 60);
+            Assert.Contains(KeptRows(), r => (string)r["action"] == "start");
+
+            GameBoot.Start(dir);
+            Assert.Equal(id, RemoteLogger.Logger.Instance.PersistentId);
+            PlayerLoop.SendApplicationPause(false);
+            Assert.True(Frames.RunUntil(() => ServerRows(id).Count > 0));
+            var sent = ServerRows(id);
+            Assert.Equal(Enumerable.Range(1, sent.Count), sent.Select(r => Convert.ToInt32(r["idx"])));
+            Assert.Equal(2, sent.Select(r => r["session_id"]).Distinct().Count());
+        }
+
         [Fact]
         public void Stored_language_picks_the_texts_at_boot()
         {
