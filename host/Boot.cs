@@ -81,6 +81,7 @@ namespace Host
             Scripts.Set(config, "appReviewLink", "https://example.com/app/review");
             Scripts.Set(config, "facebookAppLink", "https://example.com/app/invite");
             Scripts.Set(config, "facebookAppPreviewImage", "https://example.com/app/preview.png");
+            Scripts.Set(config, "logServerUrl", serverUrl_ + "/logs");
             Scripts.Set(Scripts.Add(configGo, "GameConfigServiceInjector"), "gameConfig", config);
 
             // The crash screen starts hidden (it shows the first exception).
