@@ -9,7 +9,7 @@ using UnityEngine.UI;
 namespace Host
 {
     /// <summary>
-    /// dotnet run --project host -- [--data DIR] [--server URL] [--fast]
+    /// dotnet run --project host -- [--data DIR] [--server URL] [--fast] [--user ID:NAME] [--friend ID:NAME]...
     /// Boots the game, then reads standard input line by line (see README, "Start"). Frames run
     /// at 60 per second of wall-clock time, as on a device, so the server stand-in's answers come
     /// in the game time they would; --fast runs them as fast as it can.
@@ -31,6 +31,9 @@ namespace Host
         {
             string dataDir = null;
             string serverUrl = Boot.DefaultServerUrl;
+            // The Facebook user that signs in and their friends (by default the one local user, no friends).
+            var user = new[] { Facebook.Unity.FB.LocalUserId, Facebook.Unity.FB.LocalUserName };
+            var friends = new System.Collections.Generic.Dictionary<string, string>();
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--data" && i + 1 < args.Length)
@@ -45,9 +48,21 @@ namespace Host
                 {
                     RealTime = false;
                 }
+                else if ((args[i] == "--user" || args[i] == "--friend") && i + 1 < args.Length && args[i + 1].IndexOf(':') > 0)
+                {
+                    var idAndName = args[i + 1].Split(new[] { ':' }, 2);
+                    if (args[i++] == "--user")
+                    {
+                        user = idAndName;
+                    }
+                    else
+                    {
+                        friends[idAndName[0]] = idAndName[1];
+                    }
+                }
                 else
                 {
-                    Console.Error.WriteLine("usage: Host [--data DIR] [--server URL] [--fast]");
+                    Console.Error.WriteLine("usage: Host [--data DIR] [--server URL] [--fast] [--user ID:NAME] [--friend ID:NAME]...");
                     return 2;
                 }
             }
@@ -56,6 +71,7 @@ namespace Host
                 dataDir = Path.Combine(Path.GetTempPath(), "host-" + Guid.NewGuid().ToString("N"));
             }
             Console.WriteLine("[host] data " + Path.GetFullPath(dataDir) + ", server " + serverUrl);
+            Facebook.Unity.FB.SetUser(user[0], user[1], friends);
 
             Boot.Start(Path.GetFullPath(dataDir), serverUrl);
             if (!Run(BootFrames))

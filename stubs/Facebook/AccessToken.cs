@@ -1,4 +1,4 @@
-// Stand-in for the Facebook SDK (Facebook.Unity.AccessToken): plain, the token of the logged-in local user.
+// Stand-in for the Facebook SDK (Facebook.Unity.AccessToken): plain, the token of the logged-in user.
 namespace Facebook.Unity
 {
     public sealed class AccessToken
