@@ -1,7 +1,7 @@
 // Stand-in for the game's server: a plain HTTP program on 127.0.0.1 answering the REST paths that
 // SocialGaming.GamingService calls (POSTed JSON in, a JSON object out, {"error": REASON} on
-// failure), from data kept in memory. It cannot check Facebook tokens: every fbToken belongs to
-// the one local Facebook player that the Facebook stand-in signs in.
+// failure), from data kept in memory. It cannot check Facebook tokens: an fbToken belongs to
+// the Facebook user that it names, as the Facebook stand-in makes it ("ID:...").
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,8 +22,7 @@ namespace GameServer
             {
                 if (args[i] == "--port") port = int.Parse(args[i + 1]);
             }
-            // The Facebook stand-in's one local user (FB.LocalUserId).
-            var server = new Server("fb@100000000000001");
+            var server = new Server();
             var listener = new HttpListener();
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             listener.Start();
@@ -76,16 +75,10 @@ namespace GameServer
             public DateTime timeUtc;
         }
 
-        readonly string localGameId_;
         readonly Dictionary<string, Player> players_ = new Dictionary<string, Player>();
         readonly Dictionary<string, string> userTokens_ = new Dictionary<string, string>();
         readonly List<Sent> sent_ = new List<Sent>();
         int nextPostIdx_ = 1;
-
-        public Server(string localGameId)
-        {
-            localGameId_ = localGameId;
-        }
 
         public JsonObject Handle(string path, string body)
         {
@@ -116,7 +109,7 @@ namespace GameServer
             }
             if (gameId == null && request["fbToken"] != null)
             {
-                gameId = localGameId_;
+                gameId = "fb@" + ((string)request["fbToken"]).Split(':')[0];
                 var token = Guid.NewGuid().ToString("N");
                 userTokens_[token] = gameId;
                 reply["userToken"] = token;
@@ -171,7 +164,8 @@ namespace GameServer
                 case "/inbox/list":
                     {
                         var posts = new JsonArray();
-                        foreach (var post in LivePosts(player))
+                        // Read posts (taken or answered) are done with: only the unread are listed.
+                        foreach (var post in LivePosts(player).Where(p => !p.read))
                         {
                             posts.Add(new JsonObject
                             {
