@@ -55,6 +55,12 @@ public sealed class World3DScene : SceneBehaviour<World3DSceneParam>
     [SerializeField]
     ShaderVariantCollection shaderVariants;
 
+    [SerializeField]
+    [Header("Buttons")]
+    private EvledorButton inboxButton;
+    [SerializeField]
+    private EvledorButton recordButton;
+
     // =========================================================================
     public static World3DScene Instance { get; private set; }
 
@@ -108,6 +114,9 @@ public sealed class World3DScene : SceneBehaviour<World3DSceneParam>
         this.gameService_ = this.playerStateManager_.GetService<PlayerGameService>();
 
         World3DScene.Instance = this;
+
+        this.inboxButton.SetClickHandler(() => Popup<InboxPopup, DefaultPopupProp>.Create().Open());
+        this.recordButton.SetClickHandler(() => Popup<RecordPopup, RecordPopupProp>.Create().Open());
 
         // Warming up shader variants here avoids hitches on the first draw of the map.
         if (!this.shaderVariants.isWarmedUp)
