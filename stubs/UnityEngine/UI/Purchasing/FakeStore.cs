@@ -4,9 +4,10 @@ using System.Collections.Generic;
 namespace UnityEngine.Purchasing
 {
     /// <summary>
-    /// The only store of the stand-in. It lists the configured products with placeholder metadata and
-    /// answers each purchase as not paid: OnPurchaseFailed with UserCancelled. Only a test's own call
-    /// changes the next answer: ApproveNextPurchaseForTest makes the next purchase succeed
+    /// The only store of the stand-in. It lists the configured products with no price of its own
+    /// (an empty price string, so the game shows its datasheet's prices) and answers each purchase
+    /// as not paid: OnPurchaseFailed with UserCancelled. Only a test's own call changes the next
+    /// answer: ApproveNextPurchaseForTest makes the next purchase succeed
     /// (ProcessPurchase gets the product), FailNextPurchaseForTest picks the failure reason. Nothing
     /// else, no host and no setting, approves a purchase.
     /// </summary>
@@ -52,7 +53,7 @@ namespace UnityEngine.Purchasing
             var list = new List<Product>();
             foreach (var d in builder.ordered)
             {
-                var metadata = new ProductMetadata("$0.01");
+                var metadata = new ProductMetadata("");
                 list.Add(new Product(d, metadata));
             }
             var store = new FakeStore(listener, new ProductCollection(list));
