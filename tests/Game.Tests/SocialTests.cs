@@ -96,6 +96,33 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Two_friends_on_one_server_a_heart_sent_by_one_is_in_the_others_inbox()
+        {
+            try
+            {
+                Facebook.Unity.FB.SetUser("2001", "Ann", new Dictionary<string, string> { { "2002", "Bob" } });
+                BootAndLogIn();
+                Assert.True(Await(Bridge.SendHeart()));
+
+                Facebook.Unity.FB.SetUser("2002", "Bob", new Dictionary<string, string> { { "2001", "Ann" } });
+                BootAndLogIn();
+                GameBoot.Player.GetService<PlayerGameService>().__ClearLevels(3, false, false);
+                WorldMapTests.LoadMap();
+                PopupSystem.Default.DismissAll();
+                Assert.True(EventSystem.Click("inboxButton"));
+                var inbox = WorldMapTests.WaitPopup<InboxPopup>();
+                Assert.True(Frames.RunUntil(() => inbox.GetComponentsInChildren<InboxListItem>().Length == 1));
+                var post = inbox.GetComponentInChildren<InboxAdapter>().Posts[0];
+                Assert.Equal("heart", post.title);
+                Assert.Equal("Ann", Bridge.GetName(post.senderId));
+            }
+            finally
+            {
+                Facebook.Unity.FB.SetUser(Facebook.Unity.FB.LocalUserId, Facebook.Unity.FB.LocalUserName, new Dictionary<string, string>());
+            }
+        }
+
+        [Fact]
         public void Friend_ranks_are_dense_and_the_start_popup_shows_the_players_best()
         {
             BootAndLogIn();
