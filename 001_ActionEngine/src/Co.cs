@@ -50,7 +50,7 @@ public static class Co
     }
 
     /// <summary>
-    /// A coroutine that ends on the first frame the predicate is true.
+    /// A coroutine that runs while the predicate is true, ending on the first frame it is false.
     /// </summary>
     public static Coroutine WaitFor(Func<bool> predicate)
     {
@@ -134,7 +134,7 @@ public static class Co
 
         private static IEnumerator WaitForRoutine(Func<bool> predicate)
         {
-            while (!predicate())
+            while (predicate())
             {
                 yield return null;
             }

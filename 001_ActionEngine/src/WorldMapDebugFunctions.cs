@@ -345,7 +345,7 @@ public static class WorldMapDebugFunctions
             // overlap.
             yield return Co.WithPermanent.Run(_TestPlayBest(lvNo));
             GameScene.instance.GoWorldMapFromMenu();
-            // Waits until World3DScene.Instance is null before pausing and opening the next level.
+            // Waits until World3DScene.Instance is set before pausing and opening the next level.
             yield return Co.WithPermanent.WaitFor(() => World3DScene.Instance == null);
             yield return Co.WithPermanent.WaitForUnscaledSeconds(2);
         }
@@ -366,15 +366,13 @@ public static class WorldMapDebugFunctions
             VirtualInputKeyframe.Create(20, new VirtualInput().MouseMove(new Vector3(0.64f, 0.14f, 0)).SetNeedScaleForScreen(true).SetAnchorType(VirtualInput.AnchorType.LeftBottom).MouseDown(0)),
             VirtualInputKeyframe.Create(30, new VirtualInput().MouseMove(new Vector3(0.64f, 0.14f, 0)).SetNeedScaleForScreen(true).SetAnchorType(VirtualInput.AnchorType.LeftBottom).MouseUp(0)),
         });
-        // Despite its trailing comment, this returns as soon as the state is anything other than
-        // STATE_PLAY, or the scene is gone.
         yield return Co.WithPermanent.WaitFor(() => GameScene.instance == null || GameScene.instance.State != GameState.STATE_PLAY); // wait play start
         yield return Co.WithPermanent.WaitForUnscaledSeconds(2);
 
         // The phase count is read once after play starts; phases added later are not visited.
         int phaseCount = GameScene.instance.MapSystem.Count;
         for (int pi = 0; pi < phaseCount; pi++) {
-            // Blocks until the active map's index differs from pi, so each phase pass first waits
+            // Blocks until the active map's index is pi, so each phase pass first waits
             // for the map to change.
             yield return Co.WithPermanent.WaitFor(() => {
                 return GameScene.instance.MapSystem.IndexOf(GameScene.instance.MapSystem.ActiveMap) != pi;
@@ -391,7 +389,7 @@ public static class WorldMapDebugFunctions
                 SlackSender.Send($"TestPlayBest - Start Case {ci}/{caseCount}");
 
                 GameDebugFunctions.PlayBest(ci);
-                // Returns once the scene is gone, play has stopped, or the game is not paused.
+                // Returns once the scene is in play and paused.
                 yield return Co.WithPermanent.WaitFor(() => GameScene.instance == null || GameScene.instance.State != GameState.STATE_PLAY || !GameScene.instance.IsPaused); // wait path end
                 // The active map is read again because the map may have changed during the path.
                 activeMap = GameScene.instance.MapSystem.ActiveMap;
