@@ -65,14 +65,23 @@ namespace Game.Tests
             return GameScene.instance;
         }
 
-        /// <summary>The boss level (10, behind the gate) started from its start popup, as a tap on its marker does.</summary>
-        public static GameScene PlayBossLevel()
+        /// <summary>The boss level (10, behind the gate) started from its start popup, as a tap on its marker does;
+        /// returns once its intro has shown the boss warning.</summary>
+        public static GameScene StartBossLevel()
         {
             GameBoot.Start();
             Console("SetPlayAnyLevel true");
             Assert.True(Frames.RunUntil(() => GameBoot.Scene == "WorldMapScene" && !SceneLoader.IsLoading, 900));
             Popup<GameStartPopup, GameStartPopupProp>.Create().SetLevelId(LevelId.WorldLevel(10)).Open();
             Assert.True(Tap("startButton"));
+            Assert.True(Frames.RunUntil(() => GameBoot.Scene == "GameScene" && BossWarning.Instance != null && BossWarning.Instance.Visible, 900));
+            return GameScene.instance;
+        }
+
+        /// <summary>The boss level, once its intro has ended and play has begun.</summary>
+        public static GameScene PlayBossLevel()
+        {
+            StartBossLevel();
             Assert.True(Frames.RunUntil(Playing, 900));
             return GameScene.instance;
         }

@@ -1,11 +1,12 @@
 using ActionEngine;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
 {
-    // Jobs 19 (cube level in play), 20 (checkpoint hits the boss), 21 (hint button), 23 (intro cut scene,
+    // Jobs 19 (cube level in play), 20 (boss intro, checkpoint hits the boss), 21 (hint button), 23 (intro cut scene,
     // tutorial levels 2-3), 24 (rotation-limit game over).
     public class LevelRuleTests
     {
@@ -90,6 +91,21 @@ namespace Game.Tests
             Assert.Equal(0, health.BossHealth);
             Assert.Equal(3, health.PlayerHealth);
             Assert.True(GameObject.Find("goNextButton").GetComponent<EvledorButton>().interactable); // cleared
+        }
+
+        [Fact]
+        public void The_boss_intro_shows_the_warning_with_the_boss_name_and_holds_the_game_until_a_tap_skips_it()
+        {
+            var game = PlaySteps.StartBossLevel();
+            Assert.Equal("Boss of world 2", GameObject.Find("BossWarning/topText").GetComponent<Text>().text);
+            Frames.RunUntil(() => false, 60);
+            Assert.NotEqual(GameState.STATE_PLAY, game.State);
+            Assert.True(EventSystem.Click("BossWarning"));
+            Assert.True(Frames.RunUntil(PlaySteps.Playing, 60));
+            // The boss's timer starts full once the player can move.
+            var timer = game.FindOrCreateActionCounter<BossTimeActionCounter>();
+            Assert.Equal(timer.LimitTime, timer.RemainingTime);
+            Assert.True(Frames.RunUntil(() => !BossWarning.Instance.gameObject.activeSelf, 120));
         }
 
         [Fact]
