@@ -12,6 +12,10 @@ public sealed class ClickFlag : MonoBehaviour
 
     private bool visible_;
 
+    /// <summary>
+    /// The flag that woke last; it stays set while its scene is torn down, so the map objects that
+    /// listen to it can let go in their OnDestroy.
+    /// </summary>
     public static ClickFlag Instance { get; private set; }
 
     /// <summary>
@@ -28,14 +32,6 @@ public sealed class ClickFlag : MonoBehaviour
     {
         Instance = this;
         flag.SetActive(false);
-    }
-
-    private void OnDestroy()
-    {
-        if (Instance == this)
-        {
-            Instance = null;
-        }
     }
 
     /// <summary>
