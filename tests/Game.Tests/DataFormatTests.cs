@@ -51,11 +51,11 @@ namespace Game.Tests
             Assert.Equal(new[] { "h1_b" }, maps);
             Assert.Null(world.GetLevelData(LevelId.WorldLevel(99)));
 
-            // Level 1: the intro (a special map, no path file), then w1_a.
+            // Level 1: the intro (a special map, no path file), then the tutorial's two maps.
             Assert.True(EventSystem.Click("touchScreen"));
             Assert.True(Frames.RunUntil(() => GameBoot.Scene == "GameScene" && !SceneLoader.IsLoading, 900));
             var loaded = GameScene.instance.MapSystem.Maps;
-            Assert.Equal(new[] { "Intro", "w1_a" }, loaded.Select(x => x.name));
+            Assert.Equal(new[] { "Intro", "tutorial_a1", "tutorial_b1" }, loaded.Select(x => x.name));
             Assert.Null(loaded[0].PathData);
             var map = loaded[1];
             Assert.NotEmpty(map.allBlocks);

@@ -106,7 +106,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void The_tutorial_level_starts_with_the_intro_map_and_costs_no_heart()
+        public void The_tutorial_level_starts_with_the_intro_map_costs_no_heart_and_is_cleared_by_walking_to_the_goals_its_notices_show()
         {
             GameBoot.Start();
             var hearts = GameBoot.Player.GetService<PlayerHeartService>().GetHeartCount();
@@ -117,8 +117,20 @@ namespace Game.Tests
             Assert.Equal("max", game.PlayingMascotId);
             Assert.Equal("Intro", game.ActiveMap.name);
             Assert.Equal(0, game.MaxRetries);
-            // The intro's script hands over to the level's own map.
-            Assert.True(Frames.RunUntil(() => PlaySteps.Playing() && game.ActiveMap.name == "w1_a", 1800));
+            // The intro's script hands over to the level's own map, whose tutorial shows the hidden goal with its notice.
+            Assert.True(Frames.RunUntil(() => PlaySteps.Playing() && game.ActiveMap.name == "tutorial_a1", 1800));
+            Assert.False(game.ActiveMap.Checkpoint.gameObject.activeSelf);
+            Assert.True(Frames.RunUntil(() => Object.FindObjectOfType<Tutorial_01_A1>().clickSprite.activeSelf, 300));
+            Assert.True(game.ActiveMap.Checkpoint.gameObject.activeSelf);
+            Input.SetKey(KeyCode.D, true);
+            Assert.True(Frames.RunUntil(() => game.ActiveMap.name == "tutorial_b1", 1200));
+            Input.SetKey(KeyCode.D, false);
+            // The second map's goal, to the left, shows with its own notice.
+            Assert.True(Frames.RunUntil(() => Object.FindObjectOfType<Tutorial_01_B1>().clickSprite.activeSelf, 600));
+            Input.SetKey(KeyCode.A, true);
+            Assert.True(Frames.RunUntil(() => PlaySteps.Shown("GameResultPopup"), 1800));
+            Input.SetKey(KeyCode.A, false);
+            Assert.Equal(LevelProgress.COMPLETED, GameBoot.Player.GetService<PlayerGameService>().GetLevelState(LevelId.WorldLevel(1)).progress);
             Assert.Equal(hearts, GameBoot.Player.GetService<PlayerHeartService>().GetHeartCount());
         }
 

@@ -57,7 +57,7 @@ namespace Game.Tests
         {
             GameBoot.Start();
             Assert.True(EventSystem.Click("touchScreen"));
-            Assert.True(Frames.RunUntil(() => PlaySteps.Playing() && GameScene.instance.ActiveMap.name == "w1_a", 900));
+            Assert.True(Frames.RunUntil(() => PlaySteps.Playing() && GameScene.instance.ActiveMap.name == "tutorial_a1", 900));
             var game = GameScene.instance;
             var rotations = game.FindOrCreateActionCounter<RotationPhaseActionCounter>();
             Assert.True(Frames.RunUntil(() => rotations.Limit == 8, 120)); // level 1's row: ceil(1 * 3 + 5)
@@ -144,7 +144,7 @@ namespace Game.Tests
             // The intro shows its letterbox; a tap on it, once it may be skipped, hands over to the level's map.
             Assert.True(Frames.RunUntil(() => Letterbox.Instance != null && Letterbox.Instance.CanSkip, 900));
             Assert.True(EventSystem.Click("Letterbox"));
-            Assert.True(Frames.RunUntil(() => PlaySteps.Playing() && GameScene.instance.ActiveMap.name == "w1_a", 60));
+            Assert.True(Frames.RunUntil(() => PlaySteps.Playing() && GameScene.instance.ActiveMap.name == "tutorial_a1", 60));
             Assert.True(Frames.RunUntil(() => !Letterbox.Instance.Visible, 60));
             for (int level = 1; level <= 3; level++)
             {
