@@ -65,14 +65,23 @@ namespace Game.Tests
             return GameScene.instance;
         }
 
-        /// <summary>The boss level (10, behind the gate) started from its start popup, as a tap on its marker does.</summary>
-        public static GameScene PlayBossLevel()
+        /// <summary>The boss level (10, behind the gate) started from its start popup, as a tap on its marker does;
+        /// returns once its intro has shown the boss warning.</summary>
+        public static GameScene StartBossLevel()
         {
             GameBoot.Start();
             Console("SetPlayAnyLevel true");
             Assert.True(Frames.RunUntil(() => GameBoot.Scene == "WorldMapScene" && !SceneLoader.IsLoading, 900));
             Popup<GameStartPopup, GameStartPopupProp>.Create().SetLevelId(LevelId.WorldLevel(10)).Open();
             Assert.True(Tap("startButton"));
+            Assert.True(Frames.RunUntil(() => GameBoot.Scene == "GameScene" && BossWarning.Instance != null && BossWarning.Instance.Visible, 900));
+            return GameScene.instance;
+        }
+
+        /// <summary>The boss level, once its intro has ended and play has begun.</summary>
+        public static GameScene PlayBossLevel()
+        {
+            StartBossLevel();
             Assert.True(Frames.RunUntil(Playing, 900));
             return GameScene.instance;
         }
@@ -97,7 +106,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void The_tutorial_level_starts_with_the_intro_map_and_costs_no_heart()
+        public void The_tutorial_level_starts_with_the_intro_map_costs_no_heart_and_is_cleared_by_walking_to_the_goals_its_notices_show()
         {
             GameBoot.Start();
             var hearts = GameBoot.Player.GetService<PlayerHeartService>().GetHeartCount();
@@ -108,8 +117,20 @@ namespace Game.Tests
             Assert.Equal("max", game.PlayingMascotId);
             Assert.Equal("Intro", game.ActiveMap.name);
             Assert.Equal(0, game.MaxRetries);
-            // The intro's script hands over to the level's own map.
-            Assert.True(Frames.RunUntil(() => PlaySteps.Playing() && game.ActiveMap.name == "w1_a", 1800));
+            // The intro's script hands over to the level's own map, whose tutorial shows the hidden goal with its notice.
+            Assert.True(Frames.RunUntil(() => PlaySteps.Playing() && game.ActiveMap.name == "tutorial_a1", 1800));
+            Assert.False(game.ActiveMap.Checkpoint.gameObject.activeSelf);
+            Assert.True(Frames.RunUntil(() => Object.FindObjectOfType<Tutorial_01_A1>().clickSprite.activeSelf, 300));
+            Assert.True(game.ActiveMap.Checkpoint.gameObject.activeSelf);
+            Input.SetKey(KeyCode.D, true);
+            Assert.True(Frames.RunUntil(() => game.ActiveMap.name == "tutorial_b1", 1200));
+            Input.SetKey(KeyCode.D, false);
+            // The second map's goal, to the left, shows with its own notice.
+            Assert.True(Frames.RunUntil(() => Object.FindObjectOfType<Tutorial_01_B1>().clickSprite.activeSelf, 600));
+            Input.SetKey(KeyCode.A, true);
+            Assert.True(Frames.RunUntil(() => PlaySteps.Shown("GameResultPopup"), 1800));
+            Input.SetKey(KeyCode.A, false);
+            Assert.Equal(LevelProgress.COMPLETED, GameBoot.Player.GetService<PlayerGameService>().GetLevelState(LevelId.WorldLevel(1)).progress);
             Assert.Equal(hearts, GameBoot.Player.GetService<PlayerHeartService>().GetHeartCount());
         }
 
