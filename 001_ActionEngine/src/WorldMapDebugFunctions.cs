@@ -373,7 +373,7 @@ public static class WorldMapDebugFunctions
         int phaseCount = GameScene.instance.MapSystem.Count;
         for (int pi = 0; pi < phaseCount; pi++) {
             // Blocks until the active map's index is pi, so each phase pass first waits
-            // for the map to change.
+            // for its map.
             yield return Co.WithPermanent.WaitFor(() => {
                 return GameScene.instance.MapSystem.IndexOf(GameScene.instance.MapSystem.ActiveMap) != pi;
             });
