@@ -253,7 +253,7 @@ public sealed class GameScene : LazySceneBehaviour<GameSceneParam> {
     // The editor path uses the maps already placed under the map system, including inactive ones.
     var maps = mapSystem_.GetComponentsInChildren<Map>(true);
     foreach (var map in maps) {
-      MapPackage.Create(null, null, null);
+      map.Setup(MapPackage.Create(null, null, null), 0);
     }
 
     // すでにアタッチされているMapを渡すだけで良い。

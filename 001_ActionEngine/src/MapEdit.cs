@@ -54,6 +54,8 @@ public sealed class MapEdit : MonoBehaviour {
 	}
 	
 	public bool Save() {
-		return false;
+		if (baseFile == null) return false;
+		MapFileSerialization.Serialize(Map, baseFile, decoFile);
+		return true;
 	}
 }
