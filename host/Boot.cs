@@ -376,7 +376,7 @@ namespace Host
             var uiCameraGo = Scripts.Object("StaticUiCamera");
             var uiCamera = uiCameraGo.AddComponent<Camera>();
 
-            Scripts.New("RuntimeMapSystem");
+            BuildEditedMap(Scripts.New("RuntimeMapSystem").transform);
             var character = Scripts.New("Character");
             // Its parts (movement, animation states, ...) are awake when GameScene's Awake
             // initializes the character. The movement and travel controllers sit on the
@@ -452,6 +452,56 @@ namespace Host
             {
                 Scripts.Set(rule, "weightFile", weights);
             }
+        }
+
+        // ---- the editor's part: map editing ----
+
+        static string editedMap_;
+
+        /// <summary>
+        /// Plays a map of Resources/Map as the map editor plays it, as world level `level`:
+        /// GameScene with isPlayingFromEditor, the map under its map system (BuildEditedMap).
+        /// False when there is no such map.
+        /// </summary>
+        public static bool PlayEditedMap(string name, int level)
+        {
+            if (Resources.Load<MapFile>("Map/" + name) == null)
+            {
+                return false;
+            }
+            editedMap_ = name;
+            var levelId = LevelId.WorldLevel(level);
+            var data = Backpack.Locator.Resolve<WorldDataManager>().GetLevelData(levelId);
+            SceneLoader.Load("GameScene", new GameSceneParam { isPlayingFromEditor = true,
+                levelParameters = new LevelParameters { levelId = levelId, world = data.world, mode = data.mode } });
+            return true;
+        }
+
+        /// <summary>
+        /// The map that the editor put in the game scene: a Map with its MapEdit, opened from
+        /// its files (Load) and saved (Save) as their JSON in persistentDataPath's Map folder.
+        /// </summary>
+        static void BuildEditedMap(Transform mapSystem)
+        {
+            var param = SceneLoader.CurrentPayload as GameSceneParam;
+            if (param == null || !param.isPlayingFromEditor)
+            {
+                return;
+            }
+            var edit = Scripts.Object(editedMap_, mapSystem).AddComponent<Map>().gameObject.AddComponent<MapEdit>();
+            edit.baseFile = Resources.Load<MapFile>("Map/" + editedMap_);
+            edit.decoFile = Resources.Load<MapFile>("Map/" + editedMap_ + ".deco");
+            edit.Load();
+            edit.Save();
+            var dir = Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "Map")).FullName;
+            foreach (var file in new[] { edit.baseFile, edit.decoFile })
+            {
+                if (file != null)
+                {
+                    File.WriteAllText(Path.Combine(dir, file.name + ".asset"), MiniJSON.Json.Serialize(new Dictionary<string, object> { { "data_json2", file.data_json2 } }));
+                }
+            }
+            Console.WriteLine("[host] map " + editedMap_ + " saved to " + dir);
         }
 
         // ---- helpers ----

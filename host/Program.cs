@@ -154,6 +154,19 @@ namespace Host
                     Console.WriteLine("[host] " + arg + ": active " + go.activeInHierarchy + ", position " + go.transform.position
                         + ", scale " + go.transform.lossyScale + (text == null ? "" : ", text \"" + text.text + "\""));
                     return true;
+                case ":editmap":
+                    var map = arg.Split(' ');
+                    int level;
+                    if (map.Length != 2 || !int.TryParse(map[1], out level))
+                    {
+                        Console.WriteLine("[host] :editmap NAME LEVEL");
+                        return true;
+                    }
+                    if (!Boot.PlayEditedMap(map[0], level))
+                    {
+                        Console.WriteLine("[host] no map " + map[0]);
+                    }
+                    return Run(FramesPerLine);
                 case ":pause":
                 case ":resume":
                     PlayerLoop.SendApplicationPause(parts[0] == ":pause");

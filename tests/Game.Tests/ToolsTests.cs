@@ -65,7 +65,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void An_edited_map_saves_back_to_its_shipped_file_and_loads_again()
+        public void An_edited_map_saves_through_its_MapEdit_loads_again_and_plays_as_the_editor_plays_it()
         {
             GameBoot.Start();
             var edit = new GameObject("edit").AddComponent<Map>().gameObject.AddComponent<MapEdit>();
@@ -74,17 +74,25 @@ namespace Game.Tests
             Assert.True(edit.Load());
             var blocks = edit.GetComponentsInChildren<MapObjectBlock>(true).Length;
             Assert.True(blocks > 0);
+            var objects = edit.GetComponentsInChildren<MapObject>(true).Length;
 
-            var saved = ScriptableObject.CreateInstance<MapFile>();
-            var savedDeco = ScriptableObject.CreateInstance<MapFile>();
-            MapFileSerialization.Serialize(edit.Map, saved, savedDeco);
-            Assert.Equal(edit.baseFile.data_json2, saved.data_json2);
-            Assert.Equal(edit.decoFile.data_json2, savedDeco.data_json2);
+            var shipped = edit.baseFile.data_json2;
+            var shippedDeco = edit.decoFile.data_json2;
+            edit.baseFile = ScriptableObject.CreateInstance<MapFile>();
+            edit.decoFile = ScriptableObject.CreateInstance<MapFile>();
+            Assert.True(edit.Save());
+            Assert.Equal(shipped, edit.baseFile.data_json2);
+            Assert.Equal(shippedDeco, edit.decoFile.data_json2);
 
-            var again = new GameObject("again").AddComponent<Map>();
-            MapFileSerialization.Deserialize(again, saved, savedDeco);
-            Assert.Equal(blocks, again.GetComponentsInChildren<MapObjectBlock>(true).Length);
-            Assert.Equal(edit.GetComponentsInChildren<MapObject>(true).Length, again.GetComponentsInChildren<MapObject>(true).Length);
+            Assert.True(edit.Load());
+            Assert.Equal(blocks, edit.GetComponentsInChildren<MapObjectBlock>(true).Length);
+            Assert.Equal(objects, edit.GetComponentsInChildren<MapObject>(true).Length);
+
+            // Played from the editor, the game scene takes the map under its map system as it is.
+            Assert.True(Host.Boot.PlayEditedMap("w1_a", 4));
+            Assert.True(Frames.RunUntil(PlaySteps.Playing, 900));
+            Assert.Equal("w1_a", GameScene.instance.ActiveMap.name);
+            Assert.Null(GameObject.Find("screenObject"));
         }
 
         [Fact]
