@@ -35,10 +35,11 @@ namespace Host
 
         /// <summary>
         /// Sets persistentDataPath (made if missing), builds the app's objects, registers the
-        /// scenes and loads "LoginScene", which comes up in the coming frame. Once per process,
-        /// or after PlayerLoop.Reset.
+        /// scenes and loads the first scene ("LoginScene", or the one given, as the editor plays
+        /// the open scene), which comes up in the coming frame. Once per process, or after
+        /// PlayerLoop.Reset.
         /// </summary>
-        public static void Start(string dataDir, string serverUrl)
+        public static void Start(string dataDir, string serverUrl, string firstScene = "LoginScene")
         {
             Directory.CreateDirectory(dataDir);
             Application.SetPersistentDataPath(dataDir);
@@ -51,6 +52,7 @@ namespace Host
             SceneManager.RegisterBuilder("LoginScene", BuildLoginScene);
             SceneManager.RegisterBuilder("WorldMapScene", BuildWorldMapScene);
             SceneManager.RegisterBuilder("GameScene", BuildGameScene);
+            SceneManager.RegisterBuilder(SandboxScene, BuildActionSandbox);
             PlayerLoop.LateUpdating -= PrintToast;
             PlayerLoop.LateUpdating += PrintToast;
             PlayerLoop.LateUpdating -= PrintPopups;
@@ -59,7 +61,7 @@ namespace Host
             PlayerLoop.Build(BuildAppObjects);
             // The first scene starts as Unity starts it: loaded directly, not through SceneLoader,
             // so SceneLoader.LastScene is null there (LoginScene's "app start").
-            SceneManager.LoadScene("LoginScene");
+            SceneManager.LoadScene(firstScene);
         }
 
         // ---- the app's objects (the first scene's, kept across scenes) ----
@@ -454,7 +456,10 @@ namespace Host
             }
         }
 
-        // ---- the editor's part: map editing ----
+        // ---- the editor's part: map editing, the action-script sandbox ----
+
+        /// <summary>The sandbox scene's name (host option --scene).</summary>
+        public const string SandboxScene = "ActionSandbox";
 
         static string editedMap_;
 
@@ -502,6 +507,25 @@ namespace Host
                 }
             }
             Console.WriteLine("[host] map " + editedMap_ + " saved to " + dir);
+        }
+
+        /// <summary>
+        /// The action-script sandbox: the six samples (t_*), each with the objects that it plays
+        /// its script on (blank placeholders), the scene UI's black and white boards, and
+        /// t_ActionEnv, whose F5 plays the sample named "unlock" again.
+        /// </summary>
+        static void BuildActionSandbox()
+        {
+            BuildSceneUi("WorldMapDebugFunctions", null);
+            Scripts.New("t_ActionEnv");
+            var cookie = Scripts.New("t_CookieAction");
+            Scripts.AddArray(cookie, "cookies", 1);
+            Scripts.AddArray(cookie, "cookieParticles", 1);
+            Scripts.AddArray(Scripts.New("t_StarAction"), "stars", 3);
+            Scripts.Object("star_bg");
+            Scripts.New("t_GateAction");
+            Scripts.AddArray(Scripts.New("t_HeartAction"), "testObjects", 2);
+            Scripts.Add(Scripts.Object("unlock"), "t_UnlockAction");
         }
 
         // ---- helpers ----

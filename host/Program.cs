@@ -9,7 +9,7 @@ using UnityEngine.UI;
 namespace Host
 {
     /// <summary>
-    /// dotnet run --project host -- [--data DIR] [--server URL] [--fast]
+    /// dotnet run --project host -- [--data DIR] [--server URL] [--fast] [--scene NAME]
     /// Boots the game, then reads standard input line by line (see README, "Start"). Frames run
     /// at 60 per second of wall-clock time, as on a device, so the server stand-in's answers come
     /// in the game time they would; --fast runs them as fast as it can.
@@ -31,6 +31,7 @@ namespace Host
         {
             string dataDir = null;
             string serverUrl = Boot.DefaultServerUrl;
+            string scene = "LoginScene";
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--data" && i + 1 < args.Length)
@@ -41,13 +42,17 @@ namespace Host
                 {
                     serverUrl = args[++i];
                 }
+                else if (args[i] == "--scene" && i + 1 < args.Length)
+                {
+                    scene = args[++i];
+                }
                 else if (args[i] == "--fast")
                 {
                     RealTime = false;
                 }
                 else
                 {
-                    Console.Error.WriteLine("usage: Host [--data DIR] [--server URL] [--fast]");
+                    Console.Error.WriteLine("usage: Host [--data DIR] [--server URL] [--fast] [--scene NAME]");
                     return 2;
                 }
             }
@@ -57,8 +62,9 @@ namespace Host
             }
             Console.WriteLine("[host] data " + Path.GetFullPath(dataDir) + ", server " + serverUrl);
 
-            Boot.Start(Path.GetFullPath(dataDir), serverUrl);
-            if (!Run(BootFrames))
+            Boot.Start(Path.GetFullPath(dataDir), serverUrl, scene);
+            // Another first scene (--scene) has no login to wait for: one frame brings it up.
+            if (!Run(scene == "LoginScene" ? BootFrames : 1))
             {
                 return Quit();
             }
