@@ -35,10 +35,11 @@ namespace Host
 
         /// <summary>
         /// Sets persistentDataPath (made if missing), builds the app's objects, registers the
-        /// scenes and loads "LoginScene", which comes up in the coming frame. Once per process,
-        /// or after PlayerLoop.Reset.
+        /// scenes and loads the first scene ("LoginScene", or the one given, as the editor plays
+        /// the open scene), which comes up in the coming frame. Once per process, or after
+        /// PlayerLoop.Reset.
         /// </summary>
-        public static void Start(string dataDir, string serverUrl)
+        public static void Start(string dataDir, string serverUrl, string firstScene = "LoginScene")
         {
             Directory.CreateDirectory(dataDir);
             Application.SetPersistentDataPath(dataDir);
@@ -51,6 +52,7 @@ namespace Host
             SceneManager.RegisterBuilder("LoginScene", BuildLoginScene);
             SceneManager.RegisterBuilder("WorldMapScene", BuildWorldMapScene);
             SceneManager.RegisterBuilder("GameScene", BuildGameScene);
+            SceneManager.RegisterBuilder(SandboxScene, BuildActionSandbox);
             PlayerLoop.LateUpdating -= PrintToast;
             PlayerLoop.LateUpdating += PrintToast;
             PlayerLoop.LateUpdating -= PrintPopups;
@@ -59,7 +61,7 @@ namespace Host
             PlayerLoop.Build(BuildAppObjects);
             // The first scene starts as Unity starts it: loaded directly, not through SceneLoader,
             // so SceneLoader.LastScene is null there (LoginScene's "app start").
-            SceneManager.LoadScene("LoginScene");
+            SceneManager.LoadScene(firstScene);
         }
 
         // ---- the app's objects (the first scene's, kept across scenes) ----
@@ -377,7 +379,7 @@ namespace Host
             var uiCameraGo = Scripts.Object("StaticUiCamera");
             var uiCamera = uiCameraGo.AddComponent<Camera>();
 
-            Scripts.New("RuntimeMapSystem");
+            BuildEditedMap(Scripts.New("RuntimeMapSystem").transform);
             var character = Scripts.New("Character");
             // Its parts (movement, animation states, ...) are awake when GameScene's Awake
             // initializes the character. The movement and travel controllers sit on the
@@ -453,6 +455,78 @@ namespace Host
             {
                 Scripts.Set(rule, "weightFile", weights);
             }
+        }
+
+        // ---- the editor's part: map editing, the action-script sandbox ----
+
+        /// <summary>The sandbox scene's name (host option --scene).</summary>
+        public const string SandboxScene = "ActionSandbox";
+
+        static string editedMap_;
+
+        /// <summary>
+        /// Plays a map of Resources/Map as the map editor plays it, as world level `level`:
+        /// GameScene with isPlayingFromEditor, the map under its map system (BuildEditedMap).
+        /// False when there is no such map.
+        /// </summary>
+        public static bool PlayEditedMap(string name, int level)
+        {
+            if (Resources.Load<MapFile>("Map/" + name) == null)
+            {
+                return false;
+            }
+            editedMap_ = name;
+            var levelId = LevelId.WorldLevel(level);
+            var data = Backpack.Locator.Resolve<WorldDataManager>().GetLevelData(levelId);
+            SceneLoader.Load("GameScene", new GameSceneParam { isPlayingFromEditor = true,
+                levelParameters = new LevelParameters { levelId = levelId, world = data.world, mode = data.mode } });
+            return true;
+        }
+
+        /// <summary>
+        /// The map that the editor put in the game scene: a Map with its MapEdit, opened from
+        /// its files (Load) and saved (Save) as their JSON in persistentDataPath's Map folder.
+        /// </summary>
+        static void BuildEditedMap(Transform mapSystem)
+        {
+            var param = SceneLoader.CurrentPayload as GameSceneParam;
+            if (param == null || !param.isPlayingFromEditor)
+            {
+                return;
+            }
+            var edit = Scripts.Object(editedMap_, mapSystem).AddComponent<Map>().gameObject.AddComponent<MapEdit>();
+            edit.baseFile = Resources.Load<MapFile>("Map/" + editedMap_);
+            edit.decoFile = Resources.Load<MapFile>("Map/" + editedMap_ + ".deco");
+            edit.Load();
+            edit.Save();
+            var dir = Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "Map")).FullName;
+            foreach (var file in new[] { edit.baseFile, edit.decoFile })
+            {
+                if (file != null)
+                {
+                    File.WriteAllText(Path.Combine(dir, file.name + ".asset"), MiniJSON.Json.Serialize(new Dictionary<string, object> { { "data_json2", file.data_json2 } }));
+                }
+            }
+            Console.WriteLine("[host] map " + editedMap_ + " saved to " + dir);
+        }
+
+        /// <summary>
+        /// The action-script sandbox: the six samples (t_*), each with the objects that it plays
+        /// its script on (blank placeholders), the scene UI's black and white boards, and
+        /// t_ActionEnv, whose F5 plays the sample named "unlock" again.
+        /// </summary>
+        static void BuildActionSandbox()
+        {
+            BuildSceneUi("WorldMapDebugFunctions", null);
+            Scripts.New("t_ActionEnv");
+            var cookie = Scripts.New("t_CookieAction");
+            Scripts.AddArray(cookie, "cookies", 1);
+            Scripts.AddArray(cookie, "cookieParticles", 1);
+            Scripts.AddArray(Scripts.New("t_StarAction"), "stars", 3);
+            Scripts.Object("star_bg");
+            Scripts.New("t_GateAction");
+            Scripts.AddArray(Scripts.New("t_HeartAction"), "testObjects", 2);
+            Scripts.Add(Scripts.Object("unlock"), "t_UnlockAction");
         }
 
         // ---- helpers ----

@@ -9,7 +9,7 @@ using UnityEngine.UI;
 namespace Host
 {
     /// <summary>
-    /// dotnet run --project host -- [--data DIR] [--server URL] [--fast] [--user ID:NAME] [--friend ID:NAME]...
+    /// dotnet run --project host -- [--data DIR] [--server URL] [--fast] [--scene NAME] [--user ID:NAME] [--friend ID:NAME]...
     /// Boots the game, then reads standard input line by line (see README, "Start"). Frames run
     /// at 60 per second of wall-clock time, as on a device, so the server stand-in's answers come
     /// in the game time they would; --fast runs them as fast as it can.
@@ -34,6 +34,7 @@ namespace Host
             // The Facebook user that signs in and their friends (by default the one local user, no friends).
             var user = new[] { Facebook.Unity.FB.LocalUserId, Facebook.Unity.FB.LocalUserName };
             var friends = new System.Collections.Generic.Dictionary<string, string>();
+            string scene = "LoginScene";
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--data" && i + 1 < args.Length)
@@ -43,6 +44,10 @@ namespace Host
                 else if (args[i] == "--server" && i + 1 < args.Length)
                 {
                     serverUrl = args[++i];
+                }
+                else if (args[i] == "--scene" && i + 1 < args.Length)
+                {
+                    scene = args[++i];
                 }
                 else if (args[i] == "--fast")
                 {
@@ -62,7 +67,7 @@ namespace Host
                 }
                 else
                 {
-                    Console.Error.WriteLine("usage: Host [--data DIR] [--server URL] [--fast] [--user ID:NAME] [--friend ID:NAME]...");
+                    Console.Error.WriteLine("usage: Host [--data DIR] [--server URL] [--fast] [--scene NAME] [--user ID:NAME] [--friend ID:NAME]...");
                     return 2;
                 }
             }
@@ -73,8 +78,9 @@ namespace Host
             Console.WriteLine("[host] data " + Path.GetFullPath(dataDir) + ", server " + serverUrl);
             Facebook.Unity.FB.SetUser(user[0], user[1], friends);
 
-            Boot.Start(Path.GetFullPath(dataDir), serverUrl);
-            if (!Run(BootFrames))
+            Boot.Start(Path.GetFullPath(dataDir), serverUrl, scene);
+            // Another first scene (--scene) has no login to wait for: one frame brings it up.
+            if (!Run(scene == "LoginScene" ? BootFrames : 1))
             {
                 return Quit();
             }
@@ -170,6 +176,19 @@ namespace Host
                     Console.WriteLine("[host] " + arg + ": active " + go.activeInHierarchy + ", position " + go.transform.position
                         + ", scale " + go.transform.lossyScale + (text == null ? "" : ", text \"" + text.text + "\""));
                     return true;
+                case ":editmap":
+                    var map = arg.Split(' ');
+                    int level;
+                    if (map.Length != 2 || !int.TryParse(map[1], out level))
+                    {
+                        Console.WriteLine("[host] :editmap NAME LEVEL");
+                        return true;
+                    }
+                    if (!Boot.PlayEditedMap(map[0], level))
+                    {
+                        Console.WriteLine("[host] no map " + map[0]);
+                    }
+                    return Run(FramesPerLine);
                 case ":pause":
                 case ":resume":
                     PlayerLoop.SendApplicationPause(parts[0] == ":pause");
