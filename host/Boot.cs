@@ -204,7 +204,8 @@ namespace Host
             Scripts.New("CubeLevelController");
             Scripts.New("GraySpreadController");
 
-            var cameraGo = Scripts.Object("MainCamera");
+            // The camera stands under a rig, which the boss's appear and die scripts shake.
+            var cameraGo = Scripts.Object("MainCamera", Scripts.Object("CameraRig").transform);
             cameraGo.tag = "MainCamera";
             cameraGo.AddComponent<Camera>();
             var curved = Scripts.Add(cameraGo, "CurvedCamera");
@@ -244,7 +245,8 @@ namespace Host
         /// <summary>
         /// A world of the map: its markers "#level" (one per level) and "#gate" (one per gate of
         /// its levels), which WorldObject2 swaps for pooled markers; with gates for the free
-        /// version (levelsWithGateTr), without for the premium one (levelsTr).
+        /// version (levelsWithGateTr), without for the premium one (levelsTr); and a BossObject
+        /// beside each boss-mode level (WorldMap collects them).
         /// </summary>
         static void BuildWorldObject(Transform worldMap, int world)
         {
@@ -276,9 +278,28 @@ namespace Host
                 }
                 Scripts.Object("#level", plain.transform).transform.localPosition = new Vector3(0f, 0f, z);
                 Scripts.Object("#level", gated.transform).transform.localPosition = new Vector3(0f, 0f, z);
+                if (Scripts.Member(((IList)Scripts.Member(data, "levels"))[i], "mode").ToString() == "BOSS_MODE")
+                {
+                    BuildBossObject(go.transform, first + i, z);
+                }
             }
             Scripts.Set(worldObj, "levelsTr", plain.transform);
             Scripts.Set(worldObj, "levelsWithGateTr", gated.transform);
+        }
+
+        /// <summary>The boss of a boss-mode level, beside its marker: its model (with the animator
+        /// that its appear and die scripts play) shows once the level is open.</summary>
+        static void BuildBossObject(Transform world, int level, float z)
+        {
+            var go = Scripts.Object("Boss" + level, world);
+            go.transform.localPosition = new Vector3(3f, 0f, z);
+            var boss = Scripts.Add(go, "BossObject");
+            Scripts.Set(boss, "level", level);
+            var model = Scripts.Object("modelObj", go.transform);
+            model.AddComponent<Animator>();
+            Scripts.Set(boss, "modelObj", model);
+            Runner(boss, "appearAEX", "WorldBossAppearAEX", "$boss_obj", go, "$animator", model);
+            Runner(boss, "dieAEX", "WorldBossDieAEX", "$boss_obj", go, "$animator", model);
         }
 
         /// <summary>An inactive object under the pool, with the script, that the pool copies

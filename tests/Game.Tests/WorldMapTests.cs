@@ -117,6 +117,28 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void The_boss_appears_on_the_map_when_its_level_opens_and_dies_once_it_is_cleared()
+        {
+            GameBoot.Start();
+            Game.__ClearLevels(6, false, false);
+            Game.GetGateState(LevelId.WorldLevel(7)).lastOpenTimeUtc = DateTime.UtcNow.AddSeconds(-3 * 3600 - 5);
+            Game.UpdateGateLockers();
+            Game.__ClearLevels(9, false, false);
+            var flags = GameBoot.Player.GetService<PlayerFlagService>();
+            LoadMap(new World3DSceneParam(World3DSceneParam.Type.GO_NEW_LEVEL, LevelId.WorldLevel(9)));
+            Assert.Equal(10, flags.LastBossAppearLevel);
+            Tap(WaitPopup<CubeLevelResultPopup>(), "okButton"); // levels 4 and 5 were a cube round
+            Assert.True(Frames.RunUntil(() => Host.Boot.Popups.Exists(p => p.StartsWith("MessagePopup: The boss appears!")), 900));
+            Assert.Equal(0, flags.LastBossDieLevel);
+
+            Game.__ClearLevels(10, false, false);
+            LoadMap(new World3DSceneParam(World3DSceneParam.Type.GO_NEW_LEVEL, LevelId.WorldLevel(10)));
+            Assert.Equal(10, flags.LastBossDieLevel);
+            Assert.True(Frames.RunUntil(() => Host.Boot.Popups.Exists(p => p.StartsWith("MessagePopup: Boss defeated!")), 900));
+            Assert.Null(GameObject.Find("screenObject"));
+        }
+
+        [Fact]
         public void Premium_bought_at_a_gate_gives_the_map_without_gates()
         {
             GameBoot.Start();
