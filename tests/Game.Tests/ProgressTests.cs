@@ -134,8 +134,12 @@ namespace Game.Tests
             Assert.Equal(0, Clear(LevelId.WorldLevel(4), 3, 100, 3));
             Assert.Equal(0, Game.ClaimCubeLevels());
             Clear(LevelId.WorldLevel(5), 3, 100, 2);
-            Assert.True(Game.IsCubeLevelClaimable());
-            Assert.Equal(150, Game.ClaimCubeLevels());
+            // Back on the map, the round's reward is claimed and shown with its levels, once.
+            WorldMapTests.LoadMap();
+            var result = WorldMapTests.WaitPopup<CubeLevelResultPopup>();
+            Assert.Equal(new[] { 4, 5 }, result.Prop.Levels);
+            WorldMapTests.Tap(result, "okButton");
+            WorldMapTests.LoadMap();
             Assert.Equal(cubes + 155, Inventory.Cube.safeCount.Value);
             Assert.Empty(state.cubeLevels);
 
@@ -143,7 +147,7 @@ namespace Game.Tests
             var away = TimeSpan.FromMinutes(100 + 2 * 1440 + 60);
             state.cubeLevelStartTime -= away;
             var due = (state.cubeLevelNextGenTime -= away).Value;
-            Game.UpdateCubeLevels();
+            WorldMapTests.LoadMap();
             Assert.Equal(2, state.cubeLevels.Length);
             Assert.All(state.cubeLevels, l => Assert.InRange(l, 4, 6));
             Assert.Equal(due.AddDays(2), state.cubeLevelStartTime);
