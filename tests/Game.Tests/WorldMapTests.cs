@@ -170,6 +170,8 @@ namespace Game.Tests
             // Every level cleared: the map congratulates once.
             Game.__ClearLevels(10, false, false);
             LoadMap();
+            Tap(WaitPopup<CubeLevelResultPopup>(), "okButton"); // levels 4 and 5 were a cube round
+            Tap(WaitPopup<MessagePopup>(), "okButton"); // the boss of level 10 dies
             Tap(WaitPopup<MessagePopup>(), "okButton");
             Assert.Contains(Host.Boot.Popups, p => p.Contains("You cleared every level."));
             Assert.Equal(11, GameBoot.Player.GetService<PlayerFlagService>().LastAllClearCongratsLevel);
