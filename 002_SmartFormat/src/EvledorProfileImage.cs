@@ -7,12 +7,21 @@ using UnityEngine.UI;
 public class EvledorProfileImage : MonoBehaviour {
 	[SerializeField] Image image;
 	[SerializeField] Sprite defaultSprite;
+	string url_;
 
 	/// <summary>
-	/// Shows defaultSprite until a picture for url is at hand; this plain build draws nothing, so
-	/// no picture is fetched. useCache lets a picture already fetched for the same URL be reused.
+	/// Shows defaultSprite until ProfileSpriteManager has the picture at url, and keeps it if the
+	/// picture can't be had. useCache lets a picture already loaded for the same URL be reused.
 	/// </summary>
 	public void SetImage(string url, bool useCache = false) {
+		url_ = url;
 		image.sprite = defaultSprite;
+		if (string.IsNullOrEmpty(url))
+			return;
+		Backpack.Locator.Resolve<ProfileSpriteManager>().Load(url, useCache, sprite => {
+			// Only the last URL asked for, and only while this image is there.
+			if (this != null && url_ == url)
+				image.sprite = sprite;
+		});
 	}
 }

@@ -7,14 +7,21 @@ using UnityEngine;
 [RequireComponent(typeof(SpriteRenderer))]
 public class EvledorProfileSprite : MonoBehaviour {
 	[SerializeField] Sprite defaultSprite;
+	string url_;
 
 	/// <summary>
-	/// Shows defaultSprite until a picture for url is at hand; this plain build draws nothing, so
-	/// no picture is fetched. useCache lets a picture already fetched for the same URL be reused.
+	/// Shows defaultSprite until ProfileSpriteManager has the picture at url, and keeps it if the
+	/// picture can't be had. useCache lets a picture already loaded for the same URL be reused.
 	/// </summary>
 	public void SetImage(string url, bool useCache = false) {
-		var spriteRenderer = GetComponent<SpriteRenderer>();
-		if (spriteRenderer != null)
-			spriteRenderer.sprite = defaultSprite;
+		url_ = url;
+		GetComponent<SpriteRenderer>().sprite = defaultSprite;
+		if (string.IsNullOrEmpty(url))
+			return;
+		Backpack.Locator.Resolve<ProfileSpriteManager>().Load(url, useCache, sprite => {
+			// Only the last URL asked for, and only while this object is there.
+			if (this != null && url_ == url)
+				GetComponent<SpriteRenderer>().sprite = sprite;
+		});
 	}
 }

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine.WWW, WWWForm): real HTTP through HttpClient (file:// read from disk);
-// it can be yielded until done, and its results wait for the request to finish.
+// it can be yielded until done, and its results wait for the request to finish. An image's pixels are not decoded.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -115,6 +115,42 @@ namespace UnityEngine
                 if (b.Length >= 3 && b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF) return Encoding.UTF8.GetString(b, 3, b.Length - 3);
                 return Encoding.UTF8.GetString(b);
             }
+        }
+
+        // The downloaded PNG or JPEG as a texture of its size (blank pixels); other data gives 8x8, as Unity's
+        // question-mark texture.
+        public Texture2D texture
+        {
+            get
+            {
+                byte[] b = Wait().bytes;
+                int width = 8, height = 8;
+                if (b.Length >= 24 && b[0] == 0x89 && b[1] == 'P' && b[2] == 'N' && b[3] == 'G')
+                {
+                    width = BigEndian(b, 16) << 16 | BigEndian(b, 18);
+                    height = BigEndian(b, 20) << 16 | BigEndian(b, 22);
+                }
+                else if (b.Length >= 4 && b[0] == 0xFF && b[1] == 0xD8)
+                {
+                    // The frame header (SOF0..SOF15 but DHT, JPG and DAC) holds the height, then the width.
+                    for (int i = 2; i + 8 < b.Length && b[i] == 0xFF; i += 2 + BigEndian(b, i + 2))
+                    {
+                        int marker = b[i + 1];
+                        if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)
+                        {
+                            height = BigEndian(b, i + 5);
+                            width = BigEndian(b, i + 7);
+                            break;
+                        }
+                    }
+                }
+                return new Texture2D(width, height, TextureFormat.RGBA32, false, false);
+            }
+        }
+
+        static int BigEndian(byte[] b, int i)
+        {
+            return b[i] << 8 | b[i + 1];
         }
 
         Result Wait()
