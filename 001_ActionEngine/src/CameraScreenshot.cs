@@ -4,9 +4,9 @@ using System.IO;
 using UnityEngine;
 
 /// <summary>
-/// Saves what the camera on this object renders as a PNG file, for sharing. The plain build renders
-/// nothing, so the image is the camera's clear color (transparent without a camera).
+/// Saves what the camera on this object renders as a PNG file, for sharing.
 /// </summary>
+[RequireComponent(typeof(Camera))]
 public sealed class CameraScreenshot : MonoBehaviour
 {
     /// <summary>
@@ -21,34 +21,38 @@ public sealed class CameraScreenshot : MonoBehaviour
     /// </summary>
     public void SaveScreenshot(int width, int height, string savePath, int antiAliasing, Action onComplete)
     {
-        StartCoroutine(Capture(width, height, savePath, onComplete));
+        StartCoroutine(Capture(width, height, savePath, antiAliasing, onComplete));
     }
 
-    private IEnumerator Capture(int width, int height, string savePath, Action onComplete)
+    private IEnumerator Capture(int width, int height, string savePath, int antiAliasing, Action onComplete)
     {
         yield return new WaitForEndOfFrame();
 
+        // Render the camera into a texture of the shot's size instead of the screen.
         var cam = GetComponent<Camera>();
-        var clear = cam != null ? cam.backgroundColor : new Color(0.0f, 0.0f, 0.0f, 0.0f);
+        var renderTexture = new RenderTexture(width, height, 24, RenderTextureFormat.ARGB32);
+        renderTexture.antiAliasing = antiAliasing;
+        var orgTarget = cam.targetTexture;
+        cam.targetTexture = renderTexture;
+        cam.Render();
+        cam.targetTexture = orgTarget;
+
+        // Read its pixels back.
+        var orgActive = RenderTexture.active;
+        RenderTexture.active = renderTexture;
+        var shot = new Texture2D(width, height, TextureFormat.RGBA32, false, false);
+        shot.ReadPixels(new Rect(0, 0, width, height), 0, 0);
+        shot.Apply();
+        RenderTexture.active = orgActive;
 
         var directory = Path.GetDirectoryName(savePath);
         if (!string.IsNullOrEmpty(directory))
         {
             Directory.CreateDirectory(directory);
         }
-
-        // The plain build renders nothing: the shot is the camera's clear color.
-        var shot = new Texture2D(width, height, TextureFormat.RGBA32, false, false);
-        for (var y = 0; y < height; ++y)
-        {
-            for (var x = 0; x < width; ++x)
-            {
-                shot.SetPixel(x, y, clear);
-            }
-        }
-        shot.Apply();
         File.WriteAllBytes(savePath, shot.EncodeToPNG());
         Destroy(shot);
+        Destroy(renderTexture);
 
         if (onComplete != null)
         {

@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine (UnityEngine.Camera): nothing is rendered; the projection settings are kept and the
-// screen/viewport/world conversions are computed from them, the transform and Screen's size.
+// Stand-in for the Unity engine (UnityEngine.Camera): nothing is rendered (Render clears a target texture); the
+// projection settings are kept and the screen/viewport/world conversions are computed from them, the transform and
+// Screen's size.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -191,9 +192,10 @@ namespace UnityEngine
             }
         }
 
-        // Nothing is drawn.
+        // Nothing is drawn: a target texture is cleared to the background colour.
         public void Render()
         {
+            if (targetTexture != null) targetTexture.Clear(backgroundColor);
         }
 
         public void RenderWithShader(Shader shader, string replacementTag)

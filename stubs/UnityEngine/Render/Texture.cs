@@ -27,7 +27,7 @@ namespace UnityEngine
         public TextureWrapMode wrapMode { get; set; }
     }
 
-    // A texture of a size; its pixels are not kept, since nothing draws or reads them.
+    // A texture of a size and its pixels, set by SetPixel or ReadPixels.
     public class Texture2D : Texture
     {
         // A blank 0x0 texture (the stand-in's placeholder for art that is not here).
@@ -50,6 +50,28 @@ namespace UnityEngine
             if (x >= 0 && y >= 0 && x < width && y < height)
             {
                 pixels_[y * width + x] = color;
+            }
+        }
+
+        // Copies the source rect of the active render texture to destX, destY (nothing when none is active or
+        // nothing was rendered into it).
+        public void ReadPixels(Rect source, int destX, int destY)
+        {
+            RenderTexture rt = RenderTexture.active;
+            if (rt == null || rt.pixels_ == null)
+            {
+                return;
+            }
+            for (int y = 0; y < (int)source.height; y++)
+            {
+                for (int x = 0; x < (int)source.width; x++)
+                {
+                    int sx = (int)source.x + x, sy = (int)source.y + y;
+                    if (sx >= 0 && sy >= 0 && sx < rt.width && sy < rt.height)
+                    {
+                        SetPixel(destX + x, destY + y, rt.pixels_[sy * rt.width + sx]);
+                    }
+                }
             }
         }
 
@@ -77,6 +99,21 @@ namespace UnityEngine
 
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
+        // Samples per pixel; nothing is drawn, so only kept.
+        public int antiAliasing { get; set; } = 1;
+
+        // What a camera last rendered into it (row 0 the bottom row); null before that.
+        internal Color[] pixels_;
+
+        // A camera's render: nothing is drawn, so the texture is cleared to the camera's background colour.
+        internal void Clear(Color color)
+        {
+            pixels_ = new Color[width * height];
+            for (int i = 0; i < pixels_.Length; i++)
+            {
+                pixels_[i] = color;
+            }
+        }
 
         // The render target that is "current"; only remembered.
         public static RenderTexture active { get; set; }
