@@ -8,7 +8,7 @@ public sealed class GameSceneServiceInjector : ServiceInjectorBase
 
     public override void InjectServices(ServiceRegistry registry)
     {
-        // Only the serialized reference is registered; if it is left unassigned in the scene, the
+        // gameScene is its serialized reference, the rest are found in the scene; if it is unassigned, the
         // registry gets whatever Add does with null.
         registry.Add(gameScene);
         registry.Add(GameObject.FindObjectOfType<RuntimeMapSystem>());

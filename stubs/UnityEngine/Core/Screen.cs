@@ -46,12 +46,5 @@ namespace UnityEngine
         {
             SetResolution(native_.width, native_.height, true);
         }
-
-        /// <summary>Host side: the display's size; width and height follow it.</summary>
-        public static void SetDisplaySize(int width, int height)
-        {
-            native_ = new Resolution { width = width, height = height };
-            SetResolution(width, height, true);
-        }
     }
 }

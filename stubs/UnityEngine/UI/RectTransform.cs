@@ -92,19 +92,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Upper-right corner of the rect relative to the upper-right anchor.</summary>
-        public Vector2 offsetMax
-        {
-            get { return anchoredPosition + Vector2.Scale(sizeDelta_, Vector2.one - pivot_); }
-            set
-            {
-                var offset = value - offsetMax;
-                var position = anchoredPosition;
-                sizeDelta = sizeDelta_ + offset;
-                anchoredPosition = position + Vector2.Scale(offset, pivot_);
-            }
-        }
-
         /// <summary>Sets the size along one axis, keeping the anchors (sizeDelta absorbs the difference).</summary>
         public void SetSizeWithCurrentAnchors(Axis axis, float size)
         {

@@ -130,11 +130,6 @@ namespace UnityEngine.EventSystems
             get { return (h, e) => h.OnDrop(ValidateEventData<PointerEventData>(e)); }
         }
 
-        public static EventFunction<IScrollHandler> scrollHandler
-        {
-            get { return (h, e) => h.OnScroll(ValidateEventData<PointerEventData>(e)); }
-        }
-
         static bool ShouldSendTo(Component c)
         {
             var b = c as Behaviour;

@@ -199,20 +199,6 @@ namespace UnityEngine.EventSystems
             return TouchUp(pointerId);
         }
 
-        /// <summary>A mouse wheel or two-finger scroll over the named object.</summary>
-        public static bool Scroll(string objectName, Vector2 scrollDelta)
-        {
-            var target = Pick(objectName);
-            if (!IsTouchable(target))
-            {
-                return false;
-            }
-            var data = new PointerEventData(current);
-            data.position = ScreenPositionOf(target);
-            data.scrollDelta = scrollDelta;
-            return ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.scrollHandler) != null;
-        }
-
         /// <summary>
         /// The object of that name or path ("parent/child", "/root/child") among the active objects (all of
         /// them with includeInactive), in the order they were made; "NAME#N" is the Nth of them (from 1).

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine UI (UnityEngine.UI.ScrollRect): drags, scrolls and inertia move the content rect; plain, draws nothing.
+// Stand-in for the Unity engine UI (UnityEngine.UI.ScrollRect): drags and inertia move the content rect; plain, draws nothing.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -6,9 +6,9 @@ using UnityEngine.EventSystems;
 namespace UnityEngine.UI
 {
     /// <summary>
-    /// Moves its content (a RectTransform inside the viewport) by drags and wheel scrolls. After a drag
-    /// the content keeps its velocity, slowing by decelerationRate per second (inertia); Elastic content
-    /// dragged past its edges springs back in about elasticity seconds, Clamped content stops at them.
+    /// Moves its content (a RectTransform inside the viewport) by drags. After a drag the content keeps
+    /// its velocity, slowing by decelerationRate per second (inertia); Elastic content dragged past its
+    /// edges springs back in about elasticity seconds.
     /// The normalized positions are 0 at the left/bottom end of the content and 1 at the right/top end.
     /// onValueChanged gets the normalized position after each frame the content moved.
     /// </summary>
@@ -16,13 +16,12 @@ namespace UnityEngine.UI
     [ExecuteInEditMode]
     [DisallowMultipleComponent]
     [RequireComponent(typeof(RectTransform))]
-    public class ScrollRect : UIBehaviour, IInitializePotentialDragHandler, IBeginDragHandler, IEndDragHandler, IDragHandler, IScrollHandler
+    public class ScrollRect : UIBehaviour, IInitializePotentialDragHandler, IBeginDragHandler, IEndDragHandler, IDragHandler
     {
         public enum MovementType
         {
             Unrestricted = 0,
             Elastic = 1,
-            Clamped = 2,
         }
 
         [Serializable]
@@ -50,9 +49,6 @@ namespace UnityEngine.UI
 
         [SerializeField]
         float m_DecelerationRate = 0.135f;
-
-        [SerializeField]
-        float m_ScrollSensitivity = 1f;
 
         [SerializeField]
         RectTransform m_Viewport;
@@ -169,11 +165,7 @@ namespace UnityEngine.UI
             }
             var position = contentStartPosition_ + (local - pointerStartLocal_);
             var offset = CalculateOffset(position - m_Content.anchoredPosition);
-            if (m_MovementType == MovementType.Clamped)
-            {
-                position += offset;
-            }
-            else if (m_MovementType == MovementType.Elastic)
+            if (m_MovementType == MovementType.Elastic)
             {
                 // Past an edge the content follows the finger at half the distance.
                 position += offset * 0.5f;
@@ -188,31 +180,6 @@ namespace UnityEngine.UI
                 return;
             }
             dragging_ = false;
-        }
-
-        public virtual void OnScroll(PointerEventData data)
-        {
-            if (!IsActive() || m_Content == null)
-            {
-                return;
-            }
-            var delta = data.scrollDelta;
-            // The wheel's up is the content's down.
-            delta.y *= -1f;
-            if (m_Vertical && !m_Horizontal && Mathf.Abs(delta.x) > Mathf.Abs(delta.y))
-            {
-                delta.y = delta.x;
-            }
-            if (m_Horizontal && !m_Vertical && Mathf.Abs(delta.y) > Mathf.Abs(delta.x))
-            {
-                delta.x = delta.y;
-            }
-            var position = m_Content.anchoredPosition + delta * m_ScrollSensitivity;
-            if (m_MovementType == MovementType.Clamped)
-            {
-                position += CalculateOffset(position - m_Content.anchoredPosition);
-            }
-            SetContentAnchoredPosition(position);
         }
 
         // ---- per frame ----
@@ -254,10 +221,6 @@ namespace UnityEngine.UI
                     {
                         velocity_[axis] = 0f;
                     }
-                }
-                if (m_MovementType == MovementType.Clamped)
-                {
-                    position += CalculateOffset(position - m_Content.anchoredPosition);
                 }
                 SetContentAnchoredPosition(position);
             }
