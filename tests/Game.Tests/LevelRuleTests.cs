@@ -165,7 +165,7 @@ namespace Game.Tests
         {
             GameBoot.Start();
             var service = GameBoot.Player.GetService<PlayerGameService>();
-            service.__ClearLevels(6, false, false);
+            service.__ClearLevels(5, false, false); // the map then shows world 1
             Assert.Contains(4, service.GetGameState().cubeLevels);
             GameBoot.Player.GetService<PlayerFlagService>().CubeLevelUnlockedHasPlayed = true;
             WorldMapTests.LoadMap();

@@ -115,7 +115,7 @@ namespace Game.Tests
         public void Cube_levels_are_picked_from_passed_levels_pay_once_and_come_back_after_the_interval()
         {
             GameBoot.Start();
-            Game.__ClearLevels(6, false, false);
+            Game.__ClearLevels(5, false, false); // the map then shows world 1
             var state = Game.GetGameState();
             // Made when the stay level reached 6: two of the passed levels, 1-3 excluded.
             Assert.Equal(new[] { 4, 5 }, state.cubeLevels);

@@ -44,7 +44,7 @@ namespace Game.Tests
             Game.__ClearLevels(3, false, false);
             LoadMap(new World3DSceneParam(World3DSceneParam.Type.GO_NEW_LEVEL, LevelId.WorldLevel(3)));
             var map = World3DScene.Instance.WorldMap;
-            Assert.Equal(2, map.WorldObjects.Count);
+            Assert.Equal(4, map.WorldObjects.Count);
             Assert.Equal(0f, map.WorldObjects[0].Gray);
             Assert.Equal(1f, map.WorldObjects[1].Gray);
 
@@ -168,13 +168,13 @@ namespace Game.Tests
             Assert.NotNull(World3DScene.Instance.GetLevelObject(7).GetComponentInChildren<PlayerPin>());
 
             // Every level cleared: the map congratulates once.
-            Game.__ClearLevels(10, false, false);
+            Game.__ClearLevels(22, false, false);
             LoadMap();
             Tap(WaitPopup<CubeLevelResultPopup>(), "okButton"); // levels 4 and 5 were a cube round
             Tap(WaitPopup<MessagePopup>(), "okButton"); // the boss of level 10 dies
             Tap(WaitPopup<MessagePopup>(), "okButton");
             Assert.Contains(Host.Boot.Popups, p => p.Contains("You cleared every level."));
-            Assert.Equal(11, GameBoot.Player.GetService<PlayerFlagService>().LastAllClearCongratsLevel);
+            Assert.Equal(23, GameBoot.Player.GetService<PlayerFlagService>().LastAllClearCongratsLevel);
             var count = Host.Boot.Popups.Count;
             LoadMap();
             Assert.Equal(count, Host.Boot.Popups.Count);
