@@ -65,15 +65,21 @@ namespace Game.Tests
             return GameScene.instance;
         }
 
-        /// <summary>The boss level (10, behind the gate) started from its start popup, as a tap on its marker does;
-        /// returns once its intro has shown the boss warning.</summary>
-        public static GameScene StartBossLevel()
+        /// <summary>A level behind the gates (the boss level 10, the platform levels of worlds 3 and 4) started
+        /// from its start popup, as a tap on its marker does.</summary>
+        static void StartAnyLevel(int level)
         {
             GameBoot.Start();
             Console("SetPlayAnyLevel true");
             Assert.True(Frames.RunUntil(() => GameBoot.Scene == "WorldMapScene" && !SceneLoader.IsLoading, 900));
-            Popup<GameStartPopup, GameStartPopupProp>.Create().SetLevelId(LevelId.WorldLevel(10)).Open();
+            Popup<GameStartPopup, GameStartPopupProp>.Create().SetLevelId(LevelId.WorldLevel(level)).Open();
             Assert.True(Tap("startButton"));
+        }
+
+        /// <summary>The boss level (10); returns once its intro has shown the boss warning.</summary>
+        public static GameScene StartBossLevel()
+        {
+            StartAnyLevel(10);
             Assert.True(Frames.RunUntil(() => GameBoot.Scene == "GameScene" && BossWarning.Instance != null && BossWarning.Instance.Visible, 900));
             return GameScene.instance;
         }
@@ -86,6 +92,14 @@ namespace Game.Tests
             return GameScene.instance;
         }
 
+        /// <summary>A level behind the gates, once play has begun.</summary>
+        public static GameScene PlayAnyLevel(int level)
+        {
+            StartAnyLevel(level);
+            Assert.True(Frames.RunUntil(Playing, 900));
+            return GameScene.instance;
+        }
+
         public static bool Playing()
         {
             // The loading screen takes no input until it has gone (SceneLoader drops a load asked for before).
@@ -93,7 +107,8 @@ namespace Game.Tests
         }
     }
 
-    // Jobs 18-21, 23, 24 and the scene rules under them (challenge rule, bounds tracking, touch recognizer).
+    // Jobs 18-21, 23, 24 and the scene rules under them (challenge rule, bounds tracking, touch recognizer,
+    // the special platforms of worlds 3 and 4).
     public class GamePlayTests
     {
         sealed class TouchLog : IClickEvent, IJustDragEvent
@@ -277,6 +292,73 @@ namespace Game.Tests
             Frames.RunUntil(() => false, 30);
             Assert.Equal(hearts - 1, GameBoot.Player.GetService<PlayerHeartService>().GetHeartCount());
             Assert.Equal(0, game.RetryCount);
+        }
+
+        [Fact]
+        public void A_fan_lifts_the_character_to_its_ledge_and_gum_holds_it_until_a_half_turn()
+        {
+            var game = PlaySteps.PlayAnyLevel(14); // w3_fan, then w3_gum
+            Assert.True(Frames.RunUntil(() => game.Character.IsActorGrounded, 120));
+            Input.SetKey(KeyCode.D, true);
+            // The checkpoint is on a ledge three cells up: only the fan's lift reaches it.
+            Assert.True(Frames.RunUntil(() => game.Character.IsActorOnFan, 600));
+            Assert.True(Frames.RunUntil(() => game.PhaseIndex == 1 && game.Character.IsTravelBlocked, 1800));
+            Assert.IsType<GumPlatform>(game.Character.TouchingMapObject);
+            var stuck = game.Character.Position;
+            Frames.RunUntil(() => false, 60);
+            Assert.Equal(stuck, game.Character.Position);
+            Input.SetKey(KeyCode.D, false);
+            // Seen from the back, the block behind the gum is in front: the character stands on it, free.
+            LevelRuleTests.Turn(game);
+            Assert.False(game.Character.IsTravelBlocked);
+            Input.SetKey(KeyCode.A, true);
+            Assert.True(Frames.RunUntil(() => PlaySteps.Shown("GameResultPopup"), 1200));
+            Input.SetKey(KeyCode.A, false);
+        }
+
+        [Fact]
+        public void The_hint_plays_the_portal_step_that_sends_the_character_to_the_portal_of_its_group()
+        {
+            var game = PlaySteps.PlayAnyLevel(13); // w3_portal: the ledge past the gap has the pair
+            game.LoadHintScene(); // as the hint button's reward does: the path file's hint actions
+            Assert.True(Frames.RunUntil(() => PlaySteps.Playing() && GameScene.instance != game, 900));
+            var hint = GameScene.instance;
+            Assert.Contains(PathHintAction.PORTAL, hint.ActiveMap.MapPackage.pathFile.HintActions);
+            var portals = hint.ActiveMap.GetComponentsInChildren<PortalPlatform>();
+            Assert.True(Frames.RunUntil(() => hint.Character.IsTransporting, 900));
+            Assert.True(Frames.RunUntil(() => !hint.Character.IsTransporting, 300));
+            Assert.Equal(portals[1].worldPosition + IntCoord.up, hint.Character.WorldPosition);
+            Assert.All(portals, p => Assert.True(p.Used));
+            Assert.True(Frames.RunUntil(() => PlaySteps.Shown("MessagePopup"), 900)); // the hint's end
+            Assert.Equal(hint.ActiveMap.CookieFlatObjectManager.TotalScore, hint.ActiveMap.CookieFlatObjectManager.CurrentScore);
+        }
+
+        [Fact]
+        public void A_switch_turns_its_on_off_blocks_into_a_bridge_and_falling_platforms_fall_away_behind()
+        {
+            var game = PlaySteps.PlayAnyLevel(20); // w4_switch, then w4_falling
+            var bridge = game.MapSystem.Maps[0].GetComponentsInChildren<OnOffPlatform>();
+            var falling = game.MapSystem.Maps[1].GetComponentsInChildren<FallingPlatform>();
+            Assert.All(bridge, b => Assert.False(b.PrimaryBlock.active));
+            Assert.True(Frames.RunUntil(() => game.Character.IsActorGrounded, 120));
+            Input.SetKey(KeyCode.D, true);
+            Assert.True(Frames.RunUntil(() => bridge[0].PrimaryBlock.active && bridge[1].PrimaryBlock.colliderActive, 600));
+            Assert.True(Frames.RunUntil(() => game.PhaseIndex == 1, 1200));
+            Assert.True(Frames.RunUntil(() => PlaySteps.Shown("GameResultPopup"), 1200));
+            Input.SetKey(KeyCode.D, false);
+            Assert.All(falling, f => Assert.True(f.Used && !f.gameObject.activeSelf && !f.PrimaryBlock.colliderActive));
+        }
+
+        [Fact]
+        public void Cube_platforms_carry_the_character_up_their_stairs()
+        {
+            var game = PlaySteps.PlayAnyLevel(19); // w4_cube
+            Assert.True(Frames.RunUntil(() => game.Character.IsActorGrounded, 120));
+            Input.SetKey(KeyCode.D, true);
+            Assert.True(Frames.RunUntil(() => game.Character.TouchingMapObject is CubePlatform, 600));
+            Assert.True(Frames.RunUntil(() => PlaySteps.Shown("GameResultPopup"), 1200));
+            Input.SetKey(KeyCode.D, false);
+            Assert.IsType<CubePlatform>(game.Character.TouchingMapObject);
         }
     }
 }

@@ -11,7 +11,7 @@ namespace Game.Tests
     public class LevelRuleTests
     {
         // One drag across the screen: the view turns to the next side.
-        static void Turn(GameScene game)
+        internal static void Turn(GameScene game)
         {
             Assert.True(Frames.RunUntil(() => game.Character.IsRotateInputable && !game.IsRotating, 300));
             Assert.True(EventSystem.Drag("TouchControl", new Vector2(-Screen.width * 0.4f, 0), 20));

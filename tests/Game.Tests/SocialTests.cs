@@ -323,5 +323,47 @@ namespace Game.Tests
             feedback.AskUserFeedbackIfPossible(40, 3, 30, 9999);
             Assert.Null(PopupSystem.Default.TopPopup);
         }
+
+        [Fact]
+        public void A_three_star_result_at_level_22_after_30_minutes_asks_for_a_rating_whose_button_opens_the_store()
+        {
+            GameBoot.Start();
+            var game = GameBoot.Player.GetService<PlayerGameService>();
+            foreach (var gate in new[] { 7, 11, 17 })
+            {
+                game.__ClearLevels(gate - 1, true, false);
+                for (int i = 0; i < 3; i++)
+                {
+                    game.UnlockLockerByJewel(LevelId.WorldLevel(gate));
+                }
+            }
+            game.__ClearLevels(21, true, false);
+            Assert.Equal(22, game.GetStayLevel());
+            WorldMapTests.LoadMap();
+            WorldMapTests.Tap(WorldMapTests.WaitPopup<CubeLevelResultPopup>(), "okButton"); // the re-clears played a cube round
+            PlaySteps.Console("AddPlaytime 1800");
+            WorldMapTests.Tap(World3DScene.Instance.GetLevelObject(22), "display");
+            WorldMapTests.Tap(WorldMapTests.WaitPopup<MessagePopup>(), "okButton"); // its boss appears first
+            WorldMapTests.Tap(WorldMapTests.WaitPopup<GameStartPopup>(), "startButton");
+            Assert.True(Frames.RunUntil(PlaySteps.Playing, 900));
+            PlaySteps.Console("PerfectClear"); // 3 stars
+            Assert.True(Frames.RunUntil(() => PopupSystem.Default.TopPopup is MessagePopup, 900));
+            Assert.Equal(Locale.Text("user_feedback.ask_fun_msg"), ((MessagePopup)PopupSystem.Default.TopPopup).Prop.Message);
+            Press("okButton");
+            Assert.Equal(Locale.Text("user_feedback.ask_review_msg"), ((MessagePopup)PopupSystem.Default.TopPopup).Prop.Message);
+            var output = new StringWriter();
+            var stdout = Console.Out;
+            Console.SetOut(output); // the stand-in's OpenURL prints the address it opens
+            try
+            {
+                Press("okButton");
+            }
+            finally
+            {
+                Console.SetOut(stdout);
+            }
+            Assert.Contains("OpenURL: " + GameConfig.Default.GetAppReviewLink() + Environment.NewLine, output.ToString());
+            Assert.Equal((int)UserFeedbackState.DONE, GameBoot.Player.GetService<PlayerFlagService>().UserFeedbackState);
+        }
     }
 }
