@@ -11,7 +11,7 @@ namespace Game.Tests
     public class LevelRuleTests
     {
         // One drag across the screen: the view turns to the next side.
-        static void Turn(GameScene game)
+        internal static void Turn(GameScene game)
         {
             Assert.True(Frames.RunUntil(() => game.Character.IsRotateInputable && !game.IsRotating, 300));
             Assert.True(EventSystem.Drag("TouchControl", new Vector2(-Screen.width * 0.4f, 0), 20));
@@ -165,7 +165,7 @@ namespace Game.Tests
         {
             GameBoot.Start();
             var service = GameBoot.Player.GetService<PlayerGameService>();
-            service.__ClearLevels(6, false, false);
+            service.__ClearLevels(5, false, false); // the map then shows world 1
             Assert.Contains(4, service.GetGameState().cubeLevels);
             GameBoot.Player.GetService<PlayerFlagService>().CubeLevelUnlockedHasPlayed = true;
             WorldMapTests.LoadMap();
