@@ -52,9 +52,13 @@ namespace Game.Tests
             var service = GameBoot.Player.GetService<PlayerGameService>();
             Assert.Equal(4, service.GetStayLevel());
             File.Delete(Path.Combine(GameBoot.DataDir, "saved_game"));
+            GameBoot.Player.GetService<PlayerInventoryService>().IncreaseCube(200); // enough for a prize machine spin
 
             Input.PressKey(KeyCode.F1); // the cheat key wins the level
             Assert.True(Frames.RunUntil(() => PlaySteps.Shown("GameResultPopup"), 900));
+            // The result offers the spin: its gacha panel plays its action.
+            var gachaPanel = PopupSystem.Default.FindPopup<GameResultPopup>().GetComponentsInChildren<GachaPanel>(true)[0];
+            Assert.True(Frames.RunUntil(gachaPanel.IsVisible, 300));
             Assert.Equal(GameState.STATE_OVER, game.State);
             var level = service.GetLevelState(LevelId.WorldLevel(4));
             Assert.Equal(LevelProgress.COMPLETED, level.progress);
