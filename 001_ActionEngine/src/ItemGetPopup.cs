@@ -63,6 +63,12 @@ public sealed class ItemGetPopup : Popup<ItemGetPopup, ItemGetPopupProp>
 	[SerializeField] private EvledorCheckbox checkbox;
 	[SerializeField] private Text checkboxText;
 	
+	[SerializeField] private EvledorButton okButton;
+	
+	protected override void OnAwake() {
+		okButton.SetClickHandler(() => Dismiss());
+	}
+	
 	/// <summary>
 	/// Falls back to jewel, heart and cube bars when the caller gave no bar options.
 	/// </summary>

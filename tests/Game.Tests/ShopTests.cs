@@ -114,8 +114,9 @@ namespace Game.Tests
             Assert.True(Frames.RunUntil(() => got != null, 300));
 
             RewardVideoHelper.PlayAndGetFreeCube();
-            WorldMapTests.WaitPopup<ItemGetPopup>();
+            WorldMapTests.Tap(WorldMapTests.WaitPopup<ItemGetPopup>(), "okButton");
             Assert.Equal(30, EconomyTests.Inventory.Cube.safeCount.Value);
+            Assert.Null(PopupSystem.Default.FindPopup<ItemGetPopup>());
 
             EconomyTests.Cheat("MakeAdFailed");
             got = null;

@@ -115,6 +115,11 @@ namespace Game.Tests
                 var post = inbox.GetComponentInChildren<InboxAdapter>().Posts[0];
                 Assert.Equal("heart", post.title);
                 Assert.Equal("Ann", Bridge.GetName(post.senderId));
+                // Taken, its popup's OK (the box checked) sends a heart back to Ann.
+                GameBoot.Player.GetService<PlayerHeartService>().ConsumeHeart(1);
+                Assert.True(EventSystem.Click(Find(inbox.GetComponentInChildren<InboxListItem>().transform, "claimButton").gameObject));
+                WorldMapTests.Tap(WorldMapTests.WaitPopup<ItemGetPopup>(), "okButton");
+                Assert.True(Frames.RunUntil(() => PopupSystem.Default.FindPopup<ItemGetPopup>() == null && Await(Bridge.GetRecentlySentIds("heart")).Contains(post.senderId)));
             }
             finally
             {

@@ -200,8 +200,8 @@ namespace UnityEngine.EventSystems
         }
 
         /// <summary>
-        /// The object of that name or path ("parent/child", "/root/child") among the active objects (all of
-        /// them with includeInactive), in the order they were made; "NAME#N" is the Nth of them (from 1).
+        /// The object of that name or path ("parent/child", the child at any depth under the parent;
+        /// "/root/child") among the active objects (all of them with includeInactive), in the order they were made; "NAME#N" is the Nth of them (from 1).
         /// </summary>
         public static GameObject Pick(string objectName, bool includeInactive = false)
         {
@@ -219,9 +219,12 @@ namespace UnityEngine.EventSystems
             {
                 var t = go.transform;
                 int i = names.Length - 1;
-                for (; i >= 0 && t != null && t.name == names[i]; i--)
+                for (; i >= 0 && t != null && (t.name == names[i] || i < names.Length - 1); t = t.parent)
                 {
-                    t = t.parent;
+                    if (t.name == names[i])
+                    {
+                        i--;
+                    }
                 }
                 if (i < 0 && (t == null || !objectName.StartsWith("/")) && (includeInactive || go.activeInHierarchy) && --n == 0)
                 {
