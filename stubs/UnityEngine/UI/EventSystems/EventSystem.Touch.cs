@@ -201,7 +201,8 @@ namespace UnityEngine.EventSystems
 
         /// <summary>
         /// The object of that name or path ("parent/child", the child at any depth under the parent;
-        /// "/root/child") among the active objects (all of them with includeInactive), in the order they were made; "NAME#N" is the Nth of them (from 1).
+        /// "/root/child") among the active objects (all of them with includeInactive), in the order they
+        /// were made; "NAME#N" is the Nth of them (from 1).
         /// </summary>
         public static GameObject Pick(string objectName, bool includeInactive = false)
         {
