@@ -518,7 +518,10 @@ public class ActionConverter
             seq.Append( sub_seq );
         }
         else{
-            seq.AppendCallback(()=>{ sub_action.Play(); });
+            seq.AppendCallback(()=>{
+                if( sub_action.Sequence == null && forward is ActionObject ) sub_action = ((ActionObject)forward).Create();
+                if( sub_action.Sequence != null ) sub_action.Play();
+            });
         }
     }
 
