@@ -36,6 +36,7 @@ public class BossStatusDisplay : MonoBehaviour
 
     public void SetBossHealth(int current, int max, bool useTween)
     {
+        if ((float)current / (float)max == lastBossAmount_) { return; }
         TweenEx.KillIfExists(bossTween_);
         bossTween_ = UpdateHealth(ref lastBossAmount_,
             bossStatusText, bossHealth, bossLowHealth, current, max, useTween);
@@ -51,6 +52,7 @@ public class BossStatusDisplay : MonoBehaviour
 
     public void SetPlayerHealth(int current, int max, bool useTween)
     {
+        if ((float)current / (float)max == lastPlayerAmount_) { return; }
         TweenEx.KillIfExists(playerTween_);
         playerTween_ = UpdateHealth(ref lastPlayerAmount_,
             playerStatusText, playerHealth, playerLowHealth, current, max, useTween);
