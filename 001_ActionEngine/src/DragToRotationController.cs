@@ -200,6 +200,9 @@ public class DragToRotationController : MonoBehaviour, IJustDragEvent
         // Read before FinishRotation and HideUI, since HideUI resets the cancel state to false.
         var isCanceled = toCancel_;
         FinishRotation(angle);
+        delta_DeltaPos_ = Vector2.zero;
+        oldDeltaPos_ = Vector2.zero;
+        dtForDeltaPos_ = 0f;
         HideUI();
         isDragging_ = false;
         InGamePlayLogger.Instance.AddLog(

@@ -18,6 +18,13 @@ namespace Game.Tests
             Assert.True(Frames.RunUntil(() => !game.IsRotating, 300));
             Assert.NotEqual(ViewType.FRONT, game.ViewType);
             Assert.Equal(rotations + 1, game.FindOrCreateActionCounter<ActionEngine.RotationPhaseActionCounter>().Count);
+
+            // A short flick the same way turns one side further: its speed is this drag's own, not measured from the last.
+            var view = game.ViewType;
+            Assert.True(Frames.RunUntil(() => game.Character.IsRotateInputable, 120));
+            Assert.True(UnityEngine.EventSystems.EventSystem.Drag("TouchControl", new UnityEngine.Vector2(-Screen.width * 0.05f, 0), 1));
+            Assert.True(Frames.RunUntil(() => !game.IsRotating, 300));
+            Assert.NotEqual(view, game.ViewType);
         }
 
         [Fact]
