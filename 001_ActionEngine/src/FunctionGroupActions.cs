@@ -72,15 +72,16 @@ public static class PlatformGroupActions
     public static void HideDown(GameObject[] targets)
     {
         hideDownActionInstance_.Kill();
-        // Each target sinks 10 units over 1 s and is deactivated when it stops; its position stays
-        // 10 units lower afterwards.
+        // Each target sinks 10 units over 1 s and is deactivated when it stops; it is then put back
+        // at its resting place while hidden.
         var action = AE.Parallel().SetCapacity(targets.Length);
         for (int i = 0; i < targets.Length; ++i) {
             var target = targets[i];
             var trans = target.transform;
             var seqAction = AE.Sequence(
                 trans.AEMoveY(-10f, 1f).SetRelative(true).SetEasing(Easings.BackIn),
-                AE.Script(() => target.SetActive(false)));
+                AE.Script(() => target.SetActive(false)),
+                trans.AEMoveY(10f, 0f).SetRelative(true));
 
             action.AddAction(seqAction);
         }
