@@ -28,6 +28,8 @@ public sealed class GameResultPopup : Popup<GameResultPopup, GameResultPopupProp
 
     private GameObject cachedMascot_;
 
+    private float basePanelX_;
+
     [SerializeField]
     private EvledorButton retryButton;
 
@@ -157,6 +159,8 @@ public sealed class GameResultPopup : Popup<GameResultPopup, GameResultPopupProp
 
         // Score starts at 0 because the score action counts it up to the final value.
         scoreText.text = 0.ToString();
+
+        basePanelX_ = basePanel.transform.localPosition.x;
     }
 
     protected override void OnOpen()
@@ -251,6 +255,8 @@ public sealed class GameResultPopup : Popup<GameResultPopup, GameResultPopupProp
             basePanel.transform.SetLocalX(0);
         }
         else {
+            leaderboard.gameObject.SetActive(true);
+            basePanel.transform.SetLocalX(basePanelX_);
             leaderboard.UpdateLeaderboard(Prop.LevelId);
         }
     }
