@@ -316,8 +316,8 @@ public sealed class GatePopup : Popup<GatePopup, GatePopupProp>
         {
             var locker = lockers[i];
             var lockerProgress = Prop.State.GetLockerProgress(i);
-            // Other progress values, such as SOCIAL, play no effect but still wait out the gap
-            // below.
+            // Other progress values, such as SOCIAL, are drawn directly without an effect but
+            // still wait out the gap below.
             switch (lockerProgress)
             {
                 case GateLockerProgress.JEWEL:
@@ -325,6 +325,9 @@ public sealed class GatePopup : Popup<GatePopup, GatePopupProp>
                     break;
                 case GateLockerProgress.TIME:
                     doActionUnlockByTime(locker, lockerProgress, null);
+                    break;
+                default:
+                    locker.UpdateDisplay(lockerProgress, Prop.State.GetLockerFriendId(i));
                     break;
             }
 
