@@ -346,6 +346,7 @@ public sealed class InboxPopup : Popup<InboxPopup, DefaultPopupProp>
 		gamingBridge_.ReadPost(post.idx)
 					 .Then(() => {
 						 inventoryService_.IncreaseItem(postItem.itemId, postItem.count);
+						 RemovePostFromList(post.idx);
 						 
 						 Popup<ItemGetPopup, ItemGetPopupProp>.Create()
 						      .SetItemId(postItem.itemId)
