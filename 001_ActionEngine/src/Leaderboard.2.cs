@@ -98,6 +98,11 @@ public sealed class Leaderboard : MonoBehaviour
 
     private void UpdateRankings(LevelId levelId)
     {
+        if (rankingCoroutine_ != null) {
+            StopCoroutine(rankingCoroutine_);
+            rankingCoroutine_ = null;
+        }
+
         if (!gamingBridge_.IsAuthorized()) {
             spinner.Hide(null);
             // Signed out: an empty list fills every bar with an invite slot.
