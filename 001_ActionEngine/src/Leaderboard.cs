@@ -43,7 +43,7 @@ public sealed class LeaderboardItemFactory
             dst.gameId = src.gameId;
             dst.score = src.score;
             // Name and picture come from the gaming bridge for each id; the tie-break below
-            // compares names with CompareTo, so a null name there throws.
+            // compares names with string.Compare, which orders a null name first.
             dst.name = gamingBridge_.GetName(src.gameId);
             dst.imageUrl = gamingBridge_.GetProfilePictureUrl(src.gameId);
 
@@ -109,6 +109,6 @@ public sealed class LeaderboardItemFactory
         }
 
         // 이름 정렬
-        return a.name.CompareTo(b.name);
+        return string.Compare(a.name, b.name);
     }
 }
