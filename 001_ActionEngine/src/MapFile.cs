@@ -214,9 +214,8 @@ public sealed class MapFile : ScriptableObject
 		int[] array = new int[list.Count];
 		for (int i = 0; i < list.Count; i++)
 		{
-			// A direct cast, so each element must already be boxed as int; any other numeric type
-			// the parser returns makes it throw.
-			array[i] = (int)list[i];
+			// Convert.ToInt32 accepts any numeric type the parser returns.
+			array[i] = Convert.ToInt32(list[i]);
 		}
 		return array;
 	}
