@@ -51,8 +51,7 @@ public class MapFileSerialization
         if (decoFile != null)
         {
             var d = decoFile.GetData2();
-            // mergeGroups applies only at this top level; the nested calls use the default false,
-            // so child groups are always created anew.
+            // mergeGroups is passed on to the nested calls, so child groups merge by name as well.
             DeserializeObjects2(d.Childs, map.transform, factory, mergeGroups: true);
         }
     }
@@ -267,7 +266,7 @@ public class MapFileSerialization
             {
                 // The flag from the last nested call is returned. This version never produces
                 // false, so it never stops early.
-                b = DeserializeObjects2(info.childs, go.transform, factory);
+                b = DeserializeObjects2(info.childs, go.transform, factory, mergeGroups);
 
                 if (!b)
                     break;
