@@ -129,7 +129,7 @@ public class MapObjectBlock : MapObjectComponent
         float eulerAngle = Mathf.Abs(transform.rotation.eulerAngles.y);
         // Treats angles that are not a multiple of 180 but are near a multiple of 90, e.g. 90 or
         // 270, as turned sideways; 0 and 180 count as facing front.
-        bool isRotated = eulerAngle >= 1f && eulerAngle % 180 >= 1f && eulerAngle % 90 <= 1f;
+        bool isRotated = Mathf.Abs(eulerAngle % 180f - 90f) <= 1f;
 
         // Billboard blocks always use the front collider, whatever the view.
         if (isBillboard)
