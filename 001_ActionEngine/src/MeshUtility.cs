@@ -16,6 +16,7 @@ public static class MeshUtility
         dest.normals = src.normals;
         dest.colors = src.colors;
         dest.tangents = src.tangents;
+        dest.subMeshCount = src.subMeshCount;
         for (int i = 0; i < src.subMeshCount; ++i) {
             dest.SetTriangles(src.GetTriangles(i), i);
         }
