@@ -45,8 +45,9 @@ public class NoticeFlatObject : MonoBehaviour
 		showInSecAction.Kill();
 
 		if (!useTween) {
-			// Without a tween only the scale changes; the active flag is left as it is.
+			// Without a tween the scale and the active flag change together.
 			transform.localScale = scale;
+			gameObject.SetActive(visible);
 			return;
 		}
 
