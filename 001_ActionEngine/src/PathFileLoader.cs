@@ -46,7 +46,7 @@ public static class PathFileLoader
                 if (pathObj == null) continue;
 
                 var pathInfo = _MakePathInfo(pathObj);
-                var cookieCount = (int)pathObj["cookie_cnt"];
+                var cookieCount = System.Convert.ToInt32(pathObj["cookie_cnt"]);
                 pathData.AddPathInfo(cookieCount, pathInfo);
             }
 
@@ -114,10 +114,10 @@ public static class PathFileLoader
 
     private static PathInfo _MakePathInfo(Dictionary<string, object> pathObj)
     {
-        var cookieCount = (int)pathObj["cookie_cnt"];
-        var smallCookieCount = (int) pathObj["small_cookie_cnt"];
-        var moveCount = (int) pathObj["move_cnt"];
-        var rotateCount = (int) pathObj["rotate_cnt"];
+        var cookieCount = System.Convert.ToInt32(pathObj["cookie_cnt"]);
+        var smallCookieCount = System.Convert.ToInt32(pathObj["small_cookie_cnt"]);
+        var moveCount = System.Convert.ToInt32(pathObj["move_cnt"]);
+        var rotateCount = System.Convert.ToInt32(pathObj["rotate_cnt"]);
         var time = System.Convert.ToSingle(pathObj["time"]);
         var actions = (List<object>) pathObj["actions"];
         // Only the final action matters: finishing with a rotation ("AR..." matched
