@@ -49,11 +49,12 @@ public sealed class PhaseResultTracker
     }
     /// <summary>
     /// Both lists are rebuilt from the saved successes, so failed results recorded since the save
-    /// are dropped. Passing the object SaveState returned clears that same list first, so it comes
-    /// back empty.
+    /// are dropped. The saved entries are copied before the lists are cleared, so passing the object
+    /// SaveState returned keeps its contents.
     /// </summary>
     public void RestoreState(List<PhaseResult> oldResults)
     {
+        oldResults = new List<PhaseResult>(oldResults);
         succeedPhaseResults_.Clear();
         allPhaseResults_.Clear();
         for (int i = 0; i < oldResults.Count; i++)
