@@ -153,8 +153,12 @@ public class PlatformerCharacterController : MonoBehaviour
             return false;
         }
 
-        // Reads hitInfo.rigidbody with no null check, so every collider on layerMask needs a
-        // rigidbody.
+        // A collider without a rigidbody has no filter and always counts as a hit.
+        if (hitInfo.rigidbody == null)
+        {
+            return true;
+        }
+
         int instanceId = hitInfo.rigidbody.GetInstanceID();
         RaycastFilter filter = null;
         if (raycastFilters.TryGetValue(instanceId, out filter))
@@ -405,7 +409,7 @@ public class PlatformerCharacterController : MonoBehaviour
 
         return new MovementResult(
             result,
-            collideHits_, flags,
+            new List<CollideHitInfo>(collideHits_), flags,
             isGrounded
             );
     }
@@ -460,7 +464,7 @@ public class PlatformerCharacterController : MonoBehaviour
             // only if it lands. This holds the box on small downward steps.
             if (!movementResult1.isGrounded && isGrounded_)
             {
-                Vector3 middlePoint = origin + new Vector3(0f, slopeLimit, 0f) + movementResult2.finalMovement;
+                Vector3 middlePoint = origin + movementResult1.finalMovement;
                 Vector3 gravity = new Vector3(0f, -slopeLimit, 0f);
 
                 MovementResult gravityMomentResult = Move(middlePoint, halfSize, gravity);
