@@ -58,8 +58,8 @@ public sealed class PlayerGameState : Record
     public void AddClearedCubeLevel(int level)
     {
         // Levels that are not in the cube list are ignored, and a level already in the cleared
-        // list is added again.
-        if (ArrayExtensions.IndexOf(cubeLevels, level) < 0)
+        // list is not added again.
+        if (ArrayExtensions.IndexOf(cubeLevels, level) < 0 || ArrayExtensions.IndexOf(clearedCubeLevels, level) >= 0)
             return;
 
         clearedCubeLevels = ArrayExtensions.Add(clearedCubeLevels, level);
