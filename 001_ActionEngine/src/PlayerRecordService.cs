@@ -51,15 +51,20 @@ public sealed class PlayerRecordService : PlayerStateServiceBase
             return;
 
         string type = recordData.type;
-        // "first" is dispatched to DoReplace just like "replace", so each later call overwrites
-        // the earlier value.
+        // "first" is only recorded while no value is set yet; "replace" overwrites the earlier
+        // value on each call.
         if (type == TYPE_INCREMENTAL)
             DoIncremental(idx, value, tag);
         else if (type == TYPE_MIN)
             DoMin(idx, value, tag);
         else if (type == TYPE_MAX)
             DoMax(idx, value, tag);
-        else if (type == TYPE_FIRST || type == TYPE_REPLACE)
+        else if (type == TYPE_FIRST)
+        {
+            if (!HasRecord(idx))
+                DoReplace(idx, value, tag);
+        }
+        else if (type == TYPE_REPLACE)
             DoReplace(idx, value, tag);
         else
             throw new Exception("Can't find a record type: " + type);
