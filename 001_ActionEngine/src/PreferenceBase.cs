@@ -23,6 +23,7 @@ public abstract class PreferenceBase : IPreference
 
     void IPreference.Save(Dictionary<string, object> prefData)
     {
+        OnBeforeSave();
         prefData.Add("data", data_);
         ClearDirty();
     }
