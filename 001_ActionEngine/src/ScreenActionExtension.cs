@@ -5,8 +5,8 @@ using UnityEngine.UI;
 
 public static class ScreenActionExtension {
   public static void Register() {
-    // "Screen.White.Fade" is routed to the fade-out variant, so it always fades to full white.
-    ActionConverter.RegisterExtensionFunc ("Screen.White.Fade", Screen_White_FadeOut);
+    // "Screen.White.Fade" is routed to the generic fade, so it uses its own alpha and duration.
+    ActionConverter.RegisterExtensionFunc ("Screen.White.Fade", Screen_White_Fade);
     ActionConverter.RegisterExtensionFunc ("Screen.White.FadeOut", Screen_White_FadeOut);
     ActionConverter.RegisterExtensionFunc ("Screen.White.FadeIn", Screen_White_FadeIn);
   }
