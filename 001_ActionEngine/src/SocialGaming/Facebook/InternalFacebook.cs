@@ -44,10 +44,11 @@ internal class InternalFacebook {
         initialized_ = true;
 
         return new Promise<object>((resolve, reject) => {
-            // When FB is already initialized this branch never calls resolve, so the returned
-            // promise stays pending.
+            // When FB is already initialized the app is activated and the promise resolves at
+            // once.
             if (FB.IsInitialized) {
                 FB.ActivateApp();
+                resolve(null);
             } else {
                 FB.Init(() => resolve(null));
             }
