@@ -50,6 +50,7 @@ public sealed class WorldMap : MonoBehaviour {
 
     InitializeWorldObjs();
     InitializeBossObjs();
+    ComingSoon = comingSoon;
     SetupComingSoon();
 
     // Subscribes before the first refresh so an auth change during start-up still triggers a
