@@ -99,6 +99,10 @@ public class WorldObject2 : MonoBehaviour {
 
   //-----------------------------------------------------------------------
   private void OnDestroy() {
+    var scene = World3DScene.Instance;
+    if (scene != null && scene.Scroller != null) {
+      scene.Scroller.OnWorldScroll -= this.UpdateActiveState;
+    }
     // Materials cloned in GetReplacedMaterial belong to this world and are destroyed here.
     foreach (var d in materials_.Values) {
       if (d == null) {
