@@ -131,8 +131,8 @@ public class EvledorPageList : MonoBehaviour, IBeginDragHandler, IEndDragHandler
 
 		CancelMove ();
 
-		// With one page this divides by zero.
-		var scrollNormalPos = (float)index / (float)(PageCount - 1);
+		// With one page the position is zero.
+		var scrollNormalPos = PageCount > 1 ? (float)index / (float)(PageCount - 1) : 0f;
 
 		if (useTween) {
 			moveTween_ = DOTween.To (() => {
