@@ -24,6 +24,11 @@ public sealed class VelocityTracker
         }
 
         float dt = Time.deltaTime;
+        if(dt <= 0f)
+        {
+            oldPosition_ = position;
+            return;
+        }
 
         Vector3 computedVelocity = (position - oldPosition_) / dt;
         // The blend factor is dt*15, about 0.25 per frame at 60 fps. Lerp clamps it to 1, so
