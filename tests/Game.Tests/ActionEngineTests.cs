@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Issue 11: AEX sequences over frames and their kill, JSON action scripts, play logs.
+    // AEX sequences over frames and their kill, JSON action scripts, play logs.
     public class ActionEngineTests
     {
         // The tag label's runner as a result popup holds it (its script name is serialized).

@@ -11,8 +11,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Jobs 1 (services of GameManager.Awake), 2 (scene loading screen), 3 (login/title; the
-    // NOT_COMPATIBLE_VERSION path is in SocialTests), 5 (cloud save), 6 (back key, quit, crash screen).
+    // Services of GameManager.Awake, the scene loading screen, login/title (the NOT_COMPATIBLE_VERSION
+    // path is in SocialTests), cloud save, back key, quit and crash screen.
     public class AppTests
     {
         // GameBoot.Start with its own end condition (the login may wait on a popup).

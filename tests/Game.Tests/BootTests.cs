@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Jobs 1-4: boot, login screen, tap to play, local save on pause.
+    // Boot, login screen, tap to play, local save on pause.
     public class BootTests
     {
         [Fact]

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Data formats (JOBS G): datasheet providers, world data map selection, map packages and path files.
+    // Data formats: datasheet providers, world data map selection, map packages and path files.
     public class DataFormatTests
     {
         [Fact]

@@ -11,8 +11,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Jobs 26 (hearts), 28 (jewel/cube purchases), 29 (real-money IAP), 30 (premium upgrade),
-    // 33 (free gift); issue 9 (jewel purchase, achievement reward, hearts).
+    // Hearts, jewel and cube purchases, real-money IAP, the premium upgrade, the free gift, and the
+    // achievement reward.
     public class EconomyTests
     {
         internal static PlayerHeartService Hearts

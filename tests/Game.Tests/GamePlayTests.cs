@@ -107,7 +107,7 @@ namespace Game.Tests
         }
     }
 
-    // Jobs 18-21, 23, 24 and the scene rules under them (challenge rule, bounds tracking, touch recognizer,
+    // Playing a level and the scene rules under it (challenge rule, bounds tracking, touch recognizer,
     // the special platforms of worlds 3 and 4).
     public class GamePlayTests
     {

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Jobs 7 (analytics and play logs), 8 (locale), 9 (push notifications), 10 (sound/BGM settings).
+    // Analytics and play logs, locale, push notifications, sound/BGM settings.
     public class InfraTests
     {
         static string LastRecorded

@@ -6,8 +6,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Jobs 19 (cube level in play), 20 (boss intro, checkpoint hits the boss), 21 (hint button), 23 (intro cut scene,
-    // tutorial levels 2-3), 24 (rotation-limit game over).
+    // Cube level in play, boss intro and the checkpoint that hits the boss, hint button, intro cut scene and
+    // tutorial levels 2-3, rotation-limit game over.
     public class LevelRuleTests
     {
         // One drag across the screen: the view turns to the next side.

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Jobs 17 (start a level from its popup, heart check) and 25 (level result, with the challenge rule's verdict).
+    // Starting a level from its popup (heart check) and the level result, with the challenge rule's verdict.
     public class LevelTests
     {
         [Fact]

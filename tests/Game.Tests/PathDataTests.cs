@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // The path files' binary entries (job 18 reads them for limits, best paths and hints).
+    // The path files' binary entries (a level reads them for limits, best paths and hints).
     public class PathDataTests
     {
         static T RoundTrip<T>(T value) where T : IByteSerializable, new()

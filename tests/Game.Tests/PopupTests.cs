@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Issue 10: message popups, the popup stack on the back key, the popup system's error paths.
+    // Message popups, the popup stack on the back key, the popup system's error paths.
     public class PopupTests
     {
         static MessagePopupProp Message(string text, PopupSystem system = null)

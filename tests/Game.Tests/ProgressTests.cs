@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Jobs 9 (level and gate state rules), 13 (hidden levels), 14 (cube levels), 15 (daily login streak).
+    // Level and gate state rules, hidden levels, cube levels, daily login streak.
     public class ProgressTests
     {
         static PlayerGameService Game

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Job 4: the local save of the player state, as GameManager joins it (prefs, state store, one file).
+    // The local save of the player state, as GameManager joins it (prefs, state store, one file).
     public class SaveTests : IDisposable
     {
         readonly string dir_ = Path.Combine(Path.GetTempPath(), "save-" + Guid.NewGuid().ToString("N"));

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Jobs 27 (shop popup), 31 (ads), 32 (mascots); issue 21 (the item page, the shop in a paused level).
+    // Shop popup (its item page, the shop in a paused level), ads, mascots.
     public class ShopTests
     {
         static GameObject Child(Component root, string path)

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Jobs 18 and 22: turning the view by dragging, and skills with their items in a level.
+    // Turning the view by dragging, and skills with their items in a level.
     public class SkillTests
     {
         [Fact]

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Job 34: REST calls of GamingService to the game server and how their failures reach callers.
+    // REST calls of GamingService to the game server and how their failures reach callers.
     public class SocialServerTests : IDisposable
     {
         readonly GamingService service_;

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Jobs 34-39: Facebook login over the game server, friend leaderboard and hearts, inbox, share,
+    // Facebook login over the game server, friend leaderboard and hearts, inbox, share,
     // achievements and records, rating prompt.
     public class SocialTests
     {

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Jobs 40-42: debug console and cheats, map editing round trip, action-script sandbox scenes.
+    // Debug console and cheats, map editing round trip, action-script sandbox scenes.
     public class ToolsTests
     {
         static bool Toasted(string line)

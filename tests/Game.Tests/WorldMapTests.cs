@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Jobs 11 (world map navigation), 12 (gates), 16 (friends on the map).
+    // World map navigation, gates, friends on the map.
     public class WorldMapTests
     {
         static PlayerGameService Game
