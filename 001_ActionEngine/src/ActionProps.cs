@@ -83,7 +83,7 @@ public class ActionProps
         if (obj is double)
             return "" + (double)obj;
         if (obj is string && ((string)obj).Length > 0 && ((string)obj)[0] == '$')
-            return GetString(GetFromSrc((string)obj, (string)""));
+            return GetString(GetFromSrc((string)obj, ""));
         if (obj is string)
             return (string)obj;
         // Plain numbers other than int and double, such as float, give null.
@@ -96,7 +96,7 @@ public class ActionProps
         if (obj is double)
             return (int)(double)obj;
         if (obj is string && ((string)obj).Length > 0 && ((string)obj)[0] == '$')
-            return GetInt(GetFromSrc((string)obj, (int)0));
+            return GetInt(GetFromSrc((string)obj, 0));
         return (int)obj;
     }
 
@@ -110,7 +110,7 @@ public class ActionProps
             return new Vector3(GetFloat(list[0]), GetFloat(list[1]), GetFloat(list[2]));
         }
         else if (obj is string && ((string)obj).Length > 0 && ((string)obj)[0] == '$')
-            return GetVector3(GetFromSrc((string)obj, (Vector3)Vector3.zero));
+            return GetVector3(GetFromSrc((string)obj, Vector3.zero));
         return (Vector3)obj;
     }
     public GameObject GetGameObject(object obj)

@@ -44,11 +44,11 @@ public struct MapNodeState : IByteSerializable {
 
 	public void Serialize(BinaryWriter w)
 	{
-		w.WriteVariableInt((int)ellieState);
-		w.WriteVariableInt((int)jailState);
-		w.WriteVariableInt((int)iceState);
-		w.WriteVariableInt((int)portalState);
-		w.WriteVariableInt((int)switchState);
+		w.WriteVariableInt(ellieState);
+		w.WriteVariableInt(jailState);
+		w.WriteVariableInt(iceState);
+		w.WriteVariableInt(portalState);
+		w.WriteVariableInt(switchState);
 		w.WriteVariableInt((int)localViewType);
 		w.WriteVariableInt(localWorldPosition.x);
 		w.WriteVariableInt(localWorldPosition.y);

@@ -979,7 +979,7 @@ public sealed class PlayerGameService : PlayerStateServiceBase
         var elapsedMinutes = (int)(now - genTime).TotalMinutes;
         // Integer division drops any partial cycle. Interval minutes must be non-zero or this
         // throws.
-        var elapsedCycle = (int)(elapsedMinutes / interval_min);
+        var elapsedCycle = elapsedMinutes / interval_min;
         
         var result = genTime.AddMinutes(elapsedCycle * interval_min);
         return result.ToUniversalTime();

@@ -122,7 +122,7 @@ public sealed class GamingService : MonoBehaviour {
 		var promise = CallApi("/progress/get_progresses", parameters, PROGRESS_CACHE_AGE_SEC);
 		return promise.Then(x => {
 			// A reply without "progresses" makes dics null and the loop throws.
-			var dics = (List<object>)x.GetList("progresses");
+			var dics = x.GetList("progresses");
 			var infos = new List<ProgressInfo>();
 			for (int i = 0; i < dics.Count; ++i) {
 				var dic = dics[i] as Dictionary<string, object>;
