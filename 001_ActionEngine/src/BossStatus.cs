@@ -40,8 +40,8 @@ public sealed class BossStatus : StatusBase
         // The low-health overlay fades in once health reaches 1 or below, including 0.
         display_.SetBossLowHealthActive(bossHealth <= 1, useTween);
         display_.SetPlayerLowHealthActive(playerHealth <= 1, useTween);
-        // The max of 3 is fixed here, so a fill of 2/3 gives fillAmount of about 0.667.
-        display_.SetBossHealth(bossHealth, 3, useTween);
-        display_.SetPlayerHealth(playerHealth, 3, useTween);
+        // The max is the rule's MAX_HEALTH (3), so a fill of 2/3 gives fillAmount of about 0.667.
+        display_.SetBossHealth(bossHealth, BossModeRule.MAX_HEALTH, useTween);
+        display_.SetPlayerHealth(playerHealth, BossModeRule.MAX_HEALTH, useTween);
     }
 }

@@ -193,7 +193,7 @@ public sealed class PlayerGameService : PlayerStateServiceBase
         {
             return false;
         }
-        if (playerLevelState.collectedStars < 3)
+        if (playerLevelState.collectedStars < PlayerLevelState.MAX_STAR_COUNT)
         {
             return false;
         }
@@ -366,7 +366,7 @@ public sealed class PlayerGameService : PlayerStateServiceBase
     
     public void __ClearLevels(int lastLevel, bool allStar, bool allTrophy)
     {
-        var stars = allStar ? 3 : 1;
+        var stars = allStar ? PlayerLevelState.MAX_STAR_COUNT : 1;
         var score = allStar ? 999 : 100;
         var challenges = allTrophy ? LevelChallengeState.ALL : 0;
         
@@ -824,7 +824,7 @@ public sealed class PlayerGameService : PlayerStateServiceBase
         
         var elapsed = (int)(DateTime.UtcNow - state.lastOpenTimeUtc).TotalSeconds;
         
-        var closedLockerCount = Mathf.Max(3 - state.OpenLockerCount, 0);
+        var closedLockerCount = Mathf.Max(PlayerGateState.LOCKER_COUNT - state.OpenLockerCount, 0);
         var unlockSec = state.unlockTime;
         // Each full unlockSec of elapsed time opens one locker, capped by the lockers still
         // closed. Example: unlockTime 3600, elapsed 8000 and one locker open gives floor(2.22) =
@@ -844,7 +844,7 @@ public sealed class PlayerGameService : PlayerStateServiceBase
     private void UnlockGateLocker(PlayerGateState state, GateLockerProgress progress, string friendId = null)
     {
         var lockerIndex = state.OpenLockerCount;
-        if (lockerIndex >= 3)
+        if (lockerIndex >= PlayerGateState.LOCKER_COUNT)
         {
             return;
         }
