@@ -41,15 +41,15 @@ public abstract class FunctionGroupActionBase
 public static class PlatformGroupActions
 {
     /// <summary>
-    /// One shared instance per direction, so a new ShowDown stops any ShowDown already running, on
-    /// any targets.
+    /// One shared instance per direction, so a new ShowDown first brings any ShowDown already
+    /// running, on any targets, to its end.
     /// </summary>
     static readonly ActionInstance showDownActionInstance_ = new ActionInstance();
     static readonly ActionInstance hideDownActionInstance_ = new ActionInstance();
 
     public static void ShowDown(GameObject[] targets)
     {
-        showDownActionInstance_.Kill();
+        showDownActionInstance_.Complete();
         var action = AE.Parallel();
         for (int i = 0; i < targets.Length; ++i)
         {
@@ -71,7 +71,7 @@ public static class PlatformGroupActions
     }
     public static void HideDown(GameObject[] targets)
     {
-        hideDownActionInstance_.Kill();
+        hideDownActionInstance_.Complete();
         // Each target sinks 10 units over 1 s and is deactivated when it stops; it is then put back
         // at its resting place while hidden.
         var action = AE.Parallel().SetCapacity(targets.Length);

@@ -194,7 +194,13 @@ namespace Game.Tests
             Input.SetKey(KeyCode.D, true);
             Frames.RunUntil(() => firstMap.CookieFlatObjectManager.CurrentScore > 0, 600);
             Assert.True(game.Character.ViewPosition.x > 0);
+            // Another show-down (a function group on another layer) starting during the map's own.
+            var next = firstMap.Next;
+            Assert.True(Frames.RunUntil(() => next.gameObject.activeSelf, 1200));
+            var groundY = game.Character.Position.y;
+            PlatformGroupActions.ShowDown(new[] { new GameObject("group") });
             Assert.True(Frames.RunUntil(() => game.PhaseIndex == 1, 1200));
+            Assert.Equal(groundY, next.StarterObject.nativePosition.y, 1);
             Input.SetKey(KeyCode.D, false);
             Assert.Equal(firstMap.CookieFlatObjectManager.TotalScore, firstMap.CookieFlatObjectManager.CurrentScore);
             Assert.True(Frames.RunUntil(() => game.ActiveMap != firstMap && game.Character.IsActorGrounded, 600));
