@@ -28,10 +28,10 @@ public class EvledorLayoutDelegator : UIBehaviour, ILayoutElement
 	public float flexibleHeight { get { return layoutElem == null ? 0 : layoutElem.flexibleHeight; } }
 
 	/// <summary>
-	/// Width values are raised to forcedMinWidth, so a target reporting 10 with forcedMinWidth 40
-	/// reports 40; heights pass through unchanged.
+	/// Min and preferred widths are raised to forcedMinWidth, so a target reporting 10 with
+	/// forcedMinWidth 40 reports 40; the flexible width and heights pass through unchanged.
 	/// </summary>
-	public float flexibleWidth { get { return layoutElem == null ? 0 : Mathf.Max (layoutElem.flexibleWidth, forcedMinWidth); } }
+	public float flexibleWidth { get { return layoutElem == null ? 0 : layoutElem.flexibleWidth; } }
 
 	/// <summary>
 	/// A high priority makes the layout system prefer these values over other layout elements on
